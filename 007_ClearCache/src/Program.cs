@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace ClearCache
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            Thread.Sleep(2000);
+
+            bool isProcessRunning = Process.GetProcesses().All(process => process.ProcessName != "WebRaptor");
+            if (!isProcessRunning)
+                return;
+
+            try
+            {
+                Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".webraptorCache"), true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace TelraRio.LyncIntegration.Core.Service
+{
+    public class ZoomServiceErrorException : Exception
+    {
+        /// <summary>
+        /// This uses a fixed message. Use the other constructor to keep a specific message.
+        /// </summary>
+        public ZoomServiceErrorException(Exception innerException)
+            : this("Zoom server returns error.", innerException)
+        {
+        }
+
+        public ZoomServiceErrorException(String message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}

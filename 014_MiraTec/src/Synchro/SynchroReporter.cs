@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+using MiraTec.Model.VO;
+
+namespace MiraTec.Synchro
+{
+}

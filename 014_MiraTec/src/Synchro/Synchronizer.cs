@@ -1,0 +1,11 @@
+using System;
+
+
+using MiraTec.Model.Dao;
+using MiraTec.Locale;
+
+namespace MiraTec.Synchro
+{
+    // Delegate pour BackgroundWorker
+    public delegate void SynchronizerDelegate(bool error);
+}
