@@ -1,7 +1,5 @@
 using ClientSideBusinessCommon;
-using ClientSideBusinessCommon.Enums;
 using ClientSideBusinessCommon.Utilitys;
-using ClientSideBusinessModels.LogModel;
 using ClientSideBusinessModels.WdMallModel;
 using Dapper;
 using System;
