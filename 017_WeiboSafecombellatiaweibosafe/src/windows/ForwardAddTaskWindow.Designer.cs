@@ -117,6 +117,7 @@ namespace WeiboSafe.com.bellatia.weibosafe.windows {
             this.choose.Text = "确认选择";
             this.choose.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.choose.UseVisualStyleBackColor = true;
+            this.choose.Click += new System.EventHandler(this.choose_Click);
             // 
             // ForwardAddTaskWindow
             // 

@@ -293,6 +293,20 @@ namespace WeiboSafe.com.bellatia.weibosafe.windows {
             }
         }
 
+        //确认选择: hands the ticked post to the owner window, then closes like 返回
+        private void choose_Click(object sender, EventArgs e) {
+            foreach(DataGridViewRow row in dataGridView1.Rows) {
+                if(true.Equals(row.Cells[1].Value)) {
+                    if(forwardMyTaskWindow != null) {
+                        forwardMyTaskWindow.SetChosenStatus(row.Cells[0].Value.ToString(), row.Cells[3].Value.ToString());
+                    }
+                    this.Dispose();
+                    return;
+                }
+            }
+            SysUtils.showMessage("请从下面的原创微博中选择");
+        }
+
         private void homeBtn_Click(object sender, EventArgs e) {
             // Disposing closes the window and releases its controls.
             this.Dispose();
