@@ -4,7 +4,6 @@
  * both counts.
  */
 using Chromium.WebBrowser;
-using HttpManager;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

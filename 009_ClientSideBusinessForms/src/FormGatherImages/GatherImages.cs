@@ -8,7 +8,6 @@ using System.Runtime.Remoting.Contexts;
 using System.Windows.Forms;
 using Chromium.WebBrowser;
 using Chromium;
-using HttpManager;
 using Newtonsoft.Json;
 using ClientSideBusinessModels.GatherModels;
 using ClientSideBusiness.Forms.CommonForms;

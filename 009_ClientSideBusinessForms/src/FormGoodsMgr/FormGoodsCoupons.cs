@@ -4,10 +4,7 @@
  * grid lists each item's shop, name, id, price, coupon price, status and times. Paging starts from
  * page 1, and delay settings and local shop add and remove buttons sit beside two run flags.
  */
-using ClientSideBusinessCore.BusinessMgr.GoodsManager;
-using ClientSideBusinessCore.BusinessMgr.PddManager;
 using ClientSideBusinessModels.PddModels;
-using HttpManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

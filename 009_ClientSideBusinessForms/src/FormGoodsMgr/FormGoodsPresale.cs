@@ -7,10 +7,7 @@
  * from page 1.
  */
 using ClientSideBusiness.Common;
-using ClientSideBusinessCore.BusinessMgr.GoodsManager;
-using ClientSideBusinessCore.BusinessMgr.PddManager;
 using ClientSideBusinessModels.PddModels;
-using HttpManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -8,10 +8,7 @@
  * items.
  */
 using ClientSideBusiness.Common;
-using ClientSideBusinessCore.BusinessMgr.GoodsManager;
-using ClientSideBusinessCore.BusinessMgr.PddManager;
 using ClientSideBusinessModels.PddModels;
-using HttpManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -6,10 +6,7 @@
  * string-returning delegate.
  */
 using ClientSideBusiness.Common;
-using ClientSideBusinessCore.BusinessMgr.GoodsManager;
-using ClientSideBusinessCore.BusinessMgr.PddManager;
 using ClientSideBusinessModels.PddModels;
-using HttpManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

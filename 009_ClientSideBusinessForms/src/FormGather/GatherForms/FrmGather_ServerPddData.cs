@@ -1,13 +1,10 @@
 using ClientSideBusiness.Common;
-using ClientSideBusinessCommon.Utilitys.TaskTool;
 using ClientSideBusinessModels.GatherModels;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ClientSideBusinessModels.ComfirmModels;
 using ClientSideBusinessCommon.Utilitys;
 using CCWin;
-using ClientSideBusinessModels.SellerModels;
 
 namespace ClientSideBusiness.Forms.FormGather.GatherForms
 {

@@ -1,25 +1,13 @@
 using ClientSideBusiness.Common;
 using ClientSideBusiness.Forms.CommonForms;
-using ClientSideBusiness.Forms.FormConditionConfiguration.ConditionConfig;
-using ClientSideBusiness.Helpers;
-using ClientSideBusinessCommon.Extend;
-using ClientSideBusinessCommon.Helpers;
-using ClientSideBusinessCommon.HttpHelper;
 using ClientSideBusinessCommon.Utilitys;
-using ClientSideBusinessCommon.Utilitys.FilterTool;
-using ClientSideBusinessCommon.Utilitys.HtmlAnalysis;
-using ClientSideBusinessCommon.Utilitys.Http;
-using ClientSideBusinessCommon.Utilitys.StringTool;
-using ClientSideBusinessCommon.Utilitys.TaskTool;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using HttpHelper;
 using System.Web;
-using ClientSideBusinessModels.ComfirmModels;
 
 namespace ClientSideBusiness.Forms.FormGather.GatherForms
 {

@@ -1,11 +1,6 @@
 using CCWin.SkinControl;
 using ClientSideBusiness.Forms.CommonForms;
-using ClientSideBusiness.Forms.FormConditionConfiguration.ConditionConfig;
 using ClientSideBusinessCommon.Utilitys;
-using ClientSideBusinessCommon.Utilitys.FilterTool;
-using ClientSideBusinessCommon.Utilitys.HtmlAnalysis;
-using ClientSideBusinessCommon.Utilitys.StringTool;
-using ClientSideBusinessCommon.Utilitys.TaskTool;
 using ClientSideBusinessModels.GatherModels;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,13 +1,7 @@
 using CCWin.SkinControl;
 using ClientSideBusiness.Common;
 using ClientSideBusiness.Forms.CommonForms;
-using ClientSideBusiness.Forms.FormConditionConfiguration.ConditionConfig;
-using ClientSideBusiness.Helpers;
 using ClientSideBusinessCommon.Utilitys;
-using ClientSideBusinessCommon.Utilitys.FilterTool;
-using ClientSideBusinessCommon.Utilitys.HtmlAnalysis;
-using ClientSideBusinessCommon.Utilitys.StringTool;
-using ClientSideBusinessCommon.Utilitys.TaskTool;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using System.Collections;

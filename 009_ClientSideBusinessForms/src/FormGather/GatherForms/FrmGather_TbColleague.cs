@@ -8,11 +8,6 @@
  * isHide, spe and y fields.
  */
 using ClientSideBusinessCommon.Extensions;
-using ClientSideBusinessCommon.Jiebas;
-using ClientSideBusinessCommon.Messages;
-using ClientSideBusinessCore.Common;
-using ClientSideBusinessCore.Forms;
-using ClientSideBusinessCore.Properties;
 using ClientSideBusinessCore.Services;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
@@ -73,6 +68,23 @@ namespace ClientSideBusiness.Forms.FormGather.GatherForms
             // already exists.
             InitializeComponent();
             this.EventRegister();
+        }
+
+        /// <summary>
+        /// Lets only digits into the minimum-sales and page-range boxes, as the other gathering windows do.
+        /// </summary>
+        private void EventRegister()
+        {
+            foreach (TextBox box in new TextBox[] { txtMinSales, txtStartPage, txtEndPage })
+            {
+                box.KeyPress += delegate (object sender, KeyPressEventArgs e)
+                {
+                    if (!char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar))
+                    {
+                        e.Handled = true;
+                    }
+                };
+            }
         }
         #endregion
 

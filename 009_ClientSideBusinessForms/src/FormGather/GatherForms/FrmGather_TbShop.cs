@@ -6,7 +6,6 @@
  * default of accepting any typed character.
  */
 using CCWin.SkinControl;
-using ClientSideBusinessCore.Forms;
 using ClientSideBusinessCore.Services;
 using ClientSideBusinessCore.Services.AttributeServices;
 using ClientSideBusinessModels.BuyerModels;
@@ -17,14 +16,10 @@ using System.Drawing.Imaging;
 using System.Web;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using ClientSideBusinessCore.Forms.FormGather;
 using ClientSideBusinessCommon.Extensions;
 using System.Net.NetworkInformation;
 using static ClientSideBusinessCommon.Extensions.StringExtensions;
-using ClientSideBusinessCore.Common;
 using System.Windows.Forms.VisualStyles;
-using ClientSideBusinessCore.Forms.FormBuyerMgr;
-using ClientSideBusinessCore.Properties;
 
 namespace ClientSideBusiness.Forms.FormGather.GatherForms
 {

@@ -6,25 +6,17 @@
  * and buyers, a display counter, a source string and a lock object. The constructor builds the
  * controls and then restricts typed input in the pagination panel and flowLayoutPanel1 to digits.
  */
-using ClientSideBusinessCommon.Encrypts;
-using ClientSideBusinessCore.Forms;
-using ClientSideBusinessCore.Forms.FormBuyerMgr;
-using ClientSideBusinessCore.Properties;
 using ClientSideBusinessCore.Services;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using ClientSideBusinessModels.RequestModels;
-using CSkin;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Net;
 using CCWin.SkinControl;
-using ClientSideBusinessCommon.Parses;
 using System.Windows.Forms;
-using ClientSideBusinessCore.Forms.FormGather.GatherForms.GatherByKeyWord;
-using ClientSideBusinessModels.GatherModels.GatherByKeyWord;
 using ClientSideBusinessCore.Services.AttributeServices;
 using Cookie = System.Net.Cookie;
 using HttpItem = ClientSideBusinessModels.RequestModels.HttpItem;

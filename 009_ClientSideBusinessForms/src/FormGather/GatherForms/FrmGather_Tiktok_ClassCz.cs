@@ -7,15 +7,10 @@
  * builds the controls, then limits typed input in the pagination panel and flowLayoutPanel1 to
  * digits, so those boxes also reject decimal points.
  */
-using ClientSideBusinessCommon.Encrypts;
-using ClientSideBusinessCore.Forms;
-using ClientSideBusinessCore.Forms.FormBuyerMgr;
-using ClientSideBusinessCore.Properties;
 using ClientSideBusinessCore.Services;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using ClientSideBusinessModels.RequestModels;
-using CSkin;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,8 +19,6 @@ using System.Net;
 using CCWin.SkinControl;
 using System.Text;
 using System.Windows.Forms;
-using ClientSideBusinessCore.Forms.FormGather.GatherForms.GatherByKeyWord;
-using ClientSideBusinessModels.GatherModels.GatherByKeyWord;
 using ClientSideBusinessCore.Services.AttributeServices;
 using Cookie = System.Net.Cookie;
 using HttpItem = ClientSideBusinessModels.RequestModels.HttpItem;

@@ -7,16 +7,11 @@
  * imported goods strings. The constructor builds the controls and limits typed input to digits
  * only in the pagination panel.
  */
-using ClientSideBusinessCommon.Encrypts;
 using ClientSideBusinessCommon.Extensions;
-using ClientSideBusinessCore.Forms;
-using ClientSideBusinessCore.Forms.FormBuyerMgr;
-using ClientSideBusinessCore.Properties;
 using ClientSideBusinessCore.Services;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using ClientSideBusinessModels.RequestModels;
-using CSkin;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,7 +20,6 @@ using System.Net;
 using System.Web;
 using System.Windows.Forms;
 using Cookie = System.Net.Cookie;
-using ClientSideBusinessCommon.Parses;
 using CCWin.SkinControl;
 using ClientSideBusinessCore.Services.AttributeServices;
 

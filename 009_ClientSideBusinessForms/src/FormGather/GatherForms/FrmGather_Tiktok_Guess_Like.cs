@@ -7,20 +7,12 @@
  * page-number box with a jump link and a page-total label.
  */
 using ClientSideBusinessCommon;
-using ClientSideBusinessCommon.CommonRequests;
-using ClientSideBusinessCommon.CSVHelper;
-using ClientSideBusinessCommon.Helpers;
 using ClientSideBusinessCore;
-using ClientSideBusinessCore.CommonRequests;
-using ClientSideBusinessCore.SiteManageHelper;
 using ClientSideBusinessModels;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
-using ClientSideBusinessModels.WebBrowserModels;
 using FontAwesome.Sharp;
-using HttpHelper;
 using Newtonsoft.Json;
-using NSoup;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -11,7 +11,6 @@ using ClientSideBusinessCommon;
 using ClientSideBusinessModels;
 using ClientSideBusinessModels.GatherModels;
 using FontAwesome.Sharp;
-using HttpHelper;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,14 +18,8 @@ using System.ComponentModel;
 using System.Text;
 using System.Web;
 using System.Windows.Forms;
-using ClientSideBusinessCommon.CSVHelper;
 using ClientSideBusinessModels.BuyerModels;
 using System.Runtime.CompilerServices;
-using ClientSideBusinessCommon.CommonRequests;
-using NSoup;
-using ClientSideBusinessCore.CommonRequests;
-using ClientSideBusinessModels.WebBrowserModels;
-using ClientSideBusinessCore.SiteManageHelper;
 
 namespace ClientSideBusiness.Forms.FormGather.GatherForms
 {

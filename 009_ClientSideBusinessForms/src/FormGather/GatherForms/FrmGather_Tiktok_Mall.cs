@@ -11,21 +11,14 @@ using ClientSideBusinessCommon;
 using ClientSideBusinessModels;
 using ClientSideBusinessModels.GatherModels;
 using FontAwesome.Sharp;
-using HttpHelper;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Web;
 using System.Windows.Forms;
-using ClientSideBusinessCommon.CSVHelper;
 using ClientSideBusinessModels.BuyerModels;
 using System.Runtime.CompilerServices;
-using ClientSideBusinessCommon.CommonRequests;
-using NSoup;
-using ClientSideBusinessCore.CommonRequests;
-using ClientSideBusinessModels.WebBrowserModels;
-using ClientSideBusinessCore.SiteManageHelper;
 
 namespace ClientSideBusiness.Forms.FormGather.GatherForms
 {

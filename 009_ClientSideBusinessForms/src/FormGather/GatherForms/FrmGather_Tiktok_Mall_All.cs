@@ -7,19 +7,12 @@
  * paging links with the other gather forms, but it has no shop item count filter or column.
  */
 using ClientSideBusinessCommon;
-using ClientSideBusinessCommon.CommonRequests;
-using ClientSideBusinessCommon.CSVHelper;
 using ClientSideBusinessCore;
-using ClientSideBusinessCore.CommonRequests;
-using ClientSideBusinessCore.SiteManageHelper;
 using ClientSideBusinessModels;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
-using ClientSideBusinessModels.WebBrowserModels;
 using FontAwesome.Sharp;
-using HttpHelper;
 using Newtonsoft.Json;
-using NSoup;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -9,17 +9,10 @@
 using Chromium;
 using Chromium.WebBrowser;
 using ClientSideBusiness.Common;
-using ClientSideBusiness.Forms.BuyerForms;
-using ClientSideBusinessCore.BusinessMgr.BuyerManager;
-using ClientSideBusinessCore.BusinessMgr.GatherManager;
 using ClientSideBusinessModels.BuyerModels;
 using ClientSideBusinessModels.GatherModels;
 using FontAwesome.Sharp;
-using HttpManager;
-using JiebaNet.Segmenter;
 using Newtonsoft.Json;
-using NSoup;
-using NSoup.Nodes;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Web;

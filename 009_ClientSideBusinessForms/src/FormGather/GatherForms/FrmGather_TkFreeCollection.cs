@@ -8,11 +8,8 @@
  */
 using CCWin.SkinControl;
 using ClientSideBusiness.Common;
-using ClientSideBusinessCore.BusinessMgr.GatherManager;
-using ClientSideBusinessCore.BusinessMgr.GoodsManager;
 using ClientSideBusinessModels.GatherModels;
 using ClientSideBusinessModels.PddModels;
-using HttpManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
