@@ -452,6 +452,7 @@ namespace Iridium
             // 
             this.UrlTextBox.Name = "UrlTextBox";
             this.UrlTextBox.Size = new System.Drawing.Size(400, 31);
+            this.UrlTextBox.TextBox.MinimumSize = new System.Drawing.Size(400, 0); // Mono sizes a ToolStripTextBox by its TextBox
             this.UrlTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.UrlTextBox_KeyDown_1);
             // 
             // stopbtn

@@ -13,7 +13,7 @@ namespace Iridium
 
         public static void DownloadMVPSHosts()
         {
-            string url = "http://winhelp2002.mvps.org/hosts.txt";
+            string url = Properties.Settings.Default.HostsUrl;
 
             using (WebClient wc = new WebClient())
             {
