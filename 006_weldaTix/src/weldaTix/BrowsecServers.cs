@@ -11,7 +11,7 @@ namespace weldaTix
     class BrowsecServers : IEnumerable
     {
         private List<KeyValuePair<string, List<string>>> m_InternalServerList;
-        private string m_ServerAddress = "https://drah7iczdw1tu.cloudfront.net/v1/servers";
+        private string m_ServerAddress = System.Configuration.ConfigurationManager.AppSettings["BrowsecServers"] ?? "https://drah7iczdw1tu.cloudfront.net/v1/servers";
         private Random m_Rngenerator = new Random();
 
         /// <summary>

@@ -11,7 +11,7 @@ using System.Drawing;
 using weldaTix.Properties;
 using System.Threading;
 using System.Diagnostics;
-using Dorrarel.Controls;
+using DorraRel.Controls;
 using Chromium.WebBrowser;
 
 namespace weldaTix

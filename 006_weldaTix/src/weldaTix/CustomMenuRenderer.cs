@@ -24,7 +24,7 @@ namespace weldaTix
 
         #region Constructor
         public CustomMenuRenderer(UICustomColours customColours)
-            : base(customColours.ColourLayout) //Fill Color Layout With Our colors.
+            : base(customColours.ColourLayout ?? new ProfessionalColorTable()) //Fill Color Layout With Our colors (the default table when the set has none).
         {
             _UICustomColours = customColours;
             // Fixed 6x6 square at (10,8) in item coordinates, the same spot for every checked item

@@ -169,7 +169,7 @@ namespace weldaTix
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this.dockPanel.Skin = dockPanelSkin1;
+            this.dockPanel.Theme = new SkinTheme(this.dockPanel.Theme, dockPanelSkin1);
             this.dockPanel.TabIndex = 8;
             // 
             // cmTabs

@@ -134,7 +134,7 @@ namespace weldaTix
             // The changelog opens once per new product version. The version is recorded straight
             // after.
             if (Config.LastKnownVersion != Application.ProductVersion)
-                OpenBrowserTab("pelrerex://changelog");
+                OpenBrowserTab("iptb://changelog");
             Config.LastKnownVersion = Application.ProductVersion;
 
             matchSkinThemeToolStripMenuItem.Checked = Config.SyncScheme;
@@ -267,7 +267,7 @@ namespace weldaTix
     {
         internal void OpenEmptyBrowserTab()
         {
-            BrowserForm browserForm = new BrowserForm("pelrerex://blank");
+            BrowserForm browserForm = new BrowserForm("iptb://blank");
             browserForm.UpdateProxy(Program.VPNMode, Program.VpnHost, Program.TouchUsername, Program.TouchPassword);
             browserForm.Show(dockPanel);
             UpdateControls();
@@ -757,14 +757,14 @@ namespace weldaTix
 
         private void fAQToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            BrowserForm browserForm = new BrowserForm("pelrerex://faq");
+            BrowserForm browserForm = new BrowserForm("iptb://faq");
             browserForm.Show(dockPanel);
             UpdateControls();
         }
 
         private void changeLogToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            BrowserForm browserForm = new BrowserForm("pelrerex://changelog");
+            BrowserForm browserForm = new BrowserForm("iptb://changelog");
             browserForm.Show(dockPanel);
             UpdateControls();
         }

@@ -8,7 +8,7 @@ using Chromium.Event;
 using System.IO;
 using weldaTix.Properties;
 using System.Drawing.Drawing2D;
-using Macros;
+using static weldaTix.Macros;
 using WeifenLuo.WinFormsUI.Docking;
 
 

@@ -31,8 +31,8 @@ namespace weldaTix
         public ThemeEngine(DockPanel dockPanel)
         {
             m_DockPanel = dockPanel;
-            m_AutoHideStripSkin = dockPanel.Skin.AutoHideStripSkin;
-            m_DockPaneStripSkin = dockPanel.Skin.DockPaneStripSkin;
+            m_AutoHideStripSkin = dockPanel.Theme.Skin.AutoHideStripSkin;
+            m_DockPaneStripSkin = dockPanel.Theme.Skin.DockPaneStripSkin;
         }
 
         /// <summary>
@@ -210,10 +210,10 @@ namespace weldaTix
         private void Apply_Default()
         {
             // Reset the DockPanel's DockPanelSkin property
-            m_DockPanel.Skin.AutoHideStripSkin = m_AutoHideStripSkin;
-            m_DockPanel.Skin.DockPaneStripSkin = m_DockPaneStripSkin;
+            m_DockPanel.Theme.Skin.AutoHideStripSkin = m_AutoHideStripSkin;
+            m_DockPanel.Theme.Skin.DockPaneStripSkin = m_DockPaneStripSkin;
             m_DockPanel.ForeColor = System.Drawing.SystemColors.ControlText;
-            m_DockPanel.SkinStyle = WeifenLuo.WinFormsUI.Docking.Skins.Style.VisualStudio2012Light;
+            // DockPanelSuite 3.1.1 has no SkinStyle; the skins restored above are the default look.
             // Setting RenderMode to Professional replaces the CustomMenuRenderer installed by
             // Internal_Apply.
             ToolStripManager.RenderMode = ToolStripManagerRenderMode.Professional;
@@ -267,7 +267,7 @@ namespace weldaTix
             // The font is Tahoma 8 for every theme. A new Font is created on each Apply.
             autoHideSkin.TextFont = new System.Drawing.Font("Tahoma", 8);
 
-            m_DockPanel.Skin.AutoHideStripSkin = autoHideSkin;
+            m_DockPanel.Theme.Skin.AutoHideStripSkin = autoHideSkin;
 
             // DockPaneStripSkin
             DockPaneStripSkin dockPaneSkin = new DockPaneStripSkin();
@@ -284,7 +284,7 @@ namespace weldaTix
 
             dockPaneSkin.TextFont = new System.Drawing.Font("Tahoma", 8);
 
-            m_DockPanel.Skin.DockPaneStripSkin = dockPaneSkin;
+            m_DockPanel.Theme.Skin.DockPaneStripSkin = dockPaneSkin;
 
             //  ToolStripRenderer
             ToolStripManager.Renderer = new CustomMenuRenderer(uiCustomColours);

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Chromium;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+
+namespace weldaTix.Tests
+{
+    /// <summary>The main window running on its own UI thread, as Program.Main starts it.</summary>
+    public sealed class MainWindow : IDisposable
+    {
+        public readonly MainForm Form;
+        public readonly List<string> StartAddresses, StartTitles;
+        private readonly Thread m_Thread;
+
+        public MainWindow()
+        {
+            RuleTests.CreateCoreFolder();
+            Settings.WriteValue("LastKnownVersion", null);
+            Settings.WriteValue("Theme", "Blue");
+            var ready = new ManualResetEvent(false);
+            MainForm form = null;
+            m_Thread = new Thread(() =>
+            {
+                Program.MainForm = form = new MainForm();
+                form.Shown += (s, e) => ready.Set();
+                Application.Run(form);
+            });
+            m_Thread.SetApartmentState(ApartmentState.STA);
+            m_Thread.IsBackground = true;
+            m_Thread.Start();
+            Assert.True(ready.WaitOne(30000));
+            Form = form;
+            Ui(() => Application.DoEvents());
+            StartAddresses = Tabs().Select(t => Ui(() => t.urlBar.Url)).ToList();
+            StartTitles = Tabs().Select(t => Ui(() => t.Text)).ToList();
+        }
+
+        public T Ui<T>(Func<T> f) { return (T)Form.Invoke(f); }
+        public void Ui(Action a) { Form.Invoke(a); }
+        public DockPanel Dock { get { return (DockPanel)typeof(MainForm).GetField("dockPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Form); } }
+        public List<BrowserForm> Tabs() { return Ui(() => Dock.Contents.OfType<BrowserForm>().ToList()); }
+
+        public void Dispose()
+        {
+            Ui(() => Form.Close());
+            m_Thread.Join(10000);
+        }
+    }
+
+    public class JobTests : IClassFixture<MainWindow>
+    {
+        private readonly MainWindow w;
+        public JobTests(MainWindow window) { w = window; }
+
+        private static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+        private static void Handler(object o, string name) { o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty }); }
+
+        private string Source(BrowserForm tab)
+        {
+            string text = null;
+            var visitor = new CfxStringVisitor();
+            visitor.Visit += (s, e) => text = e.String;
+            w.Ui(() => tab.webBrowser.Browser.MainFrame.GetSource(visitor));
+            w.Ui(() => Application.DoEvents());
+            return text;
+        }
+
+        /// <summary>Lets the browsers finish what they were asked to load.</summary>
+        private void Settle()
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                w.Ui(() => Application.DoEvents());
+                if (!w.Tabs().Any(t => w.Ui(() => t.webBrowser.IsLoading))) return;
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Types the address into the tab's address box and presses Enter.</summary>
+        private void Navigate(BrowserForm tab, string url)
+        {
+            w.Ui(() => tab.urlBar.Url = url);
+            w.Ui(() => typeof(DorraRel.Controls.AddressBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), typeof(KeyEventArgs) }, null).Invoke(tab.urlBar, new object[] { null, new KeyEventArgs(Keys.Enter) }));
+            Settle();
+        }
+
+        [Fact]
+        public void NavigateBackForwardAndHome()
+        {
+            var tab = Open("iptb://blank");
+            Navigate(tab, "127.0.0.1:9/one");
+            Navigate(tab, "http://127.0.0.1:9/two");
+            Assert.Equal("http://127.0.0.1:9/two", w.Ui(() => tab.webBrowser.Url.ToString()));
+            w.Ui(() => Handler(tab, "tsbBack_Click"));
+            Settle();
+            Assert.Equal("http://127.0.0.1:9/one", w.Ui(() => tab.urlBar.Url));
+            w.Ui(() => Handler(tab, "tsbFwd_Click"));
+            w.Ui(() => Handler(tab, "tsbReload_Click"));
+            Settle();
+            Assert.Equal("http://127.0.0.1:9/two", w.Ui(() => tab.webBrowser.Url.ToString()));
+            Assert.Contains("http://127.0.0.1:9/one", Settings.LoadKeys("History").Select(k => Settings.StringValue("History", k, "")));
+        }
+
+        private BrowserForm Open(string url)
+        {
+            w.Ui(() => w.Form.OpenBrowserTab(url));
+            Settle();
+            return w.Tabs().Last();
+        }
+
+        [Fact]
+        public void StartOpensHomeAndChangeLogTabsWithDownloadsPanel()
+        {
+            string[] args = Environment.GetCommandLineArgs();        // the test host passes arguments of its own
+            Assert.Contains(args.Length > 1 ? args[1].Split('|')[0] : Macros.HomePage, w.StartAddresses[0]);
+            Assert.StartsWith("Change Log v", w.StartTitles[1]);
+            Assert.NotNull(w.Ui(() => w.Form.DownloadsWindow));
+            Assert.Equal(Application.ProductVersion, Config.LastKnownVersion);
+        }
+
+        [Fact]
+        public void NewTabZoomAndCloseOtherTabs()
+        {
+            int before = w.Tabs().Count;
+            w.Ui(() => w.Form.OpenEmptyBrowserTab());
+            Assert.Equal(before + 1, w.Tabs().Count);
+            w.Ui(() => w.Form.SetZoom(0));
+            Assert.All(w.Tabs(), t => Assert.Equal(0.1, w.Ui(() => t.webBrowser.BrowserHost.ZoomLevel), 5));
+            w.Ui(() => w.Form.SetZoom(2));
+            Assert.All(w.Tabs(), t => Assert.Equal(0, w.Ui(() => t.webBrowser.BrowserHost.ZoomLevel), 5));
+            w.Ui(() => Handler(w.Form, "closeOtherTabsToolStripMenuItem_Click"));
+            Assert.Single(w.Tabs());
+            w.Ui(() => w.Tabs()[0].DockHandler.Close());       // the last tab stays
+            Assert.Single(w.Tabs());
+        }
+
+        [Fact]
+        public void InternalPagesAreServed()
+        {
+            var faq = Open("iptb://faq");
+            Assert.Equal("FAQ", w.Ui(() => faq.Text));
+            Assert.Contains("compiled against CEF v" + CfxRuntime.GetCefVersion(), Source(faq));
+            var error = Open("iptb://error");
+            Assert.Contains("Error Loading Page", Source(error));
+        }
+
+        [Fact]
+        public void ThemesAndSkinsApply()
+        {
+            foreach (string theme in new[] { "Blue", "Green", "Red", "Dark", "None" })
+            {
+                var bag = w.Ui(() => w.Form.ApplyTheme(theme));
+                Assert.Equal(theme, Config.Theme);
+                Assert.Equal(theme == "None", bag == null);
+            }
+            foreach (string skin in new[] { "Blue", "Green", "Red", "Dark", "None" })
+            {
+                w.Ui(() => w.Form.ApplySkin(skin));
+                Assert.Equal(skin, Config.Skin);
+                Assert.Equal(skin == "None" ? FormBorderStyle.Sizable : FormBorderStyle.None, w.Ui(() => w.Form.FormBorderStyle));
+            }
+            w.Ui(() => w.Form.ApplyTheme("Blue"));
+        }
+
+        [Fact]
+        public void BookmarksAddListOpenImportAndDelete()
+        {
+            Settings.WipeSection("Bookmarks");
+            var tab = Open("iptb://blank");
+            Navigate(tab, "http://127.0.0.1:9/page");
+            w.Ui(() => Handler(tab, "tsbFav_DropDownOpening"));
+            w.Ui(() => Field<ToolStripDropDownButton>(tab, "tsbFav").DropDownItems["add"].PerformClick());
+            w.Ui(() => w.Form.OpenBookmarkTab());
+            var panel = w.Ui(() => w.Form.BookmarkWindow);
+            var list = panel.lvFavs2.IListView;
+            Assert.Equal("http://127.0.0.1:9/page", w.Ui(() => list.Items[0].SubItems[1].Text));
+
+            string file = Path.Combine(Path.GetTempPath(), "Bookmarks");
+            File.WriteAllText(file, "{\"roots\":{\"bookmark_bar\":{\"children\":[{\"type\":\"url\",\"name\":\"Imported\",\"url\":\"http://127.0.0.1/i\"},{\"type\":\"folder\",\"children\":[{\"type\":\"url\",\"name\":\"Deep\",\"url\":\"http://127.0.0.1/d\"}]}]}}}");
+            Assert.Equal(2, Importer.Import(file));
+            File.Delete(file);
+            w.Ui(() => w.Form.UpdateBookmarks());
+            Assert.Equal(3, w.Ui(() => list.Items.Count));
+
+            w.Ui(() => { list.Items[2].Selected = true; Handler(panel, "openInNewTabToolStripMenuItem_Click"); });
+            Settle();
+            Assert.Equal("http://127.0.0.1/d", w.Ui(() => w.Tabs().Last().urlBar.Url));
+            w.Ui(() => Handler(panel, "deleteToolStripMenuItem_Click"));
+            Assert.Equal(2, Settings.LoadKeys("Bookmarks").Length);
+            Assert.Equal("", Settings.StringValue("Bookmarks", "Deep", ""));
+        }
+
+        [Fact]
+        public void DownloadRowsUpdateAndPopupShows()
+        {
+            w.Ui(() => w.Form.AddDownload("77", "/tmp/file.zip", 2048L.GetFileSize()));
+            w.Ui(() => w.Form.UpdateDownload("77", "2KB", "100%"));
+            var row = w.Ui(() => w.Form.DownloadsWindow.lvDLs2.IListView.Items.Cast<ListViewItem>().Last());
+            Assert.Equal(new[] { "file.zip", "2KB", "100%" }, w.Ui(() => row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()));
+            Assert.Contains("/tmp/file.zip", w.Form.DisplayedDownloads);
+            w.Ui(() => w.Form.DisplayPopup("/tmp/file.zip"));
+            var popup = w.Ui(() => Field<Popup>(w.Form, "m_SysPopup"));
+            Assert.True(w.Ui(() => popup.IsActive && popup.Visible));
+        }
+
+        [Fact]
+        public void KeyboardShortcutsRunMenuJobs()
+        {
+            var tab = w.Ui(() => (BrowserForm)w.Dock.ActiveDocument);
+            Action<Keys> press = k => w.Ui(() => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab.webBrowser, new object[] { new KeyEventArgs(k) }));
+            w.Ui(() => tab.Activate());
+            bool find = w.Ui(() => tab.webBrowser.FindToolbar.Visible);
+            press(Keys.Control | Keys.F);
+            Assert.NotEqual(find, w.Ui(() => tab.webBrowser.FindToolbar.Visible));
+            press(Keys.Control | Keys.F3);
+            Assert.Equal("Red", Config.Theme);
+            int tabs = w.Tabs().Count;
+            press(Keys.Control | Keys.N);
+            Assert.Equal(tabs + 1, w.Tabs().Count);
+        }
+
+        [Fact]
+        public void OptionsSaveAndApplyLocationAndSwitches()
+        {
+            w.Ui(() => w.Form.OpenOptionsTab());
+            var options = w.Ui(() => w.Form.OptionsWindow);
+            w.Ui(() => Field<ComboBox>(options, "cbLocation").SelectedIndex = 10);
+            Assert.Equal(10, Config.Location);
+            Assert.Equal("", Program.VpnHost);
+            w.Ui(() => Field<CheckBox>(options, "chkPop").Checked = false);
+            Assert.False(Config.PopupBlocker);
+            w.Ui(() => Field<NumericUpDown>(options, "nudCache").Value = 100);
+            w.Ui(() => options.Close());
+            Assert.Equal(100, Config.CacheSize);
+            Assert.Null(w.Ui(() => w.Form.OptionsWindow));
+            Config.PopupBlocker = true;
+        }
+
+        [Fact]
+        public void UpdateCheckComparesServerVersionWithProductVersion()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using (var http = new HttpListener())
+            {
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                http.Start();
+                http.BeginGetContext(ar =>
+                {
+                    var ctx = http.EndGetContext(ar);
+                    byte[] body = Encoding.UTF8.GetBytes("latest=9.1.0.0\nmin=1.0.0.0\nfullinstallurl=http://127.0.0.1/full\nmininstallurl=http://127.0.0.1/min\n");
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }, null);
+                File.WriteAllText(Macros.FilePaths.UpdateFile, "http://127.0.0.1:" + port + "/version\n");
+
+                w.Ui(() => w.Form.checkForUpdateToolStripMenuItem_Click(null, null));
+                Form box = null;
+                for (int i = 0; i < 100 && box == null; i++)
+                {
+                    Thread.Sleep(100);
+                    box = w.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Check for Update"));
+                }
+                Assert.NotNull(box);
+                string text = w.Ui(() => (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));  // Mono's message box form
+                w.Ui(() => box.Close());
+                Assert.Contains("Available:\t9.1.0.0", text);
+            }
+        }
+    }
+}
