@@ -493,10 +493,10 @@ namespace EvdeVan
         /// </summary>
         private void Restart()
         {
-            // The program is looked up next to this watchdog's own executable. The path is quoted
-            // so a start-up folder containing spaces still works. "restart" is passed as the only
+            // The program is looked up next to this watchdog's own executable (the path is passed
+            // apart from the arguments, so spaces need no quotes). "restart" is passed as the only
             // argument.
-            Process proc = Process.Start("\"" + Path.Combine(Application.StartupPath, this.mFileName + ".exe") + "\"", "restart");
+            Process proc = Process.Start(Path.Combine(Application.StartupPath, this.mFileName + ".exe"), "restart");
             // Storing the new id here lets the monitoring loop follow the restarted process.
             this.mPid = proc.Id;
         }

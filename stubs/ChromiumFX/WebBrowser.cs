@@ -118,7 +118,8 @@ namespace Chromium.WebBrowser
             findBox.Controls.Add(new TextBox { Dock = DockStyle.Fill });
             FindToolbar = findBox;
             Controls.Add(findBox);
-            if (initialUrl != null) pending.Enqueue(new Nav { Url = FixUrl(initialUrl) });
+            // A reload of the current Url before creation (006's proxy update) keeps the initial URL.
+            if (initialUrl != null) pending.Enqueue(new Nav { Url = (Url = new Uri(FixUrl(initialUrl))).OriginalString });
             lock (live) live.Add(this);
             ui = SynchronizationContext.Current as WindowsFormsSynchronizationContext ?? new WindowsFormsSynchronizationContext();
             ui.Post(_ => Create(), null);

@@ -8,7 +8,8 @@
  *  - wininet InternetGetConnectedState: connected when a non-loopback interface is up with an address.
  *  - user32 GetLastInputInfo: tick count on Mono's Environment.TickCount clock (CLOCK_MONOTONIC_COARSE), last input
  *    from the X server's idle time (libXss) when a display is there, else "now".
- *  - user32 GetAsyncKeyState: key state from the X server's keymap (libX11) when a display is there.
+ *  - user32 GetAsyncKeyState: key state from the X server's keymap (libX11) when a display is there, with the
+ *    low bit set when the key went down since the previous call for it.
  *  - user32 RegisterWindowMessage: id 0xC000..0xFFFF from the name (case-insensitive), the same in every process.
  *  - user32 GetWindowLong/SetWindowLong: a per-window value table; SetWindowLong returns the previous value.
  *  - user32 FindWindow(Ex): no Win32 windows exist here, so nothing is found (0); SendMessage to such a
@@ -234,6 +235,10 @@ short GetAsyncKeyState(int vk) {
     pthread_mutex_lock(&lock);
     if (ks[0] && display() && xQueryKeymap(xdpy, keys))
         for (int i = 0; i < 2 && ks[i]; i++) { unsigned kc = xKeysymToKeycode(xdpy, ks[i]); if (kc && (keys[kc >> 3] >> (kc & 7) & 1)) r = (short)0x8000; }
+    /* The low bit: the key went down since the previous call for it. */
+    static unsigned char wasDown[256];
+    if (r && !wasDown[vk & 0xFF]) r |= 1;
+    wasDown[vk & 0xFF] = r != 0;
     pthread_mutex_unlock(&lock);
     return r;
 }
