@@ -263,6 +263,7 @@ namespace weldaTix.Tests
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
                 }, null);
+                Directory.CreateDirectory(Path.GetDirectoryName(Macros.FilePaths.UpdateFile.Replace('\\', '/')));
                 File.WriteAllText(Macros.FilePaths.UpdateFile, "http://127.0.0.1:" + port + "/version\n");
 
                 w.Ui(() => w.Form.checkForUpdateToolStripMenuItem_Click(null, null));
