@@ -9,6 +9,7 @@ using System.Diagnostics;
 
 namespace MiraTec {
     public class DatabaseHelper {
+        public const string TABLE_BOOKS = Model.Books.TABLE_BOOKS, TABLE_USERS = Model.Users.TABLE_USERS, TABLE_SLIDESHOWS = Model.Slideshows.TABLE_SLIDESHOWS;
         public Model.App app { get; set; }
         public Model.Preferences preferences { get; set; }
         public Model.Users users { get; set; }

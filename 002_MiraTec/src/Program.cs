@@ -182,7 +182,7 @@ namespace MiraTec
 
         protected override void OnCreateMainForm()
         {
-            this.MainForm = new JDP(databaseHelper);
+            this.MainForm = new GARDEVEL(databaseHelper);
             this.MainForm.Show();
         }
     }

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace MiraTec
 {
-	public sealed class Crypto {
+	public sealed partial class Crypto {
 
         private static string reader_key = Config.ReaderKey;
         private static string editor_key = ""; // shloud be set by calling setEditorKey

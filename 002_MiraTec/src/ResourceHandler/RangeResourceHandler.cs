@@ -48,7 +48,7 @@ namespace MiraTec.ResourceHandler
 					if (startEnd[0] != "")
 						start = Convert.ToInt64(startEnd[0]);
 					if (startEnd[1] != "")
-						end = Convert.ToInt64(startEnd[1]);
+						end = Convert.ToInt64(startEnd[1]) + 1;
 				}
 			}
 

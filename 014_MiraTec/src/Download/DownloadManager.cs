@@ -205,7 +205,7 @@ namespace MiraTec.Download
 				JSHelper.executeJS (
 					new JSData {
 						type = "DOWNLOAD_SUCCESS",
-						detail = { bookId = bookDownloader.book.id, teacherEdition = bookDownloader.book.teacherEdition }
+						detail = { bookId = bookDownloader.book.id, teacherEdition = bookDownloader.book.teacherEdition, fromProxy = bookDownloader.fromProxy }
 					}
 				);
 			}

@@ -6,6 +6,7 @@ namespace MiraTec.Model {
     public class Users {
         public const string TABLE_USERS = "users";
         public const string USER_USERNAME = "user_username";
+        public const string ACCESS_TOKEN_TAG = "access_token:";
         const string USER_PASSWORD = "user_password";
         const string USER_LASTNAME = "user_lastname";
         const string USER_FIRSTNAME = "user_firstname";
@@ -29,7 +30,7 @@ namespace MiraTec.Model {
             dbHelper.ExecuteNonQuery(sql);
         }
 
-		public string saveUser(string json, string password) {
+		public UserVO saveUser(string json, string password) {
 			UserVO user = JsonConvert.DeserializeObject<UserVO> (json);
 			user.password = password;
 
@@ -73,10 +74,10 @@ namespace MiraTec.Model {
             dbHelper.currentUser = user;
 
             string userJson = JsonConvert.SerializeObject(user);
-			return userJson;
+			return user;
 		}
 
-        public string loadUser(string username, string password) {
+        public UserVO loadUser(string username, string password) {
             string userJson = null;
 
             string sql = "SELECT * FROM " + TABLE_USERS + " WHERE " +
@@ -115,7 +116,7 @@ namespace MiraTec.Model {
 				userJson = JsonConvert.SerializeObject (user);
 			}
 
-            return userJson;
+            return user;
         }
 
 		public void CopyToDB (SQLiteConnection connection, string dbNamePrefix, string username, string bookId)

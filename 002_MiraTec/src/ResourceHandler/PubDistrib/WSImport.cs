@@ -10,11 +10,11 @@ namespace MiraTec.ResourceHandler.PubDistrib
     /// </summary>
     class WSImport : PubDistribResourceHandler
     {
-        private GARDEVELImportManager importManager;
+        private JDPImportManager importManager;
 
         public WSImport(DatabaseHelper db)
         {
-            this.importManager = new GARDEVELImportManager(db);
+            this.importManager = new JDPImportManager(db);
             this.ProcessRequest += ProcessRequestHandler;
         }
 

@@ -42,5 +42,7 @@ namespace MiraTec.Model.VO
 
         public long? number_copy_usb_limit { get; set; }
         public long? number_copy_usb { get; set; }
+        public bool mode_offline { get; set; }
+        public string ean_source { get; set; }
     }
 }

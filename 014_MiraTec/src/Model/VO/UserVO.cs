@@ -9,6 +9,7 @@ namespace MiraTec.Model.VO
         public string firstname;
         public string lastname;
         public string email;
+        public string access_token;
         public List<BookVO> books;
         public List<string> books_external;
 
