@@ -45,9 +45,9 @@ namespace TelraRio.LyncIntegration.Core.Service
                     }
                     else
                     {
-                        // A missing result is treated as failure even on an HTTP success; a null
-                        // body gives an exception with a null message.
-                        throw new ZoomServiceErrorException(jValue == null ? null : jValue.errorMessage);
+                        // A missing result is treated as failure even on an HTTP success; without
+                        // an errorMessage the exception carries the fixed message.
+                        throw new ZoomServiceErrorException(jValue == null ? null : (string)jValue.errorMessage);
                     }
                 }
             }
@@ -75,7 +75,7 @@ namespace TelraRio.LyncIntegration.Core.Service
                     dynamic jValue = JsonConvert.DeserializeObject(reader.ReadToEnd());
                     if (jValue == null || jValue.result == null)
                     {
-                        throw new ZoomServiceErrorException(jValue == null ? null : jValue.errorMessage);
+                        throw new ZoomServiceErrorException(jValue == null ? null : (string)jValue.errorMessage);
                     }
                     else
                     {

@@ -12,6 +12,14 @@ namespace TelraRio.LyncIntegration.Core.Service
         {
         }
 
+        /// <summary>
+        /// Keeps the server's error message; without one the fixed message is used.
+        /// </summary>
+        public ZoomServiceErrorException(String message)
+            : this(message ?? "Zoom server returns error.", null)
+        {
+        }
+
         public ZoomServiceErrorException(String message, Exception innerException)
             : base(message, innerException)
         {
