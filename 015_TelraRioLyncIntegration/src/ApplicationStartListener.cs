@@ -74,6 +74,7 @@ namespace TelraRio.LyncIntegration
                             handler.Shutdown(SocketShutdown.Both);
                         }
                     }
+                    catch (ObjectDisposedException) { break; }
                     catch (Exception) { }
                 }
             });

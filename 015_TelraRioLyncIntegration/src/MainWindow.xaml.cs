@@ -34,6 +34,8 @@ namespace TelraRio.LyncIntegration
 						// updates are marshalled to the window's dispatcher.
 						this.Dispatcher.BeginInvoke(new Action(() => PropertyChangedHandler(vm, eve)));
 					};
+				// The panel width decides which side of the chat window it docks to.
+				vm.Width = this.Width;
 			};
 		}
 

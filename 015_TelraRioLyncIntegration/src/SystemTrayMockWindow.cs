@@ -25,21 +25,21 @@ namespace TelraRio.LyncIntegration
 					{
 						if (vm.ShowLoginBalloon)
 						{
-							SysTrayIcon.ShowBalloonTip(string.Empty, Resources.SysTray_Balloon_Caption_Login, BalloonIcon.Info);
+							SysTrayIcon.ShowBalloonTip(string.Empty, Properties.Resources.SysTray_Balloon_Caption_Login, BalloonIcon.Info);
 						}
 					}
 					else if (eve.PropertyName == "ShowLogoutBalloon")
 					{
 						if (vm.ShowLogoutBalloon)
 						{
-							SysTrayIcon.ShowBalloonTip(string.Empty, Resources.SysTray_Balloon_Caption_Logout, BalloonIcon.Info);
+							SysTrayIcon.ShowBalloonTip(string.Empty, Properties.Resources.SysTray_Balloon_Caption_Logout, BalloonIcon.Info);
 						}
 					}
 					else if (eve.PropertyName == "ShowSfBNotRunningWarning")
 					{
 						if (vm.ShowSfBNotRunningWarning)
 						{
-							SysTrayIcon.ShowBalloonTip(string.Empty, Resources.SysTray_Balloon_Caption_SfBNotRunningWarning, BalloonIcon.Warning);
+							SysTrayIcon.ShowBalloonTip(string.Empty, Properties.Resources.SysTray_Balloon_Caption_SfBNotRunningWarning, BalloonIcon.Warning);
 						}
 					}
 					else if (eve.PropertyName == "NewTextMessageCount")
@@ -52,11 +52,11 @@ namespace TelraRio.LyncIntegration
 							// One message uses the singular text, any larger count the plural one.
 							if (vm.NewTextMessageCount == 1)
 							{
-								content = string.Format(Resources.SysTray_Balloon_Caption_NewMessage, vm.NewTextMessageCount.ToString());
+								content = string.Format(Properties.Resources.SysTray_Balloon_Caption_NewMessage, vm.NewTextMessageCount.ToString());
 							}
 							else
 							{
-								content = string.Format(Resources.SysTray_Balloon_Caption_NewMessages, vm.NewTextMessageCount.ToString());
+								content = string.Format(Properties.Resources.SysTray_Balloon_Caption_NewMessages, vm.NewTextMessageCount.ToString());
 							}
 							SysTrayIcon.ShowBalloonTip(string.Empty, content, BalloonIcon.Info);
 						}

@@ -62,6 +62,14 @@ namespace IntegrationApplication
 
            
                 _listener.StartListenning();
+
+                // The first launch carries the chat client's arguments on the command line; later
+                // launches arrive through the listener.
+                if (e.Args.Length > 0)
+                {
+                    try { parameterSetter.Notify(e.Args); }
+                    catch (Exception excpt) { Logger.Error("Fail to read the launch arguments.", excpt); }
+                }
             }
             catch (Exception excp)
             {

@@ -101,7 +101,7 @@ namespace TelraRio.LyncIntegration.Core.Service
 
         private List<LyncUpdate> GetListOfVersion()
         {
-            var url = "https://updates.vendor.example/lync_releases/upgrade_index.html";
+            var url = ApplicationEnvironment.GetConfiguration("UPDATE_INDEX_URL") ?? "https://updates.vendor.example/lync_releases/upgrade_index.html";
             var w = new HtmlWeb();
             var doc = w.Load(url);
             var ret = new List<LyncUpdate>();
