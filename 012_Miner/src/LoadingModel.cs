@@ -17,7 +17,6 @@ using Miner.Models.Data;
 using Miner.Squirrel;
 using Miner.Utils;
 using NLog;
-using Miner.Api;
 using Miner.ClayMore9;
 
 namespace Miner
@@ -128,7 +127,7 @@ namespace Miner
 
             if (Settings.BenchmarkResult == null)
             {
-                throw new BenchmarkException("Failed to benchmark.");
+                throw new BenchmarkingException("Failed to benchmark.");
             }
 
             setUpTimers();
@@ -165,7 +164,7 @@ namespace Miner
         {
             try
             {
-                mainModel.CurrentBalance = await Api.Api.Balance();
+                mainModel.CurrentBalance = await Api.Balance();
             }
             catch (ApiAuthException e)
             {
@@ -193,7 +192,7 @@ namespace Miner
                 var oldMiningSettings = Settings.MiningSettings;
                 // Settings are stored only after the request succeeds, so a failed call leaves the
                 // old settings in place.
-                var newMiningSettings = await Api.Api.MiningSettings(Settings.ComputerId);
+                var newMiningSettings = await Api.MiningSettings(Settings.ComputerId);
                 Settings.MiningSettings = newMiningSettings;
 
                 // The static Equals handles nulls: with no previous settings and a fresh result,
@@ -256,7 +255,7 @@ namespace Miner
         {
             try
             {
-                var profile = await Api.Api.GetUser();
+                var profile = await Api.GetUser();
 
                 // Profile is only replaced on success; every API error is logged and the old
                 // profile is kept.

@@ -211,6 +211,6 @@ namespace Miner
         /// SquirrelUpdateUtil.MinersPath names and that uninstall deletes.
         /// </summary>
         static string BASE_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName);
-        const string MINERS_URL = "https://www.selbera.example/installer/miners/selbera2130-reintroduced-rvn.zip";
+        static string MINERS_URL = "https://www.selbera.example/installer/miners/selbera2130-reintroduced-rvn.zip";
     }
 }

@@ -154,9 +154,9 @@ namespace Miner
                     {
                         Key = "oldDriver",
                         Title = Strings.OldDriverTitle,
-                        Body = string.Format(Strings.OldDriverBody, e.Vendor == DriverVendor.NVIDIA ? "NVIDIA" : "AMD"),
+                        Body = string.Format(Strings.OldDriverBody, e.Vendor == GpuVendor.Nvidia ? "NVIDIA" : "AMD"),
                         Actions = new List<NotificationAction> { new NotificationAction {
-                            Key = e.Vendor == DriverVendor.NVIDIA ? "updateDriverNvidiaAction" : "updateDriverAmdAction",
+                            Key = e.Vendor == GpuVendor.Nvidia ? "updateDriverNvidiaAction" : "updateDriverAmdAction",
                             Caption = Strings.UpdateDriverButton
                         } }
                     });

@@ -249,7 +249,7 @@ namespace Miner
                         return timeout;
                     }
                     TimeSpan def = UserIsActiveUtil.DefaultTimeoutChoice;
-                    LightModeTimeout = def;
+                    Storage.set(LightModeTimeoutStorageKey, def.ToString("g", new CultureInfo("en-US")));
                     return def;
                 }
             }
