@@ -284,6 +284,19 @@ int PostMessageW(intptr_t h, int m, intptr_t w, intptr_t l) { return PostMessage
 int HideCaret(intptr_t hwnd) { (void)hwnd; return 1; }
 int LockWindowUpdate(intptr_t hwnd) { (void)hwnd; return 1; }
 int GetScrollPos(intptr_t hwnd, int bar) { (void)hwnd; (void)bar; return 0; }
+/* 015's window monitor: no Win32 windows or their events exist here, so nothing is found, hooked or moved. */
+intptr_t SetWinEventHook(unsigned a, unsigned b, intptr_t m, void *proc, unsigned pid, unsigned tid, unsigned f) { (void)a; (void)b; (void)m; (void)proc; (void)pid; (void)tid; (void)f; return 0; }
+int UnhookWinEvent(intptr_t hook) { (void)hook; return 0; }
+int EnumThreadWindows(int tid, void *proc, intptr_t l) { (void)tid; (void)proc; (void)l; return 1; }
+int GetWindowRect(intptr_t hwnd, void *rect) { (void)hwnd; (void)rect; return 0; }
+int SendMessageTimeout(int hwnd, int msg, int w, int l, int flags, int timeout, int *result) { (void)hwnd; (void)msg; (void)w; (void)l; (void)flags; (void)timeout; if (result) *result = 0; return 0; }
+int SendMessageTimeoutA(int h, int m, int w, int l, int f, int t, int *r) { return SendMessageTimeout(h, m, w, l, f, t, r); }
+int SendMessageTimeoutW(int h, int m, int w, int l, int f, int t, int *r) { return SendMessageTimeout(h, m, w, l, f, t, r); }
+int IsWindowVisible(intptr_t hwnd) { (void)hwnd; return 0; }
+int IsIconic(intptr_t hwnd) { (void)hwnd; return 0; }
+int ShowWindow(intptr_t hwnd, int cmd) { (void)hwnd; (void)cmd; return 0; }
+int SetForegroundWindow(intptr_t hwnd) { (void)hwnd; return 0; }
+int SetWindowPos(intptr_t hwnd, intptr_t after, int x, int y, int cx, int cy, unsigned flags) { (void)hwnd; (void)after; (void)x; (void)y; (void)cx; (void)cy; (void)flags; return 0; }
 
 /* ---------- shell32 ---------- */
 void SHChangeNotify(int event, unsigned flags, const void *a, const void *b) { (void)event; (void)flags; (void)a; (void)b; }
