@@ -69,27 +69,11 @@ namespace MiraTec
 		private void Load(string folder)
 		{
 			epubFolder = folder;
-			fileKey = "";
 			cryptedFiles.Clear();
 			obfuscated = false;
+			fileKey = new Download.OPFReader().Read(new Model.VO.BookVO(), folder) ?? "";
 			try
 			{
-				var container = new XmlDocument { XmlResolver = null };
-				container.Load(Path.Combine(folder, "META-INF/container.xml"));
-				var nsContainer = new XmlNamespaceManager(container.NameTable);
-				nsContainer.AddNamespace("ns", "urn:oasis:names:tc:opendocument:xmlns:container");
-				var rootfile = container.DocumentElement.SelectSingleNode("//ns:rootfile[@media-type='application/oebps-package+xml']", nsContainer);
-				var opf = new XmlDocument { XmlResolver = null };
-				opf.Load(Path.Combine(folder, rootfile.Attributes["full-path"].InnerText));
-				var nsOpf = new XmlNamespaceManager(opf.NameTable);
-				nsOpf.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
-				var uid = opf.DocumentElement.Attributes["unique-identifier"];
-				var identifier = uid == null ? null : opf.DocumentElement.SelectSingleNode("//dc:identifier[@id='" + uid.Value + "']", nsOpf);
-				if (identifier != null)
-				{
-					fileKey = identifier.InnerText.Trim();
-				}
-
 				string encryptionFile = Path.Combine(folder, "META-INF/encryption.xml");
 				if (File.Exists(encryptionFile))
 				{

@@ -70,7 +70,7 @@ namespace MiraTec.Tests
 			var audioVO = JObject.Parse(audio.Text());
 			var file = Host.Send("GET", "/pubdistrib/annotations/" + Uri.EscapeDataString((string)audioVO["id"]) + "/audio");
 			Assert.Equal(200, file.Item1);
-			Assert.Equal(800 + 44, file.Item2.Length);
+			Assert.True(file.Item2.Length > 2 && file.Item2[0] == 0xFF && (file.Item2[1] & 0xE0) == 0xE0, "not an MP3 frame"); // MP3, not the WAV
 			Assert.True(File.Exists(Path.Combine(Host.Root, "usersdata", (string)audioVO["audioUri"])));
 
 			Assert.Equal(204, Host.Send("DELETE", Api + "/epubs/book1/annotations/" + id).Item1);

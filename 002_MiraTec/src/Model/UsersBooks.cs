@@ -450,11 +450,11 @@ namespace MiraTec.Model
                 // local one.
                 sql +=  "UPDATE " + TABLE_USERS_BOOKS + " SET " + BOOK_LAST_USER_DATA_DATE + " = (SELECT " + BOOK_LAST_USER_DATA_DATE +
                         " FROM " + dbNamePrefix + TABLE_USERS_BOOKS +" WHERE "+USER_USERNAME + " = @username AND " +
-                        BOOK_ID + " = @bookid), " + BOOK_LAST_OPEN_DATE + " = (SELECT " +
+                        BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_DATE + " = (SELECT " +
                         BOOK_LAST_OPEN_DATE + " FROM " + dbNamePrefix+TABLE_USERS_BOOKS + " WHERE " + USER_USERNAME + " = @username AND " +
-                        BOOK_ID + " = @bookid), " + BOOK_LAST_OPEN_PAGE + " = (SELECT " + BOOK_LAST_OPEN_PAGE + " FROM " +
-                        dbNamePrefix + TABLE_USERS_BOOKS + " WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookid) WHERE " +  USER_USERNAME + " = @username"
-                        + " AND " + BOOK_ID + " = @bookid; ";
+                        BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_PAGE + " = (SELECT " + BOOK_LAST_OPEN_PAGE + " FROM " +
+                        dbNamePrefix + TABLE_USERS_BOOKS + " WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId) WHERE " +  USER_USERNAME + " = @username"
+                        + " AND " + BOOK_ID + " = @bookId; ";
             }
             // SELECT * feeds the attached table by column position. Both tables must therefore
             // have the same columns in the same order, or values land in the wrong columns. INSERT
@@ -471,6 +471,7 @@ namespace MiraTec.Model
             {
                 command.Parameters.AddWithValue("@username", username);
                 command.Parameters.AddWithValue("@bookid", bookId);
+                command.Parameters.AddWithValue("@bookId", bookId);
                 command.ExecuteNonQuery();
             }
         }

@@ -29,22 +29,7 @@ namespace MiraTec.Update
 				client.Encoding = System.Text.Encoding.UTF8;
 				updateData = JsonConvert.DeserializeObject<UpdateData>(client.DownloadString(Config.UpdateURL));
 			}
-			return updateData != null && !string.IsNullOrEmpty(updateData.filenameZip) && IsNewer(updateData.version, currentVersion);
-		}
-
-		/// <summary>Compares dotted numeric versions part by part (missing parts count as 0).</summary>
-		public static bool IsNewer(string offered, string current)
-		{
-			if (string.IsNullOrEmpty(offered)) return false;
-			string[] a = offered.Trim().Split('.');
-			string[] b = (current ?? "").Trim().Split('.');
-			for (int i = 0; i < Math.Max(a.Length, b.Length); i++)
-			{
-				long x = i < a.Length ? long.Parse(a[i]) : 0;
-				long y = i < b.Length && b[i] != "" ? long.Parse(b[i]) : 0;
-				if (x != y) return x > y;
-			}
-			return false;
+			return updateData != null && !string.IsNullOrEmpty(updateData.filenameZip) && new Version(updateData.version.Trim()) > new Version(currentVersion.Trim());
 		}
 	}
 
