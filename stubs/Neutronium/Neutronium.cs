@@ -3,42 +3,27 @@
 // not hosted.
 using System;
 
-namespace Neutronium.MVVMComponents
-{
-    /// <summary>A command the view can execute without an argument.</summary>
-    public interface ISimpleCommand
-    {
-        void Execute();
-    }
-
-    /// <summary>A command the view can execute with an argument.</summary>
-    public interface ISimpleCommand<in T>
-    {
-        void Execute(T argument);
-    }
-}
-
 namespace Neutronium.MVVMComponents.Relay
 {
-    public class RelaySimpleCommand : ISimpleCommand
+    public class RelaySimpleCommand
     {
         private readonly Action _Do;
 
         public RelaySimpleCommand(Action doAction)
         {
-            _Do = doAction ?? throw new ArgumentNullException(nameof(doAction));
+            _Do = doAction;
         }
 
         public void Execute() => _Do();
     }
 
-    public class RelaySimpleCommand<T> : ISimpleCommand<T>
+    public class RelaySimpleCommand<T>
     {
         private readonly Action<T> _Do;
 
         public RelaySimpleCommand(Action<T> doAction)
         {
-            _Do = doAction ?? throw new ArgumentNullException(nameof(doAction));
+            _Do = doAction;
         }
 
         public void Execute(T argument) => _Do(argument);
@@ -47,19 +32,9 @@ namespace Neutronium.MVVMComponents.Relay
 
 namespace Neutronium.Core.WebBrowserEngine.Window
 {
-    /// <summary>A console message the browser reports, with where it came from.</summary>
+    /// <summary>A console message the browser reports (the logger ignores its content).</summary>
     public class ConsoleMessageArgs : EventArgs
     {
-        public ConsoleMessageArgs(string message, string source, int line)
-        {
-            Message = message;
-            Source = source;
-            Line = line;
-        }
-
-        public string Message { get; }
-        public string Source { get; }
-        public int Line { get; }
     }
 }
 

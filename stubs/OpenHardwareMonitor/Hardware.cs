@@ -13,15 +13,8 @@ namespace OpenHardwareMonitor.Hardware
 {
     public enum HardwareType
     {
-        Mainboard,
-        SuperIO,
-        CPU,
-        RAM,
         GpuNvidia,
-        GpuAti,
-        TBalancer,
-        Heatmaster,
-        HDD
+        GpuAti
     }
 
     public interface IHardware
@@ -37,7 +30,7 @@ namespace OpenHardwareMonitor.Hardware
 
         /// <summary>Root of the DRM class folder; the Linux path unless a test points it elsewhere.</summary>
         public static string DrmRoot = "/sys/class/drm";
-        public static string NvidiaProcRoot = "/proc/driver/nvidia";
+        private const string NvidiaProcRoot = "/proc/driver/nvidia";
 
         public bool GPUEnabled { get; set; }
 

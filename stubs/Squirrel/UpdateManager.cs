@@ -21,8 +21,6 @@ namespace Squirrel
     {
         StartMenu = 1 << 0,
         Desktop = 1 << 1,
-        Startup = 1 << 2,
-        AppRoot = 1 << 3,
     }
 
     /// <summary>One line of a RELEASES file.</summary>
@@ -35,14 +33,12 @@ namespace Squirrel
             Filesize = filesize;
             var m = Regex.Match(filename, @"^(?<name>.+?)-(?<version>\d+(\.\d+){1,3})(-full)?\.nupkg$", RegexOptions.IgnoreCase);
             if (!m.Success) throw new FormatException("Not a release package name: " + filename);
-            PackageName = m.Groups["name"].Value;
             Version = new Version(m.Groups["version"].Value);
         }
 
         public string SHA1 { get; }
         public string Filename { get; }
         public long Filesize { get; }
-        public string PackageName { get; }
         public Version Version { get; }
 
         public static List<ReleaseEntry> ParseReleaseFile(string text)
@@ -53,16 +49,12 @@ namespace Squirrel
                 .Select(p => new ReleaseEntry(p[0], p[1], long.Parse(p[2])))
                 .ToList();
         }
-
-        public override string ToString() => $"{SHA1} {Filename} {Filesize}";
     }
 
     public class UpdateInfo
     {
         public ReleaseEntry CurrentlyInstalledVersion { get; set; }
-        public ReleaseEntry FutureReleaseEntry { get; set; }
         public List<ReleaseEntry> ReleasesToApply { get; set; } = new List<ReleaseEntry>();
-        public string PackageDirectory { get; set; }
     }
 
     public class UpdateManager : IDisposable
@@ -110,9 +102,7 @@ namespace Squirrel
                 return new UpdateInfo
                 {
                     CurrentlyInstalledVersion = releases.LastOrDefault(r => r.Version == current),
-                    FutureReleaseEntry = toApply.LastOrDefault() ?? releases.LastOrDefault(),
-                    ReleasesToApply = toApply,
-                    PackageDirectory = PackagesDirectory
+                    ReleasesToApply = toApply
                 };
             });
         }
@@ -221,17 +211,15 @@ namespace Squirrel
             };
             if (locations.HasFlag(ShortcutLocation.StartMenu)) yield return Path.Combine(folder(Environment.SpecialFolder.Programs, ".local/share/applications"), name);
             if (locations.HasFlag(ShortcutLocation.Desktop)) yield return Path.Combine(folder(Environment.SpecialFolder.DesktopDirectory, "Desktop"), name);
-            if (locations.HasFlag(ShortcutLocation.Startup)) yield return Path.Combine(folder(Environment.SpecialFolder.Startup, ".config/autostart"), name);
-            if (locations.HasFlag(ShortcutLocation.AppRoot)) yield return Path.Combine(RootAppDirectory, name);
         }
 
         /// <summary>Starts exePath (or this program again) once the current process has exited.</summary>
-        public static Task RestartAppWhenExited(string exeToStart = null, string arguments = null)
+        public static Task RestartAppWhenExited(string exeToStart = null)
         {
             var exe = exeToStart ?? (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
             AppDomain.CurrentDomain.ProcessExit += (s, e) =>
             {
-                try { Process.Start(new ProcessStartInfo(exe, arguments ?? "") { UseShellExecute = false }); }
+                try { Process.Start(new ProcessStartInfo(exe) { UseShellExecute = false }); }
                 catch (Exception) { }
             };
             return Task.FromResult(0);
@@ -250,10 +238,9 @@ namespace Squirrel
             Action<Version> onAppUpdate = null,
             Action<Version> onAppObsoleted = null,
             Action<Version> onAppUninstall = null,
-            Action onFirstRun = null,
-            string[] arguments = null)
+            Action onFirstRun = null)
         {
-            var args = arguments ?? Environment.GetCommandLineArgs().Skip(1).ToArray();
+            var args = Environment.GetCommandLineArgs().Skip(1).ToArray();
             if (args.Length == 0) return;
             var hooks = new Dictionary<string, Action<Version>>
             {

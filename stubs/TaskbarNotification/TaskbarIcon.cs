@@ -11,7 +11,7 @@ using System.Windows.Markup;
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
-    public enum BalloonIcon { None, Info, Warning, Error }
+    public enum BalloonIcon { Info, Warning }
 
     public class TaskbarIcon : FrameworkElement, IDisposable
     {
@@ -78,9 +78,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
         {
             _notifyIcon.ShowBalloonTip(5000, title, message,
-                symbol == BalloonIcon.Warning ? System.Windows.Forms.ToolTipIcon.Warning
-                : symbol == BalloonIcon.Error ? System.Windows.Forms.ToolTipIcon.Error
-                : symbol == BalloonIcon.Info ? System.Windows.Forms.ToolTipIcon.Info : System.Windows.Forms.ToolTipIcon.None);
+                symbol == BalloonIcon.Warning ? System.Windows.Forms.ToolTipIcon.Warning : System.Windows.Forms.ToolTipIcon.Info);
         }
 
         public void Dispose()

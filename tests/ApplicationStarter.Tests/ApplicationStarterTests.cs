@@ -56,9 +56,14 @@ public class ApplicationStarterTests
 
         Run(folder, "\"a b\" \"sip:bob@example.test;opaque=1\" Call");
 
-        for (int i = 0; i < 50 && !File.Exists(received); i++) Thread.Sleep(100);
-        Thread.Sleep(200);
-        Assert.Equal("[a b]\n[sip:bob@example.test;opaque=1]\n[Call]\n", File.ReadAllText(received));
+        const string expected = "[a b]\n[sip:bob@example.test;opaque=1]\n[Call]\n";
+        string text = null;
+        for (int i = 0; i < 100 && text != expected; i++)
+        {
+            Thread.Sleep(100);
+            text = File.Exists(received) ? File.ReadAllText(received) : null;
+        }
+        Assert.Equal(expected, text);
     }
 
     [Fact]

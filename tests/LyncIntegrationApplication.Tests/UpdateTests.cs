@@ -14,15 +14,19 @@ public class UpdateTests
             return reader.ReadToEnd();
     }
 
-    /// <summary>Signs in again (each sign-in runs the update check) and returns what the check logged.</summary>
-    static string Check(TestApp app)
+    /// <summary>
+    /// Signs in again (each sign-in runs the update check) and returns what the check logged: once the log holds
+    /// expected, or half a second after the index was read when nothing is expected.
+    /// </summary>
+    static string Check(TestApp app, string expected = null)
     {
         int logged = Log().Length;
         app.Platform.Revoke();
         int requests = app.IndexRequests;
         app.SignIn();
         TestApp.Wait(() => app.IndexRequests > requests);
-        System.Threading.Thread.Sleep(500);
+        if (expected != null) TestApp.Wait(() => Log().Substring(logged).Contains(expected));
+        else System.Threading.Thread.Sleep(500);
         return Log().Substring(logged);
     }
 
@@ -37,7 +41,7 @@ public class UpdateTests
         {
             cache.ClearCache("UpdateInfo");
             // Under Mono the offer stops where the dialog needs WPF's dispatcher: that failure marks the offer.
-            Assert.Contains("PresentationFramework", Check(app));
+            Assert.Contains("PresentationFramework", Check(app, "PresentationFramework"));
 
             app.Ui(() =>
             {
@@ -53,7 +57,7 @@ public class UpdateTests
             Assert.DoesNotContain("update", Check(app));
 
             app.ReleaseIndex = app.ReleaseIndex.Replace("1.1.0", "1.4.0");
-            Assert.Contains("PresentationFramework", Check(app));
+            Assert.Contains("PresentationFramework", Check(app, "PresentationFramework"));
         }
         finally
         {

@@ -100,7 +100,7 @@ namespace Miner.Tests
             SettingsStorage.Instance.AuthToken = "tok";
             SettingsStorage.Instance.ChosenCurrency = Utils.CurrencyUtil.CurrencyFromTicker(CurrencyTicker.USD);
             var lines = new ConcurrentQueue<string>();
-            Program.Controller.LogLine += (s, l) => lines.Enqueue(l);
+            Program.Controller.LogLine += (s, l) => lines.Enqueue(s + ": " + l);
             var model = Env.Ui.Invoke(() => new MainModel());
             // NotificationsModel starts its checkers through Rx's ObserveOnDispatcher, which needs WPF's
             // Dispatcher (Mono's WindowsBase throws NotImplementedException): unhook it here; the
@@ -129,10 +129,11 @@ namespace Miner.Tests
                 Assert.Equal("pc-1", SettingsStorage.Instance.ComputerId);
                 Assert.Contains("\"miner_xmr_claymore_cpu\":true", Env.Api.Find("POST", "v1/stats/hardware").Single().Body);
 
+                while (lines.TryDequeue(out _)) { }
                 Env.Ui.Invoke(() => model.BenchmarkingModel.FinishBenchmark());
                 Env.WaitFor(() => model.State is MiningState && model.MiningModel.MiningStatus == MiningStatus.Mining, "mining", 40);
-                Assert.Equal(MinerType.MoneroCpuNew, Assert.Single(model.MiningModel.RunningMiners));
-                Env.WaitFor(() => lines.Any(l => l.StartsWith("args: ") && l.Contains("-o pool.test:3333 -u W -p x --rig-id w1")), "the miner's arguments");
+                Env.WaitFor(() => lines.Any(l => l.StartsWith("MoneroCpuNew: args: ") && l.Contains("-o pool.test:3333 -u W -p x --rig-id w1")), "the miner's arguments");
+                Assert.All(lines, l => Assert.StartsWith("MoneroCpuNew: ", l));
 
                 Env.WaitFor(() => model.MiningModel.Hashrate?[MinerType.MoneroCpuNew] == 120, "the hashrate");
                 Assert.Equal(0, model.MiningModel.Hashrate[MinerType.EthereumGpu]);
@@ -146,7 +147,6 @@ namespace Miner.Tests
 
                 Env.Ui.Invoke(() => model.Pause(PauseType.Indefinite));
                 Env.WaitFor(() => model.State is PausedState && model.MiningModel.MiningStatus == MiningStatus.Stopped, "the pause");
-                Assert.Empty(model.MiningModel.RunningMiners);
                 Assert.True(SettingsStorage.Instance.TotalMiningTime > TimeSpan.Zero);
 
                 // The settings are loaded again; a pool the miner cannot reach is reported to the logs endpoint.

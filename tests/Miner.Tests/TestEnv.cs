@@ -159,6 +159,8 @@ namespace Miner.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
             Environment.SetEnvironmentVariable("SELBERA_NO_SENTRY", "1");
+            // No graphics adapters, whatever this machine has: the benchmark tests the CPU miner only.
+            OpenHardwareMonitor.Hardware.Computer.DrmRoot = Path.Combine(Root, "no-drm");
             // Windows always has the Run key; a fresh Mono registry does not.
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Dispose();
             Api = new FakeApi { MinerPack = MinerPack() };

@@ -88,8 +88,6 @@ namespace Miner.Mining.Miners.Controller
                     return new ClaymoreMiner(type);
                 case CoinType.Xmr:
                     return type == MinerType.MoneroCpuNew ? new MoneroCpuNewMiner() : (IMiner)new XmrGpuMiner(type);
-                case CoinType.Zec:
-                    return new ZecMiner(type);
                 default:
                     return new PortPoolMiner(type);
             }

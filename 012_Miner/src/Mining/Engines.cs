@@ -145,7 +145,7 @@ namespace Miner.Mining.Miners
             }
         }
 
-        public double? ParseHashrate(string line)
+        private double? ParseHashrate(string line)
         {
             var m = HashrateLine.Match(line);
             if (!m.Success) return null;
@@ -271,11 +271,6 @@ namespace Miner.Mining.Miners
                 default: return null;
             }
         }
-    }
-
-    public class ZecMiner : PortPoolMiner
-    {
-        public ZecMiner(MinerType type) : base(type) { }
     }
 }
 

@@ -3,12 +3,11 @@
  * pause), lets the decider choose the miners from the benchmark and the balance, starts them and
  * then, until LeaveState: collects their hashrates (Hashrate for the view, per coin and device for
  * the heartbeat), sends a heartbeat every HeartbeatInterval, reports miner failures to the logs
- * endpoint, switches between full and lite mode when the user's activity changes, restarts the
- * miners when the CPU, GPU or algorithm choices change, and adds up the mining time.
+ * endpoint, switches between full and lite mode when the user's activity changes, and adds up
+ * the mining time.
  */
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
@@ -35,8 +34,6 @@ namespace Miner
         }
 
         public double this[MinerType type] => hashrates.TryGetValue(type, out var h) ? h : 0;
-
-        public IEnumerable<MinerType> Miners => hashrates.Keys;
     }
 
     public class MiningModel : BindableBase, IStateModel
@@ -83,9 +80,6 @@ namespace Miner
         public MiningStatus MiningStatus { get { return miningStatus; } private set { SetProperty(ref miningStatus, value); } }
         public Exception MiningException { get { return miningException; } private set { SetProperty(ref miningException, value); } }
 
-        /// <summary>The miners started last; empty while none run.</summary>
-        public List<MinerType> RunningMiners { get; private set; } = new List<MinerType>();
-
         public async Task BeInState(IState state)
         {
             var source = miningSource = new TaskCompletionSource<object>();
@@ -102,7 +96,6 @@ namespace Miner
             heartbeatHashrates = new CoinAndPuHashrateStatCollector();
             minerController.Hashrate += MinerController_Hashrate;
             minerController.Failed += MinerController_Failed;
-            Settings.PropertyChanged += Settings_PropertyChanged;
             subscriptions = new List<IDisposable>
             {
                 Observable.Interval(HashrateInterval).Subscribe(_ => UpdateHashrate()),
@@ -118,7 +111,6 @@ namespace Miner
             {
                 minerController.Hashrate -= MinerController_Hashrate;
                 minerController.Failed -= MinerController_Failed;
-                Settings.PropertyChanged -= Settings_PropertyChanged;
             }
         }
 
@@ -151,7 +143,6 @@ namespace Miner
                 InLightMode = currentMode == WhenUserIsActiveMode.LiteMode;
                 var decided = minerDecider.Decide(Settings.BenchmarkResult, mainModel.CurrentBalance, minerExcluder.ExcludedMiners());
                 var miners = decided.MinersToStart(new MiningMode { InLightMode = InLightMode, UsingCpu = Settings.UseCpu });
-                RunningMiners = miners;
                 logger.Info($"Starting miners {string.Join(", ", miners)} (lite mode: {InLightMode})");
                 try
                 {
@@ -160,7 +151,6 @@ namespace Miner
                 catch (MinersFailedToStart e)
                 {
                     MiningException = e;
-                    RunningMiners = miners.Except(e.Miners.Select(x => x.MinerType)).ToList();
                     foreach (var failed in e.Miners)
                         await SendLog(failed.MinerType, LogReason.MinerFailedToStart, failed.Exception.ToString());
                 }
@@ -185,7 +175,6 @@ namespace Miner
             {
                 MiningStatus = MiningStatus.Stopping;
                 await minerController.StopMiners();
-                RunningMiners = new List<MinerType>();
                 MiningStatus = MiningStatus.Stopped;
             }
             finally
@@ -220,13 +209,6 @@ namespace Miner
             }
         }
 
-        private async void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(SettingsStorage.UseCpu) || e.PropertyName == nameof(SettingsStorage.EnabledGpus)
-                || e.PropertyName == nameof(SettingsStorage.ExcludedAlgos))
-                await RestartMiners();
-        }
-
         private void MinerController_Hashrate(object sender, object e)
         {
             var type = (MinerType)sender;
@@ -249,7 +231,7 @@ namespace Miner
                 Hashrate = new HashrateTable(medians);
         }
 
-        public async Task SendHeartbeat()
+        private async Task SendHeartbeat()
         {
             try
             {

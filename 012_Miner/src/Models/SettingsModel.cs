@@ -2,8 +2,7 @@
  * The user's settings as the view edits them, over SettingsStorage. Storage changes are passed on
  * as this model's PropertyChanged (with the derived checkbox states when the benchmark result
  * changes). A computer name change is sent to the server, a language change switches the UI
- * culture, a beta-channel change checks for updates again, and the algorithm toggles edit the
- * excluded algorithms.
+ * culture, and the algorithm toggles edit the excluded algorithms.
  */
 using System;
 using System.Collections.Generic;
@@ -22,14 +21,10 @@ namespace Miner
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
         private SettingsStorage Settings = SettingsStorage.Instance;
-        private readonly MainModel mainModel;
-        private readonly LoadingModel loadingModel;
         private bool? useCpuCheckboxEnabled;
 
         public SettingsModel(MainModel mainModel, LoadingModel loadingModel)
         {
-            this.mainModel = mainModel;
-            this.loadingModel = loadingModel;
             Settings.PropertyChanged += Settings_PropertyChanged;
         }
 
@@ -117,12 +112,7 @@ namespace Miner
         public bool UseBetaChannel
         {
             get { return Settings.UseBetaChannel; }
-            set
-            {
-                if (Settings.UseBetaChannel == value) return;
-                Settings.UseBetaChannel = value;
-                var check = loadingModel.LoadLastVersion();
-            }
+            set { Settings.UseBetaChannel = value; }
         }
 
         private bool AlgoEnabled(AlgoType algo) => !Settings.ExcludedAlgos.Contains(algo);
