@@ -33,9 +33,9 @@ namespace Iridium.Properties
             set { this["BlockHosts"] = value; }
         }
 
-        /// <summary>Address of the hosts list the hosts wall downloads at start.</summary>
+        /// <summary>Address of the hosts list the hosts wall downloads at start; this machine by default (the public MVPS list is http://winhelp2002.mvps.org/hosts.txt).</summary>
         [global::System.Configuration.UserScopedSetting()]
-        [global::System.Configuration.DefaultSettingValue("http://winhelp2002.mvps.org/hosts.txt")]
+        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:8792/hosts.txt")]
         public string HostsUrl
         {
             get { return (string)this["HostsUrl"]; }

@@ -265,8 +265,7 @@ namespace Chromium.Event
 
     public class CfxSchemeHandlerFactoryCreateEventArgs : CfxReturnEventArgs<CfxResourceHandler>
     {
-        internal CfxSchemeHandlerFactoryCreateEventArgs(string schemeName, CfxRequest request) { SchemeName = schemeName; Request = request; }
-        public string SchemeName { get; }
+        internal CfxSchemeHandlerFactoryCreateEventArgs(CfxRequest request) { Request = request; }
         public CfxRequest Request { get; }
     }
 }

@@ -83,7 +83,7 @@ namespace Chromium
                     if (f.Item1 == uri.Scheme && (f.Item2 == null || string.Equals(f.Item2, uri.Host, StringComparison.OrdinalIgnoreCase)))
                         factory = f.Item3;
             if (factory == null) return null;
-            var e = new CfxSchemeHandlerFactoryCreateEventArgs(uri.Scheme, request);
+            var e = new CfxSchemeHandlerFactoryCreateEventArgs(request);
             factory.RaiseCreate(e);
             return e.ReturnValue;
         }

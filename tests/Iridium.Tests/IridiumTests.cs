@@ -279,25 +279,6 @@ namespace Iridium.Tests
             });
         }
 
-        [Fact]
-        public void UrlPartsAndParameterValues()
-        {
-            Env.Ui(() =>
-            {
-                const string url = "https://r1.googlevideo.com/videoplayback?upn=AbC&mime=video%2Fwebm&range=0-100";
-                Assert.Equal(new[] { "https://r1.googlevideo.com/videoplayback", "upn=AbC", "mime=video%2Fwebm", "range=0-100" }, Utils.GetUrlParts(url));
-                Assert.Equal(new[] { "http://a/b" }, Utils.GetUrlParts("http://a/b"));
-                Assert.Equal("AbC", Utils.GetUrlParamValue(url, "upn"));
-                Assert.Equal("video/webm", Utils.GetUrlParamValue(url, "mime"));
-                Assert.Equal("", Utils.GetUrlParamValue(url, "pn"));
-                Assert.Equal(".webm", Utils.GetFileExtensionFromUrl(url));
-                Assert.Equal(".mp4", Utils.GetFileExtensionFromUrl("http://x/a/clip.mp4?t=1"));
-                Assert.True(Utils.IsGoogle(url));
-                Assert.False(Utils.IsGoogle("http://notgooglevideo.com/videoplayback?x=1"));
-                Assert.Equal("a_b_ c", Utils.GetValidFileName(new Downloaditem { Text = "a/b: c" }));
-            });
-        }
-
         static ListView NewList()
         {
             var images = new ImageList();

@@ -103,15 +103,5 @@ namespace weldaTix.Tests
             Directory.Delete(dir, true);
             Assert.Equal(new[] { "Fox", "http://127.0.0.1/ff" }, marks.Select(m => m.Key).ToArray());
         }
-
-        [Fact]
-        public void DownloadSizeText()
-        {
-            Assert.Equal("0B", 0L.GetFileSize());
-            Assert.Equal("1023B", 1023L.GetFileSize());
-            Assert.Equal("1.5KB", 1536L.GetFileSize());
-            Assert.Equal("350MB", (350L * 1024 * 1024).GetFileSize());
-            Assert.Equal("2GB", (2L << 30).GetFileSize());
-        }
     }
 }

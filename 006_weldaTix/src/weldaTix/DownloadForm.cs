@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
@@ -11,8 +9,8 @@ namespace weldaTix
 {
     /// <summary>
     /// Downloads panel: file, size and percent of each download. Like BookmarkForm it holds a plain
-    /// ListView for theme "None" and a ListViewPlus for the coloured themes. Row i is
-    /// MainForm.DisplayedDownloads[i]; the download id sits in the Tag of columns 1 and 2.
+    /// ListView for theme "None" and a ListViewPlus for the coloured themes. The download id sits in
+    /// the Tag of columns 1 and 2; the row's Cancel menu item cancels that download.
     /// </summary>
     public class DownloadForm : DockContent
     {
@@ -60,24 +58,6 @@ namespace weldaTix
             return lv.SelectedItems.Count > 0 ? lv.SelectedItems[0] : null;
         }
 
-        private string SelectedPath()
-        {
-            ListViewItem item = Selected();
-            return item != null && item.Index < Program.MainForm.DisplayedDownloads.Count ? Program.MainForm.DisplayedDownloads[item.Index] : null;
-        }
-
-        private void OnOpen(object sender, EventArgs e)
-        {
-            try { Process.Start(SelectedPath()); }
-            catch { }
-        }
-
-        private void OnOpenFolder(object sender, EventArgs e)
-        {
-            try { Process.Start(Path.GetDirectoryName(SelectedPath())); }
-            catch { }
-        }
-
         private void OnCancel(object sender, EventArgs e)
         {
             ListViewItem item = Selected();
@@ -95,8 +75,6 @@ namespace weldaTix
         {
             components = new Container();
             mnuDownloads = new ContextMenuStrip(components);
-            mnuDownloads.Items.Add("Open", Properties.Resources.down, OnOpen);
-            mnuDownloads.Items.Add("Open Folder", Properties.Resources.applications_system, OnOpenFolder);
             mnuDownloads.Items.Add("Cancel", null, OnCancel);
 
             lvDls = new ListView { BorderStyle = BorderStyle.None, FullRowSelect = true, View = View.Details, Name = "lvDls", ContextMenuStrip = mnuDownloads, UseCompatibleStateImageBehavior = false };

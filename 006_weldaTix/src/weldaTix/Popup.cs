@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -7,7 +6,7 @@ namespace weldaTix
 {
     /// <summary>
     /// Download-complete notification shown by the system clock (bottom right of the working area)
-    /// for a few seconds. Clicking it opens the folder.
+    /// for a few seconds.
     /// </summary>
     public class Popup : Form
     {
@@ -15,7 +14,6 @@ namespace weldaTix
         private Label lblFile;
         private Label lblFolder;
         private Timer tmrClose;
-        private string m_Folder;
 
         public Popup()
         {
@@ -29,7 +27,6 @@ namespace weldaTix
 
         internal void Show(string fileName, string folder)
         {
-            m_Folder = folder;
             lblFile.Text = fileName;
             lblFolder.Text = folder;
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
@@ -54,13 +51,6 @@ namespace weldaTix
             Hide();
         }
 
-        private void OnOpenFolder(object sender, EventArgs e)
-        {
-            try { Process.Start(m_Folder); }
-            catch { }
-            OnClose(sender, e);
-        }
-
         private void InitializeComponent()
         {
             lblTitle = new Label { Location = new Point(8, 6), Size = new Size(264, 16), Text = "Download Complete", Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold), Name = "lblTitle" };
@@ -68,8 +58,6 @@ namespace weldaTix
             lblFolder = new Label { Location = new Point(8, 46), Size = new Size(264, 16), AutoEllipsis = true, Name = "lblFolder" };
             tmrClose = new Timer { Interval = 5000 };
             tmrClose.Tick += OnClose;
-            foreach (Label l in new[] { lblTitle, lblFile, lblFolder }) l.Click += OnOpenFolder;
-            Click += OnOpenFolder;
             ClientSize = new Size(280, 70);
             Controls.AddRange(new Control[] { lblTitle, lblFile, lblFolder });
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
