@@ -249,7 +249,6 @@ int RegisterWindowMessageA(const char *name) {
     uint32_t h = 2166136261u; for (const unsigned char *c = (const unsigned char *)name; *c; c++) h = (h ^ (*c >= 'A' && *c <= 'Z' ? *c + 32 : *c)) * 16777619u;
     return 0xC000 + (int)(h % 0x4000);
 }
-int RegisterWindowMessageW(const WCHAR *name) { char *n = u8(name); int r = RegisterWindowMessageA(n); free(n); return r; }
 int RegisterWindowMessage(const char *name) { return RegisterWindowMessageA(name); }
 
 static struct { intptr_t hwnd; int index; intptr_t value; } longs[256]; static int nlongs;
@@ -264,23 +263,11 @@ int GetWindowLong(intptr_t hwnd, int index) {
     pthread_mutex_lock(&lock); int r = 0; for (int i = 0; i < nlongs; i++) if (longs[i].hwnd == hwnd && longs[i].index == index) r = (int)longs[i].value;
     pthread_mutex_unlock(&lock); return r;
 }
-intptr_t SetWindowLongA(intptr_t h, int i, intptr_t v) { return SetWindowLong(h, i, v); }
-intptr_t SetWindowLongW(intptr_t h, int i, intptr_t v) { return SetWindowLong(h, i, v); }
-int GetWindowLongA(intptr_t h, int i) { return GetWindowLong(h, i); }
-int GetWindowLongW(intptr_t h, int i) { return GetWindowLong(h, i); }
 
 intptr_t FindWindow(const void *cls, const void *title) { (void)cls; (void)title; return 0; }
-intptr_t FindWindowA(const void *c, const void *t) { return FindWindow(c, t); }
-intptr_t FindWindowW(const void *c, const void *t) { return FindWindow(c, t); }
 intptr_t FindWindowEx(intptr_t parent, intptr_t after, const void *cls, const void *title) { (void)parent; (void)after; return FindWindow(cls, title); }
-intptr_t FindWindowExA(intptr_t p, intptr_t a, const void *c, const void *t) { return FindWindowEx(p, a, c, t); }
-intptr_t FindWindowExW(intptr_t p, intptr_t a, const void *c, const void *t) { return FindWindowEx(p, a, c, t); }
 intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t w, intptr_t l) { (void)hwnd; (void)msg; (void)w; (void)l; return 0; }
-intptr_t SendMessageA(intptr_t h, int m, intptr_t w, intptr_t l) { return SendMessage(h, m, w, l); }
-intptr_t SendMessageW(intptr_t h, int m, intptr_t w, intptr_t l) { return SendMessage(h, m, w, l); }
 int PostMessage(intptr_t hwnd, int msg, intptr_t w, intptr_t l) { (void)hwnd; (void)msg; (void)w; (void)l; return 1; }
-int PostMessageA(intptr_t h, int m, intptr_t w, intptr_t l) { return PostMessage(h, m, w, l); }
-int PostMessageW(intptr_t h, int m, intptr_t w, intptr_t l) { return PostMessage(h, m, w, l); }
 int HideCaret(intptr_t hwnd) { (void)hwnd; return 1; }
 int LockWindowUpdate(intptr_t hwnd) { (void)hwnd; return 1; }
 int GetScrollPos(intptr_t hwnd, int bar) { (void)hwnd; (void)bar; return 0; }
@@ -290,8 +277,6 @@ int UnhookWinEvent(intptr_t hook) { (void)hook; return 0; }
 int EnumThreadWindows(int tid, void *proc, intptr_t l) { (void)tid; (void)proc; (void)l; return 1; }
 int GetWindowRect(intptr_t hwnd, void *rect) { (void)hwnd; (void)rect; return 0; }
 int SendMessageTimeout(int hwnd, int msg, int w, int l, int flags, int timeout, int *result) { (void)hwnd; (void)msg; (void)w; (void)l; (void)flags; (void)timeout; if (result) *result = 0; return 0; }
-int SendMessageTimeoutA(int h, int m, int w, int l, int f, int t, int *r) { return SendMessageTimeout(h, m, w, l, f, t, r); }
-int SendMessageTimeoutW(int h, int m, int w, int l, int f, int t, int *r) { return SendMessageTimeout(h, m, w, l, f, t, r); }
 int IsWindowVisible(intptr_t hwnd) { (void)hwnd; return 0; }
 int IsIconic(intptr_t hwnd) { (void)hwnd; return 0; }
 int ShowWindow(intptr_t hwnd, int cmd) { (void)hwnd; (void)cmd; return 0; }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -38,9 +39,7 @@ namespace Updater.Tests
                 box.Start("Driver.exe", "EvdeVan.exe", "-", GonePid(), "Guarded");
                 try
                 {
-                    Assert.True(Sandbox.WaitFor(() => File.Exists(box["started.txt"]), 30000));
-                    Thread.Sleep(300);
-                    Assert.EndsWith(" restart", File.ReadAllText(box["started.txt"]).Trim());
+                    Assert.True(Sandbox.WaitFor(() => File.Exists(box["started.txt"]) && File.ReadAllText(box["started.txt"]).Trim().EndsWith(" restart"), 30000));
                 }
                 finally { KillStarted(box); }
             }
@@ -81,8 +80,8 @@ namespace Updater.Tests
             {
                 var first = box.Start("Driver.exe", "EvdeVan.exe", "CbOpen");
                 Assert.True(Sandbox.WaitFor(() => first.StandardOutput.ReadLine()?.StartsWith("CbOpen=") ?? true, 20000));
-                Assert.True(Sandbox.WaitFor(() => Directory.GetFiles(box.Dir, "user.config", SearchOption.AllDirectories).Length > 0, 20000));
-                Thread.Sleep(300);
+                Assert.True(Sandbox.WaitFor(() => Directory.GetFiles(box.Dir, "user.config", SearchOption.AllDirectories)
+                    .Any(f => File.ReadAllText(f).Contains("</configuration>")), 20000));
                 first.Kill();
                 first.WaitForExit();
 

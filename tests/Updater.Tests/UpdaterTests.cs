@@ -49,8 +49,7 @@ namespace Updater.Tests
                 Assert.Equal("new", File.ReadAllText(box["readme.txt"]));
                 Assert.Equal("v2", File.ReadAllText(box["sub/data.txt"]));
                 Assert.False(File.Exists(box["update.zip"]));
-                Assert.True(Sandbox.WaitFor(() => File.Exists(box["started.txt"]), 15000));
-                Assert.Equal("new", File.ReadAllText(box["started.txt"]).Trim());
+                Assert.True(Sandbox.WaitFor(() => File.Exists(box["started.txt"]) && File.ReadAllText(box["started.txt"]).Trim() == "new", 15000));
             }
         }
 

@@ -1,41 +1,17 @@
 namespace ClientSideBusinessModels.GatherModels
 {
     /// <summary>
-    /// One gathered goods or shop row, with the fields the gathering grids show.
+    /// One gathered goods or shop row of the gathering grids (the forms name the type only; no field is read here).
     /// </summary>
     public class GatherGoods
     {
-        public string GoodsId { get; set; }
-        public string MappingKeyWord { get; set; }
-        public string GoodsName { get; set; }
-        public string GoodsPrice { get; set; }
-        public string GoodsSalesVolume { get; set; }
-        public string GoodsMallName { get; set; }
-        public string GoodsSource { get; set; }
-        public string GoodsUrl { get; set; }
-        public string ShopId { get; set; }
-        public string ShopName { get; set; }
-        public string ShopGoodsCount { get; set; }
-        public string ShopType { get; set; }
-        public string ShopSalesVolume { get; set; }
-        public string GroupTotal { get; set; }
-        public string GoodsCommentCount { get; set; }
-        public string CommentNiceRatio { get; set; }
-        public string ProductScore { get; set; }
-        public string LogisticsScore { get; set; }
-        public string ShopScore { get; set; }
-        public bool IsSpell { get; set; }
     }
 
     /// <summary>
-    /// The platform a goods link belongs to.
+    /// The platform a goods link belongs to (its values are not in the repository).
     /// </summary>
     public enum WebPlatformEnum
     {
-        Pdd,
-        Taobao,
-        Tmall,
-        Tiktok
     }
 }
 
