@@ -40,6 +40,7 @@ public class ClearCacheTests
             finally
             {
                 browser.Kill();
+                browser.WaitForExit();
             }
         }
     }

@@ -64,11 +64,12 @@ namespace Miner.Tests
     public class MinerPackTests
     {
         [Fact]
-        public async Task DownloadsAndInstallsTheMinerPack()
+        public void DownloadsAndInstallsTheMinerPack()
         {
             Env.Reset();
             var model = new MinersDownloadModel();
-            await model.DownloadMiners();
+            // On the UI thread, as in the program: the download's progress events come in order before its end.
+            Env.Ui.Await(model.DownloadMiners);
             Assert.Null(model.MinersDownloadException);
             Assert.Equal(MinersDownloadStatus.Ready, model.MinersDownloadStatus);
             Assert.Equal(100, model.MinersDownloadProgress);
