@@ -93,10 +93,12 @@ namespace EvdeVan
                         {
                             if (Settings.Default.Open)
                             {
-                                // Process.GetProcessById throws when no process has this id. That
+                                // Process.GetProcessById throws when no process has this id, and a
+                                // process that has exited counts as not running and throws too. That
                                 // exception is what sends the loop into the catch branch, which
                                 // waits and then restarts the program.
                                 Process proc = Process.GetProcessById(this.mPid);
+                                if (proc.HasExited) throw new Exception("检测到软件未运行，尝试重新打开软件");
 
                                 // Invoke needs a live window handle. These checks skip the UI
                                 // update, and in the catch branch the restart as well, once the

@@ -12,14 +12,6 @@ namespace Updater.Tests
     /// <summary>001_EvdeVan: runs from a temporary program folder (restart, kill, settings) or in this process (tray).</summary>
     public class EvdeVanTests
     {
-        /// <summary>A pid no process holds (one that has ended and was reaped).</summary>
-        static string GonePid()
-        {
-            var p = Process.Start("/bin/true");
-            p.WaitForExit();
-            return p.Id.ToString();
-        }
-
         static void GuardedScript(Sandbox box) =>
             box.Script("Guarded.exe", "echo \"$$ $1\" >> \"" + box["started.txt"] + "\"\nexec sleep 60");
 
@@ -30,16 +22,31 @@ namespace Updater.Tests
                     try { Process.GetProcessById(int.Parse(line.Split(' ')[0])).Kill(); } catch (Exception) { }
         }
 
+        static string[] Started(Sandbox box) =>
+            File.Exists(box["started.txt"]) ? File.ReadAllLines(box["started.txt"]) : new string[0];
+
         [Fact]
-        public void Monitor_RestartsProgramWhenWatchedProcessIsGone()
+        public void Monitor_RestartsProgramEachTimeItDies()
         {
             using (var box = new Sandbox())
             {
                 GuardedScript(box);
-                box.Start("Driver.exe", "EvdeVan.exe", "-", GonePid(), "Guarded");
+                var program = Process.Start(box["Guarded.exe"], "first");
+                box.Track(program);
+                var watchdog = box.Start("Driver.exe", "EvdeVan.exe", "-", program.Id.ToString(), "Guarded");
                 try
                 {
-                    Assert.True(Sandbox.WaitFor(() => File.Exists(box["started.txt"]) && File.ReadAllText(box["started.txt"]).Trim().EndsWith(" restart"), 30000));
+                    // The watchdog has seen the program running (status printed, then a few passes of its loop).
+                    Assert.True(Sandbox.WaitFor(() => watchdog.StandardOutput.ReadLine()?.StartsWith("LblStatus") ?? true, 20000));
+                    Thread.Sleep(3000);
+                    program.Kill();
+                    Assert.True(Sandbox.WaitFor(() => Started(box).Length == 2, 30000));
+                    Assert.EndsWith(" restart", Started(box)[1]);
+
+                    Thread.Sleep(3000);
+                    Process.GetProcessById(int.Parse(Started(box)[1].Split(' ')[0])).Kill();
+                    Assert.True(Sandbox.WaitFor(() => Started(box).Length == 3, 30000));
+                    Assert.EndsWith(" restart", Started(box)[2]);
                 }
                 finally { KillStarted(box); }
             }
