@@ -22,6 +22,9 @@ namespace TelraRio.LyncIntegration.Core
             if (_stopped.WaitOne(0))
             {
                 _stopped.Reset();
+                // A client that is already running is known before Start returns; the thread then
+                // polls for changes.
+                RefreshClient();
                 var thread = new Thread(PollClient) { IsBackground = true, Name = "LyncClientProvider" };
                 thread.Start();
             }
@@ -58,35 +61,40 @@ namespace TelraRio.LyncIntegration.Core
         {
             do
             {
-                LyncClient client = null;
-                try
-                {
-                    client = LyncClient.GetClient();
-                }
-                catch (Exception)
-                {
-                    // Lync is not running: no client until it starts.
-                }
-
-                if (client != _lyncClient)
-                {
-                    if (_lyncClient != null)
-                    {
-                        _lyncClient.StateChanged -= OnStateChanged;
-                    }
-                    _lyncClient = client;
-                    if (client != null)
-                    {
-                        client.StateChanged += OnStateChanged;
-                    }
-                    _changed.Set();
-                }
+                RefreshClient();
             }
             while (!_stopped.WaitOne(1000));
 
             if (_lyncClient != null)
             {
                 _lyncClient.StateChanged -= OnStateChanged;
+            }
+        }
+
+        void RefreshClient()
+        {
+            LyncClient client = null;
+            try
+            {
+                client = LyncClient.GetClient();
+            }
+            catch (Exception)
+            {
+                // Lync is not running: no client until it starts.
+            }
+
+            if (client != _lyncClient)
+            {
+                if (_lyncClient != null)
+                {
+                    _lyncClient.StateChanged -= OnStateChanged;
+                }
+                _lyncClient = client;
+                if (client != null)
+                {
+                    client.StateChanged += OnStateChanged;
+                }
+                _changed.Set();
             }
         }
 
