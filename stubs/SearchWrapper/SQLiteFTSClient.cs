@@ -20,12 +20,13 @@ namespace SearchWrapper
 
 	public class SQLiteFTSClient
 	{
+		private readonly string dbPath;
 		private readonly string connectionString;
 		private List<SQLiteFTSResult> results = new List<SQLiteFTSResult>();
 
 		public SQLiteFTSClient(string dbPath)
 		{
-			if (!System.IO.File.Exists(dbPath)) throw new System.IO.FileNotFoundException("Search database not found", dbPath);
+			this.dbPath = dbPath;
 			connectionString = "Data Source=" + dbPath + ";Version=3;Read Only=True;";
 		}
 
@@ -33,6 +34,7 @@ namespace SearchWrapper
 		public void Search(string query, bool prefix)
 		{
 			results = new List<SQLiteFTSResult>();
+			if (!System.IO.File.Exists(dbPath)) throw new System.IO.FileNotFoundException("Search database not found", dbPath);
 			using (var connection = new SQLiteConnection(connectionString))
 			{
 				connection.Open();
@@ -78,6 +80,7 @@ namespace SearchWrapper
 			if (words.Count == 0) return new List<string>();
 			string last = words[words.Count - 1].ToLowerInvariant();
 			var counts = new Dictionary<string, int>();
+			if (!System.IO.File.Exists(dbPath)) throw new System.IO.FileNotFoundException("Search database not found", dbPath);
 			using (var connection = new SQLiteConnection(connectionString))
 			{
 				connection.Open();

@@ -112,6 +112,15 @@ namespace MiraTec.Tests
 			Assert.Single(snippet["results"]);
 			Assert.Equal("book1", (string)snippet["results"][0]["epubId"]);
 			Assert.Contains("<b>chat</b>", (string)snippet["results"][0]["snippet"]);
+			// The same query in another book searches that book's index; a book without one finds nothing.
+			Directory.CreateDirectory(Path.Combine(Host.Root, "epubs", "book3"));
+			File.WriteAllBytes(Path.Combine(Host.Root, "epubs", "book3", "search-1.db"), SearchDb());
+			snippet = JObject.Parse(Host.Send("GET", Api + "/epubs/book3/search/snippet.json?q=le%20chat&limit=1").Text());
+			Assert.Equal(2, (int)snippet["total"]);
+			Assert.Equal("book3", (string)snippet["results"][0]["epubId"]);
+			var none = Host.Send("GET", Api + "/epubs/nobook/search/snippet.json?q=le%20chat");
+			Assert.Equal(200, none.Item1);
+			Assert.Empty(JObject.Parse(none.Text())["results"]);
 			Assert.Equal("1", (string)JObject.Parse(Host.Send("GET", Api + "/epubs/book1/search/snippet.json?q=zebre").Text())["error_code"]);
 		}
 
@@ -125,6 +134,9 @@ namespace MiraTec.Tests
 			Assert.Equal("Le ", range.Text());
 			Assert.Equal("bytes 3-5/25", range.Item3.Content.Headers.GetValues("Content-Range").Single());
 			Assert.Equal("dort.</p>", Host.Send("GET", "/epubs/book1/epub/OEBPS/ch1.xhtml", null, null, "Range", "bytes=16-").Text());
+			var past = Host.Send("GET", "/epubs/book1/epub/OEBPS/ch1.xhtml", null, null, "Range", "bytes=0-199");
+			Assert.Equal("<p>Le chat noir dort.</p>", past.Text());
+			Assert.Equal("bytes 0-24/25", past.Item3.Content.Headers.GetValues("Content-Range").Single());
 			Assert.Equal(404, Host.Send("GET", "/epubs/book1/../../../etc/passwd").Item1);
 
 			Directory.CreateDirectory(Path.Combine(Host.Root, "usersdata", "img"));

@@ -31,7 +31,8 @@ namespace MiraTec.Tests
 		public FakeServer()
 		{
 			Url = "http://127.0.0.1:" + Host.FreePort();
-			listener.Prefixes.Add(Url + "/");
+			// Any host name on this port: the fake also answers as the proxy for outside hosts (e.g. xiti).
+			listener.Prefixes.Add(Url.Replace("127.0.0.1", "*") + "/");
 			listener.Start();
 			new Thread(Loop) { IsBackground = true }.Start();
 		}

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -90,8 +93,32 @@ namespace MiraTec.Tests
 			Assert.True(slides.IndexOf("\"two\"") < slides.IndexOf("\"one\""), slides);
 			Assert.Equal(200, Host.Send("POST", Api + "/epubs/book1/slideshows/" + sid + "/slides/" + s1["id"] + "/annotations", Host.Multipart("{\"type\":\"drawing\",\"graphicData\":\"g\"}"), Host.MultipartType).Item1);
 			Assert.Contains("drawing", Host.Send("GET", Api + "/epubs/book1/slideshows/" + sid + "/annotations").Text());
+			// A picture chosen on disk (a rooted path) is copied into the users data and stored by its file name.
+			string picture = Path.Combine(Host.Root, "slide picture.png");
+			File.WriteAllText(picture, "png");
+			Host.Send("POST", Api + "/epubs/book1/slideshows/" + sid + "/slides", new JObject { ["name"] = "pic", ["type"] = "image", ["filepath"] = picture }.ToString());
+			Assert.Contains("\"filepath\":\"slide picture.png\"", Host.Send("GET", Api + "/epubs/book1/slideshows/" + sid + "/slides").Text());
 			Assert.Equal(204, Host.Send("DELETE", Api + "/epubs/book1/slideshows/" + sid).Item1);
 			Assert.DoesNotContain("Lesson", Host.Send("GET", Api + "/epubs/book1/slideshows").Text());
+		}
+
+		[Fact]
+		public void Tracking_hits_are_queued_then_sent_and_one_that_cannot_be_sent_stays_queued()
+		{
+			Host.Server.Routes["GET /hit.xiti"] = r => Tuple.Create(r.Query.Contains("fail") ? 500 : 200, "image/gif", new byte[0]);
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy(Host.Server.Url);
+			try
+			{
+				var form = Application.OpenForms.OfType<GARDEVEL>().Single();
+				var xiti = (XitiStatsManager)typeof(GARDEVEL).GetField("xitiStatsManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				xiti.AddStat("http://logs1412.xiti.com/hit.xiti?s=1&p=shelf");
+				xiti.AddStat("http://logs1412.xiti.com/hit.xiti?s=1&p=fail");
+				Assert.True(Host.WaitFor(() => Host.Server.Got("GET", "/hit.xiti").Any(r => r.Query == "?s=1&p=fail")));
+				Assert.Contains(Host.Server.Got("GET", "/hit.xiti"), r => r.Query == "?s=1&p=shelf");
+				Assert.Equal(new[] { "http://logs1412.xiti.com/hit.xiti?s=1&p=fail" }, Host.Db.stats.loadStats().Select(s => s.url));
+			}
+			finally { WebRequest.DefaultWebProxy = proxy; }
 		}
 
 		[Fact]

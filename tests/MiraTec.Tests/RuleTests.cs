@@ -79,6 +79,10 @@ namespace MiraTec.Tests
 			Assert.Equal("<p>Le chat noir dort.</p>", Host.Send("GET", "/epubs/crypt/epub/OEBPS/ch1.xhtml").Text());
 			Assert.Equal("<p>secret text</p>", Host.Send("GET", "/epubs/crypt/epub/OEBPS/secret.xhtml").Text());
 			Assert.Equal("456789", Host.Send("GET", "/epubs/crypt/epub/OEBPS/video.bin", null, null, "Range", "bytes=4-9").Text());
+			// A range read takes the key and the obfuscation of its own book, not of the book read before.
+			BookTests.EnsureBook1();
+			Assert.Equal("Le ", Host.Send("GET", "/epubs/book1/epub/OEBPS/ch1.xhtml", null, null, "Range", "bytes=3-5").Text());
+			Assert.Equal("456789", Host.Send("GET", "/epubs/crypt/epub/OEBPS/video.bin", null, null, "Range", "bytes=4-9").Text());
 		}
 
 		[Fact]

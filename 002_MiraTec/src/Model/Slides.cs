@@ -178,7 +178,7 @@ namespace MiraTec.Model
             slide.distantId = GetDistantId(slideId);
 
             /* D787 - Suppression de l'existant les photos si on change la photo */
-            if (slide.filepath != null && slide.filepath.Contains("\\"))
+            if (slide.filepath != null && Path.IsPathRooted(slide.filepath))
             {
                 // The text "SELECT + column" evaluates the unary plus on the filename column, so
                 // the reader still gets that column's value.
@@ -239,7 +239,7 @@ namespace MiraTec.Model
         private string WriteSlide(SlideVO slide, string slideshowId, string username, string bookId)
         {
             // Copy slide file to users data folder
-            if (slide.filepath != null && slide.filepath.Contains("\\"))
+            if (slide.filepath != null && Path.IsPathRooted(slide.filepath))
             {
                 string newFilepath = GetNewFilePath(slide.filepath, PathHelper.GetUsersDataRootFolder());
                 File.Copy(slide.filepath, newFilepath);

@@ -35,11 +35,6 @@ namespace MiraTec.ResourceHandler
 			// reset current bytes
 			bytesDone = 0;
 
-			key = Crypto.computeKeyForFile(OPF.Instance.fileKey);
-			string encodedStringHexa = BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(key)).Replace("-", "").ToLower();
-
-			keyByte = toByte(encodedStringHexa);
-
 			foreach (string[] header in e.Request.GetHeaderMap())
 			{
 				if (header[0] == "Range")
@@ -62,6 +57,16 @@ namespace MiraTec.ResourceHandler
 				path = path.Remove(lastSharpIndex, path.Length-lastSharpIndex);
 			}
 
+			// The key and, for an epub, the obfuscation flag are those of the book that holds the
+			// file: asking OPF about the path first loads that book's encryption facts.
+			OPF.Instance.isCrypted(path);
+			if (this is Epub.EpubRangeResourceHandler)
+				isObfuscated = OPF.Instance.isObfuscated();
+			key = Crypto.computeKeyForFile(OPF.Instance.fileKey);
+			string encodedStringHexa = BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(key)).Replace("-", "").ToLower();
+
+			keyByte = toByte(encodedStringHexa);
+
 			if (IsInsideFolder(dataRootPath, path) && File.Exists(path))
 			{
 				fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
@@ -75,7 +80,7 @@ namespace MiraTec.ResourceHandler
 		{
 			if (fileStream != null)
 			{
-				if (end == -1)
+				if (end == -1 || end > fileStream.Length)
 					end = fileStream.Length;
 				length = (int) (end - start);
 				e.ResponseLength = length;

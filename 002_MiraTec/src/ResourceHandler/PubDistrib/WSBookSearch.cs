@@ -65,6 +65,7 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 if (client == null || bookId != clientBookId) {
                     client = new SearchWrapper.SQLiteFTSClient(dbPath);
                     clientBookId = bookId;
+                    clientSearchQuery = null;
                 }
                 if (e.Request.Url.Contains("autocomplete.json"))
                 {
