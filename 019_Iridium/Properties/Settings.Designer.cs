@@ -1,4 +1,4 @@
-// User settings of WebRaptor: download folder, hosts wall switch and list address, window position, favourites.
+// User settings of WebRaptor: download folder, hosts wall switch, window position, favourites.
 namespace Iridium.Properties
 {
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
@@ -31,15 +31,6 @@ namespace Iridium.Properties
         {
             get { return (bool)this["BlockHosts"]; }
             set { this["BlockHosts"] = value; }
-        }
-
-        /// <summary>Address of the hosts list the hosts wall downloads at start; this machine by default (the public MVPS list is http://winhelp2002.mvps.org/hosts.txt).</summary>
-        [global::System.Configuration.UserScopedSetting()]
-        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:8792/hosts.txt")]
-        public string HostsUrl
-        {
-            get { return (string)this["HostsUrl"]; }
-            set { this["HostsUrl"] = value; }
         }
 
         [global::System.Configuration.UserScopedSetting()]

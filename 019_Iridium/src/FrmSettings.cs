@@ -3,15 +3,13 @@ using System.Windows.Forms;
 
 namespace Iridium
 {
-    /// <summary>Settings dialog: download folder, hosts wall on/off and the hosts list address; OK saves.</summary>
+    /// <summary>Settings dialog: download folder and hosts wall on/off; OK saves.</summary>
     public class FrmSettings : Form
     {
         private Label lblDownloadPath;
         internal TextBox txtDownloadPath;
         private Button btnBrowse;
         internal CheckBox chkBlockHosts;
-        private Label lblHostsUrl;
-        internal TextBox txtHostsUrl;
         private Button btnOk;
         private Button btnCancel;
 
@@ -20,7 +18,6 @@ namespace Iridium
             InitializeComponent();
             txtDownloadPath.Text = Properties.Settings.Default.DownloadPath;
             chkBlockHosts.Checked = Properties.Settings.Default.BlockHosts;
-            txtHostsUrl.Text = Properties.Settings.Default.HostsUrl;
         }
 
         private void btnBrowse_Click(object sender, EventArgs e)
@@ -34,7 +31,6 @@ namespace Iridium
         {
             Properties.Settings.Default.DownloadPath = txtDownloadPath.Text;
             Properties.Settings.Default.BlockHosts = chkBlockHosts.Checked;
-            Properties.Settings.Default.HostsUrl = txtHostsUrl.Text;
             Properties.Settings.Default.Save();
         }
 
@@ -44,8 +40,6 @@ namespace Iridium
             this.txtDownloadPath = new TextBox();
             this.btnBrowse = new Button();
             this.chkBlockHosts = new CheckBox();
-            this.lblHostsUrl = new Label();
-            this.txtHostsUrl = new TextBox();
             this.btnOk = new Button();
             this.btnCancel = new Button();
             this.SuspendLayout();
@@ -64,27 +58,21 @@ namespace Iridium
             this.chkBlockHosts.Location = new System.Drawing.Point(12, 44);
             this.chkBlockHosts.Name = "chkBlockHosts";
             this.chkBlockHosts.Text = "Block ads, intrusive and malicious hosts";
-            this.lblHostsUrl.AutoSize = true;
-            this.lblHostsUrl.Location = new System.Drawing.Point(12, 75);
-            this.lblHostsUrl.Text = "Hosts list";
-            this.txtHostsUrl.Location = new System.Drawing.Point(110, 72);
-            this.txtHostsUrl.Name = "txtHostsUrl";
-            this.txtHostsUrl.Size = new System.Drawing.Size(336, 20);
             this.btnOk.DialogResult = DialogResult.OK;
-            this.btnOk.Location = new System.Drawing.Point(290, 106);
+            this.btnOk.Location = new System.Drawing.Point(290, 74);
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new System.Drawing.Size(75, 23);
             this.btnOk.Text = "OK";
             this.btnOk.Click += new EventHandler(this.btnOk_Click);
             this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new System.Drawing.Point(371, 106);
+            this.btnCancel.Location = new System.Drawing.Point(371, 74);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
             this.btnCancel.Text = "Cancel";
             this.AcceptButton = this.btnOk;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(458, 141);
-            this.Controls.AddRange(new Control[] { lblDownloadPath, txtDownloadPath, btnBrowse, chkBlockHosts, lblHostsUrl, txtHostsUrl, btnOk, btnCancel });
+            this.ClientSize = new System.Drawing.Size(458, 109);
+            this.Controls.AddRange(new Control[] { lblDownloadPath, txtDownloadPath, btnBrowse, chkBlockHosts, btnOk, btnCancel });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

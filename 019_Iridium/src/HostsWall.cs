@@ -13,7 +13,7 @@ namespace Iridium
 
         public static void DownloadMVPSHosts()
         {
-            string url = Properties.Settings.Default.HostsUrl;
+            string url = "http://winhelp2002.mvps.org/hosts.txt";
 
             using (WebClient wc = new WebClient())
             {

@@ -19,7 +19,7 @@ using Settings = Iridium.Properties.Settings;
 
 namespace Iridium.Tests
 {
-    /// <summary>Points the settings at this machine: a loopback hosts list and a temporary download folder.</summary>
+    /// <summary>Points the program at this machine: a loopback server that is also the proxy for the hosts list's host, and a temporary download folder.</summary>
     static class Env
     {
         public static readonly string Downloads = Path.Combine(Path.GetTempPath(), "webraptor-tests-" + Process.GetCurrentProcess().Id);
@@ -33,7 +33,7 @@ namespace Iridium.Tests
             var port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             var http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Prefixes.Add("http://*:" + port + "/");
             http.Start();
             new Thread(() =>
             {
@@ -48,7 +48,7 @@ namespace Iridium.Tests
             }) { IsBackground = true }.Start();
             Directory.CreateDirectory(Downloads);
             Server = "http://127.0.0.1:" + port;
-            Settings.Default.HostsUrl = Server + "/hosts.txt";
+            WebRequest.DefaultWebProxy = new WebProxy(Server);
             Settings.Default.DownloadPath = Downloads;
             Settings.Default.BlockHosts = true;
             Settings.Default.Favs.Clear();
@@ -236,6 +236,8 @@ namespace Iridium.Tests
                 var form = Env.ShowBrowser();
                 form.DesktopBounds = new System.Drawing.Rectangle(10, 20, 700, 500);
                 form.Close();
+                // Closing saves the settings to disk; the next start reads them back.
+                Settings.Default.Reload();
                 Assert.Equal(new System.Drawing.Rectangle(10, 20, 700, 500), Settings.Default.WindowPosition);
                 form = Env.ShowBrowser();
                 try { Assert.Equal(new System.Drawing.Rectangle(10, 20, 700, 500), form.DesktopBounds); }
