@@ -58,7 +58,17 @@ namespace Chromium
         public int Height { get; set; }
     }
 
-    public class CfxBrowserSettings { }
+    public class CfxBrowserSettings
+    {
+        public CfxState Javascript { get; set; }
+        public CfxState JavascriptOpenWindows { get; set; }
+        public CfxState Plugins { get; set; }
+        public CfxState LocalStorage { get; set; }
+        public CfxState Databases { get; set; }
+        public CfxState ApplicationCache { get; set; }
+        public CfxState Webgl { get; set; }
+        public int DefaultFontSize { get; set; }
+    }
 
     public class CfxMenuModel
     {

@@ -60,6 +60,9 @@ namespace Chromium.WebBrowser
         public static event CfxOnRegisterCustomSchemesEventHandler OnRegisterCustomSchemes;
         public static event RemoteProcessCreatedEventHandler RemoteProcessCreated;
 
+        /// <summary>The settings of the browsers created from now on.</summary>
+        public static CfxBrowserSettings DefaultBrowserSettings { get; } = new CfxBrowserSettings();
+
         static int initialized;
         static CfrRenderProcessHandler renderProcess;
         static readonly List<ChromiumWebBrowser> live = new List<ChromiumWebBrowser>();

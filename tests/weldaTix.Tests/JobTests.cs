@@ -26,6 +26,7 @@ namespace weldaTix.Tests
             RuleTests.CreateCoreFolder();
             Settings.WriteValue("LastKnownVersion", null);
             Settings.WriteValue("Theme", "Blue");
+            if (Program.WhiteList.Count == 0) Program.WhiteList.AddRange(File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Core", "Resources", "ib_pbl.dat")));
             var ready = new ManualResetEvent(false);
             MainForm form = null;
             m_Thread = new Thread(() =>
@@ -108,6 +109,23 @@ namespace weldaTix.Tests
             Settle();
             Assert.Equal("http://127.0.0.1:9/two", w.Ui(() => tab.webBrowser.Url.ToString()));
             Assert.Contains("http://127.0.0.1:9/one", Settings.LoadKeys("History").Select(k => Settings.StringValue("History", k, "")));
+
+            // The proxy is chosen for the address being opened: the white list (local addresses) bypasses it.
+            Config.Location = 8;
+            w.Ui(() => tab.UpdateProxy(VpnMode.BSEC, "proxy.test:443", "", ""));
+            Navigate(tab, "http://site.example/");
+            Assert.Equal("fixed_servers", ProxyMode());
+            Navigate(tab, "http://127.0.0.1:9/one");
+            Assert.Equal("system", ProxyMode());
+        }
+
+        /// <summary>The "mode" of the proxy preference the program last set on the global request context.</summary>
+        private static string ProxyMode()
+        {
+            const BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+            var preferences = (Dictionary<string, CfxValue>)typeof(CfxRequestContext).GetField("preferences", f).GetValue(CfxRequestContext.GetGlobalContext());
+            object dictionary = typeof(CfxValue).GetField("dictionary", f).GetValue(preferences["proxy"]);
+            return ((Dictionary<string, string>)typeof(CfxDictionaryValue).GetField("values", f).GetValue(dictionary))["mode"];
         }
 
         private BrowserForm Open(string url)
@@ -154,6 +172,34 @@ namespace weldaTix.Tests
         }
 
         [Fact]
+        public void SavePageWritesTheTabInFrontAndTheCaptionFollowsIt()
+        {
+            var faq = Open("iptb://faq");
+            Open("iptb://error");
+            w.Ui(() => faq.Pane.ActiveContent = faq);                 // what a click on its tab does
+            Assert.EndsWith(" - FAQ", w.Ui(() => w.Form.Text));
+
+            string file = Path.Combine(Path.GetTempPath(), "weldaTix-saved.Html");
+            File.Delete(file);
+            w.Form.BeginInvoke(new Action(() => w.Form.savePageToolStripMenuItem_Click(null, null)));
+            Form dialog = null;
+            for (int i = 0; i < 100 && dialog == null; i++)
+            {
+                Thread.Sleep(100);
+                dialog = w.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Save As"));
+            }
+            Assert.NotNull(dialog);
+            w.Ui(() =>
+            {
+                dialog.Controls.OfType<ComboBox>().Single(c => c.Text == "").Text = file;     // Mono's dialog: the file name box
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+            });
+            for (int i = 0; i < 100 && !File.Exists(file); i++) { w.Ui(() => Application.DoEvents()); Thread.Sleep(50); }
+            Assert.Equal(Source(faq), File.ReadAllText(file));
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ThemesAndSkinsApply()
         {
             foreach (string theme in new[] { "Blue", "Green", "Red", "Dark", "None" })
@@ -161,6 +207,7 @@ namespace weldaTix.Tests
                 var bag = w.Ui(() => w.Form.ApplyTheme(theme));
                 Assert.Equal(theme, Config.Theme);
                 Assert.Equal(theme == "None", bag == null);
+                Assert.Equal(theme == "None", !(ToolStripManager.Renderer is CustomMenuRenderer));
             }
             foreach (string skin in new[] { "Blue", "Green", "Red", "Dark", "None" })
             {
@@ -176,13 +223,15 @@ namespace weldaTix.Tests
         {
             Settings.WipeSection("Bookmarks");
             var tab = Open("iptb://blank");
-            Navigate(tab, "http://127.0.0.1:9/page");
+            Navigate(tab, "http://127.0.0.1:9/page?q=1");
             w.Ui(() => Handler(tab, "tsbFav_DropDownOpening"));
             w.Ui(() => Field<ToolStripDropDownButton>(tab, "tsbFav").DropDownItems["add"].PerformClick());
             w.Ui(() => w.Form.OpenBookmarkTab());
             var panel = w.Ui(() => w.Form.BookmarkWindow);
             var list = panel.lvFavs2.IListView;
-            Assert.Equal("http://127.0.0.1:9/page", w.Ui(() => list.Items[0].SubItems[1].Text));
+            Assert.Equal("http://127.0.0.1:9/page?q=1", w.Ui(() => list.Items[0].SubItems[1].Text));
+            // the title (here the address) holds "=", which is cleaned from the key
+            Assert.Equal("http://127.0.0.1:9/page?q=1", Settings.StringValue("Bookmarks", "http://127.0.0.1:9/page?q-1", ""));
 
             string file = Path.Combine(Path.GetTempPath(), "Bookmarks");
             File.WriteAllText(file, "{\"roots\":{\"bookmark_bar\":{\"children\":[{\"type\":\"url\",\"name\":\"Imported\",\"url\":\"http://127.0.0.1/i\"},{\"type\":\"folder\",\"children\":[{\"type\":\"url\",\"name\":\"Deep\",\"url\":\"http://127.0.0.1/d\"}]}]}}}");

@@ -111,8 +111,8 @@ namespace weldaTix {
             }
 
             try {
-                if (DockPanel.ActiveDocument != null && DockPanel.ActiveDocument.DockHandler.Form.GetType() == typeof(BrowserForm))
-                    ((BrowserForm) DockPanel.ActiveDocument.DockHandler.Form).webBrowser.LoadUrl(selectedItems[0].SubItems[1].Text);
+                if (Program.MainForm.FrontDocument != null && Program.MainForm.FrontDocument.DockHandler.Form.GetType() == typeof(BrowserForm))
+                    ((BrowserForm) Program.MainForm.FrontDocument.DockHandler.Form).webBrowser.LoadUrl(selectedItems[0].SubItems[1].Text);
             } catch { Program.MainForm.OpenBrowserTab(selectedItems[0].SubItems[1].Text); }
         }
 

@@ -277,7 +277,7 @@ namespace weldaTix
                 CfxRequestContext requestContext = CfxRequestContext.GetGlobalContext();
                 string error = string.Empty;
                 CfxDictionaryValue value = CfxDictionaryValue.Create();
-                if (Config.Location == 10 || ListExtender.WildcardMatch(Program.WhiteList, e.Frame.Url))
+                if (Config.Location == 10 || ListExtender.WildcardMatch(Program.WhiteList, e.Request.Url))
                 {
                     value.SetString("mode", "system");
                     value.SetString("server", "");
@@ -449,7 +449,7 @@ namespace weldaTix
                     else if (key == Keys.R) Program.MainForm.SetZoom(2);
                     else if (key == Keys.F) webBrowser.FindToolbar.Visible = !webBrowser.FindToolbar.Visible;
                     else if (key == Keys.B) Program.MainForm.OpenBookmarkTab();
-                    else if (key == Keys.L) Settings.WriteValue("Bookmarks", Text, webBrowser.Url);
+                    else if (key == Keys.L) Settings.WriteValue("Bookmarks", Text.Replace("=", "-"), webBrowser.Url);
                     else if (key == Keys.D) Program.MainForm.OpenDownloadsTab();
                     else if (key == Keys.Left && webBrowser.CanGoBack) webBrowser.GoBack();
                     else if (key == Keys.Right && webBrowser.CanGoForward) webBrowser.GoForward();
@@ -1047,7 +1047,7 @@ namespace weldaTix
             string key = ((ToolStripItem)sender).Name;
             if (key == "add")
             {
-                Settings.WriteValue("Bookmarks", this.Text, webBrowser.Url);
+                Settings.WriteValue("Bookmarks", this.Text.Replace("=", "-"), webBrowser.Url);
                 try
                 {
                     if (Program.MainForm.BookmarkWindow != null)

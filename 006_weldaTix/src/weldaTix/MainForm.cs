@@ -60,6 +60,9 @@ namespace weldaTix
 
             dockPanel.DefaultFloatWindowSize = Config.DownloadWinSize.Size;
             dockPanel.ActiveDocumentChanged += OnDockPanelActiveDocumentChanged;
+            // Under Mono ActiveDocumentChanged does not follow the tabs; a tab that comes to the
+            // front shows its form, so the caption and menus are refreshed then too.
+            dockPanel.ContentAdded += (s, e) => e.Content.DockHandler.Form.VisibleChanged += OnDockPanelActiveDocumentChanged;
 
             // The designer turns ShowShortcutKeys off for these items, so the shortcut is written
             // into the label by hand. Update it here if a shortcut changes.
@@ -204,10 +207,10 @@ namespace weldaTix
         private void OnDockPanelActiveDocumentChanged(object sender, EventArgs e)
         {
             bool isBrowserForm = false;
-            if (dockPanel.ActiveDocument != null && dockPanel.ActiveDocument.GetType() == typeof(BrowserForm))
+            if (FrontDocument != null && FrontDocument.GetType() == typeof(BrowserForm))
             {
                 isBrowserForm = true;
-                BrowserForm browserForm = (BrowserForm)dockPanel.ActiveDocument;
+                BrowserForm browserForm = (BrowserForm)FrontDocument;
                 Text = string.Format("{0} - {1}", Application.ProductName, browserForm.Text);
                 browserForm.Focus();
             }
@@ -265,6 +268,15 @@ namespace weldaTix
     #region Methods
     public partial class MainForm : Form
     {
+        /// <summary>
+        /// The document whose tab is in front. Under Mono the dock panel's ActiveDocument does not
+        /// follow a tab that is clicked or brought to the front; the document pane's active content does.
+        /// </summary>
+        internal IDockContent FrontDocument
+        {
+            get { return dockPanel.ActiveDocumentPane == null ? null : dockPanel.ActiveDocumentPane.ActiveContent; }
+        }
+
         internal void OpenEmptyBrowserTab()
         {
             BrowserForm browserForm = new BrowserForm("iptb://blank");
@@ -591,7 +603,7 @@ namespace weldaTix
         {
             bool HtmlVis = true;
             // Saving stays enabled unless the active document is a non-browser panel.
-            if (dockPanel.ActiveDocument != null && dockPanel.ActiveDocument.DockHandler.Form.GetType() != typeof(BrowserForm))
+            if (FrontDocument != null && FrontDocument.DockHandler.Form.GetType() != typeof(BrowserForm))
                 HtmlVis = false;
 
             savePageToolStripMenuItem.Enabled = HtmlVis;
@@ -627,7 +639,7 @@ namespace weldaTix
                         SafeIO.WriteAllTextSafely(dlg.FileName, b.String);
                     };
 
-                    ((BrowserForm)dockPanel.ActiveDocument.DockHandler.Form).webBrowser.Browser.MainFrame.GetSource(svisit);
+                    ((BrowserForm)FrontDocument.DockHandler.Form).webBrowser.Browser.MainFrame.GetSource(svisit);
                 }
             }
         }
@@ -748,9 +760,9 @@ namespace weldaTix
 
         private void holderToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (dockPanel.ActiveDocument != null && dockPanel.ActiveDocument.DockHandler.Form.GetType() == typeof(BrowserForm))
+            if (FrontDocument != null && FrontDocument.DockHandler.Form.GetType() == typeof(BrowserForm))
             {
-                BrowserForm child = (BrowserForm)dockPanel.ActiveDocument.DockHandler.Form;
+                BrowserForm child = (BrowserForm)FrontDocument.DockHandler.Form;
                 ControlInvoker.InvokeOnUiThreadIfRequired(child, () => child.webBrowser.FindToolbar.Visible = !child.webBrowser.FindToolbar.Visible);
             }
         }
@@ -1032,17 +1044,17 @@ namespace weldaTix
 
         private void closeTabToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (dockPanel.ActiveDocument != null)
-                dockPanel.ActiveDocument.DockHandler.Close();
+            if (FrontDocument != null)
+                FrontDocument.DockHandler.Close();
         }
 
         private void closeOtherTabsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (dockPanel.ActiveDocument != null)
+            if (FrontDocument != null)
             {
                 IEnumerable<BrowserForm> formList = dockPanel.Contents
                     .Where<IDockContent>((IDockContent content) => content is BrowserForm)
-                    .Where<IDockContent>((IDockContent content) => content != dockPanel.ActiveDocument)
+                    .Where<IDockContent>((IDockContent content) => content != FrontDocument)
                     .Select<IDockContent, BrowserForm>((IDockContent content) => content as BrowserForm);
                 // Materialised before closing, since closing changes dockPanel.Contents. The
                 // active document is left open.
@@ -1056,7 +1068,7 @@ namespace weldaTix
         {
             try
             {
-                closeTabToolStripMenuItem.Enabled = dockPanel.ActiveDocument != null;
+                closeTabToolStripMenuItem.Enabled = FrontDocument != null;
                 IEnumerable<BrowserForm> formList = dockPanel.Contents
                     .Where<IDockContent>((IDockContent content) => content is BrowserForm)
                     .Select<IDockContent, BrowserForm>((IDockContent content) => content as BrowserForm);
@@ -1074,8 +1086,8 @@ namespace weldaTix
         {
             // Clicking the progress bar stops loading in every tab.
             foreach (BrowserForm bForm in dockPanel.Contents.OfType<BrowserForm>()) bForm.webBrowser.Browser.StopLoad();
-            if (dockPanel.ActiveDocument != null && dockPanel.ActiveDocument.DockHandler.Form.GetType() == typeof(BrowserForm)) 
-                ((BrowserForm)dockPanel.ActiveDocument.DockHandler.Form).webBrowser.Browser.StopLoad();
+            if (FrontDocument != null && FrontDocument.DockHandler.Form.GetType() == typeof(BrowserForm)) 
+                ((BrowserForm)FrontDocument.DockHandler.Form).webBrowser.Browser.StopLoad();
         }
         #endregion
 

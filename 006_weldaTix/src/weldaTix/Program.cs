@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Chromium;
 using Chromium.WebBrowser;
 using Chromium.WebBrowser.Event;
 
@@ -27,11 +28,22 @@ namespace weldaTix
             Application.SetCompatibleTextRenderingDefault(false);
             WhiteList = SafeIO.ReadAllLinesAsArraySafely(Macros.FilePaths.ProxyWhiteList);
 
-            // The switches Options writes ("requires browser restart") are read once, here.
             ChromiumWebBrowser.OnBeforeCfxInitialize += OnBeforeCfxInitialize;
             ChromiumWebBrowser.OnBeforeCommandLineProcessing += OnBeforeCommandLineProcessing;
             ChromiumWebBrowser.OnRegisterCustomSchemes += e => e.Registrar.AddCustomScheme("iptb", false, false, false);
             ChromiumWebBrowser.Initialize();
+
+            // The options Options writes ("requires browser restart") are read once, here, as the
+            // settings of every browser created from now on.
+            CfxBrowserSettings settings = ChromiumWebBrowser.DefaultBrowserSettings;
+            settings.Javascript = Config.Javascript.ToCfxState();
+            settings.Plugins = Config.Plugins.ToCfxState();
+            settings.Webgl = Config.Webgl.ToCfxState();
+            settings.LocalStorage = Config.LocalStorage.ToCfxState();
+            settings.Databases = Config.Databases.ToCfxState();
+            settings.ApplicationCache = Config.ApplicationCache.ToCfxState();
+            settings.JavascriptOpenWindows = Config.JsWinControl.ToCfxState();
+            if (Config.OverrideFont) settings.DefaultFontSize = Config.FontSize;
 
             MainForm = new MainForm();
             Application.Run(MainForm);
@@ -48,13 +60,6 @@ namespace weldaTix
 
         static void OnBeforeCommandLineProcessing(Chromium.Event.CfxOnBeforeCommandLineProcessingEventArgs e)
         {
-            if (!Config.Plugins) e.CommandLine.AppendSwitch("disable-plugins");
-            if (!Config.Javascript) e.CommandLine.AppendSwitch("disable-javascript");
-            if (!Config.Webgl) e.CommandLine.AppendSwitch("disable-webgl");
-            if (!Config.LocalStorage) e.CommandLine.AppendSwitch("disable-local-storage");
-            if (!Config.Databases) e.CommandLine.AppendSwitch("disable-databases");
-            if (!Config.ApplicationCache) e.CommandLine.AppendSwitch("disable-application-cache");
-            if (!Config.JsWinControl) e.CommandLine.AppendSwitch("disable-javascript-open-windows");
             e.CommandLine.AppendSwitchWithValue("disk-cache-size", ((long)Config.CacheSize * 1024 * 1024).ToString());
         }
 

@@ -214,9 +214,9 @@ namespace weldaTix
             m_DockPanel.Theme.Skin.DockPaneStripSkin = m_DockPaneStripSkin;
             m_DockPanel.ForeColor = System.Drawing.SystemColors.ControlText;
             // DockPanelSuite 3.1.1 has no SkinStyle; the skins restored above are the default look.
-            // Setting RenderMode to Professional replaces the CustomMenuRenderer installed by
-            // Internal_Apply.
-            ToolStripManager.RenderMode = ToolStripManagerRenderMode.Professional;
+            // A professional renderer replaces the CustomMenuRenderer installed by Internal_Apply
+            // (under Mono setting RenderMode alone keeps the custom one).
+            ToolStripManager.Renderer = new ToolStripProfessionalRenderer();
             m_DockPanel.Invalidate(true);
             // ColorBag is cleared before the child windows' UpdateTheme runs, so it is already
             // null during those calls.
