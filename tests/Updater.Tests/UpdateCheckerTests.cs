@@ -20,7 +20,10 @@ namespace Updater.Tests
             {
                 if (installed != null) File.WriteAllText(box[ManifestName], installed);
                 if (latest != null) server.Put("/repo/" + ManifestName, latest);
-                return box.Run(40000, "UpdateCheckerExample.exe", server.Url + "repo/", "App");
+                var example = box.Start("UpdateCheckerExample.exe", server.Url + "repo/", "App");
+                var output = example.StandardOutput.ReadToEndAsync();
+                Assert.True(example.WaitForExit(40000) && example.ExitCode == 0, "the example hung or failed");
+                return output.Result;
             }
         }
 
@@ -40,12 +43,13 @@ namespace Updater.Tests
         }
 
         [Fact]
-        public void CheckForUpdate_DownloadFailure_ReportsErrorAndNothing()
+        public void CheckForUpdate_DownloadFailureOrMalformedManifest_ReportsErrorAndNothing()
         {
             string output = Check(Manifest("1.0.0"), null);
 
             Assert.Contains("status ErrorLog: " + StringLookup.Get(-1288974035), output);
             Assert.Contains("result: Nothing", output);
+            Assert.Contains("result: Nothing", Check(Manifest("1.0.0"), "not json"));
         }
 
         [Fact]
