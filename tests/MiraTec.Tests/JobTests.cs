@@ -118,7 +118,12 @@ namespace MiraTec.Tests
 				Assert.Contains(Host.Server.Got("GET", "/hit.xiti"), r => r.Query == "?s=1&p=shelf");
 				Assert.Equal(new[] { "http://logs1412.xiti.com/hit.xiti?s=1&p=fail" }, Host.Db.stats.loadStats().Select(s => s.url));
 			}
-			finally { WebRequest.DefaultWebProxy = proxy; }
+			finally
+			{
+				// The hit left queued would otherwise be retried against the outside host.
+				foreach (var stat in Host.Db.stats.loadStats()) Host.Db.stats.deleteStat(stat.rowId);
+				WebRequest.DefaultWebProxy = proxy;
+			}
 		}
 
 		[Fact]
