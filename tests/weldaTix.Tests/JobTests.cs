@@ -114,18 +114,29 @@ namespace weldaTix.Tests
             Config.Location = 8;
             w.Ui(() => tab.UpdateProxy(VpnMode.BSEC, "proxy.test:443", "", ""));
             Navigate(tab, "http://site.example/");
-            Assert.Equal("fixed_servers", ProxyMode());
+            Assert.Equal("fixed_servers", ProxyMode("fixed_servers"));
             Navigate(tab, "http://127.0.0.1:9/one");
-            Assert.Equal("system", ProxyMode());
+            Assert.Equal("system", ProxyMode("system"));
         }
 
-        /// <summary>The "mode" of the proxy preference the program last set on the global request context.</summary>
-        private static string ProxyMode()
+        /// <summary>
+        /// The "mode" of the proxy preference the program last set on the global request context, once it is the
+        /// expected one or after 5 s (the navigation may still be on its way).
+        /// </summary>
+        private string ProxyMode(string expected)
         {
             const BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
             var preferences = (Dictionary<string, CfxValue>)typeof(CfxRequestContext).GetField("preferences", f).GetValue(CfxRequestContext.GetGlobalContext());
-            object dictionary = typeof(CfxValue).GetField("dictionary", f).GetValue(preferences["proxy"]);
-            return ((Dictionary<string, string>)typeof(CfxDictionaryValue).GetField("values", f).GetValue(dictionary))["mode"];
+            string mode = null;
+            for (int i = 0; i < 100 && mode != expected; i++)
+            {
+                w.Ui(() => Application.DoEvents());
+                object dictionary;
+                lock (preferences) dictionary = typeof(CfxValue).GetField("dictionary", f).GetValue(preferences["proxy"]);
+                mode = ((Dictionary<string, string>)typeof(CfxDictionaryValue).GetField("values", f).GetValue(dictionary))["mode"];
+                if (mode != expected) Thread.Sleep(50);
+            }
+            return mode;
         }
 
         private BrowserForm Open(string url)
