@@ -110,33 +110,27 @@ namespace weldaTix.Tests
             Assert.Equal("http://127.0.0.1:9/two", w.Ui(() => tab.webBrowser.Url.ToString()));
             Assert.Contains("http://127.0.0.1:9/one", Settings.LoadKeys("History").Select(k => Settings.StringValue("History", k, "")));
 
-            // The proxy is chosen for the address being opened: the white list (local addresses) bypasses it.
+            // The proxy is chosen for the address being opened: the white list (local addresses) bypasses it. The
+            // preference is global, so it is read right after the program set it for this tab's navigation.
+            var modes = new Dictionary<string, string>();
+            w.Ui(() => tab.webBrowser.RequestHandler.OnBeforeBrowse += (s, e) => modes[e.Request.Url] = ProxyMode());
             Config.Location = 8;
             w.Ui(() => tab.UpdateProxy(VpnMode.BSEC, "proxy.test:443", "", ""));
             Navigate(tab, "http://site.example/");
-            Assert.Equal("fixed_servers", ProxyMode("fixed_servers"));
             Navigate(tab, "http://127.0.0.1:9/one");
-            Assert.Equal("system", ProxyMode("system"));
+            for (int i = 0; i < 100 && w.Ui(() => modes.Count) < 3; i++) { w.Ui(() => Application.DoEvents()); Thread.Sleep(50); }
+            var chosen = w.Ui(() => new Dictionary<string, string>(modes));
+            Assert.Equal("fixed_servers", chosen["http://site.example/"]);
+            Assert.Equal("system", chosen["http://127.0.0.1:9/one"]);
         }
 
-        /// <summary>
-        /// The "mode" of the proxy preference the program last set on the global request context, once it is the
-        /// expected one or after 5 s (the navigation may still be on its way).
-        /// </summary>
-        private string ProxyMode(string expected)
+        /// <summary>The "mode" of the proxy preference the program last set on the global request context.</summary>
+        private static string ProxyMode()
         {
             const BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
             var preferences = (Dictionary<string, CfxValue>)typeof(CfxRequestContext).GetField("preferences", f).GetValue(CfxRequestContext.GetGlobalContext());
-            string mode = null;
-            for (int i = 0; i < 100 && mode != expected; i++)
-            {
-                w.Ui(() => Application.DoEvents());
-                object dictionary;
-                lock (preferences) dictionary = typeof(CfxValue).GetField("dictionary", f).GetValue(preferences["proxy"]);
-                mode = ((Dictionary<string, string>)typeof(CfxDictionaryValue).GetField("values", f).GetValue(dictionary))["mode"];
-                if (mode != expected) Thread.Sleep(50);
-            }
-            return mode;
+            object dictionary = typeof(CfxValue).GetField("dictionary", f).GetValue(preferences["proxy"]);
+            return ((Dictionary<string, string>)typeof(CfxDictionaryValue).GetField("values", f).GetValue(dictionary))["mode"];
         }
 
         private BrowserForm Open(string url)
