@@ -12,7 +12,7 @@ namespace ClearCache
         {
             Thread.Sleep(2000);
 
-            bool isProcessRunning = Process.GetProcesses().All(process => process.ProcessName != "WebRaptor");
+            bool isProcessRunning = Process.GetProcessesByName("WebRaptor").Length == 0;
             if (!isProcessRunning)
                 return;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 public class ClearCacheTests
@@ -22,7 +23,12 @@ public class ClearCacheTests
     [Fact]
     public void DeletesTheCacheWhenTheBrowserIsNotRunning()
     {
-        Assert.False(Directory.Exists(RunMainOnTemporaryHome()));
+        // Short-lived processes end while the program looks through the running ones, as on a busy machine.
+        bool done = false;
+        var churn = new Thread(() => { while (!done) { Process.Start("/bin/sleep", "0.02").Dispose(); Thread.Sleep(5); } });
+        churn.Start();
+        try { Assert.False(Directory.Exists(RunMainOnTemporaryHome())); }
+        finally { done = true; churn.Join(); }
     }
 
     [Fact]
