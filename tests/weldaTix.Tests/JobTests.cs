@@ -115,7 +115,8 @@ namespace weldaTix.Tests
             var modes = new Dictionary<string, string>();
             w.Ui(() => tab.webBrowser.RequestHandler.OnBeforeBrowse += (s, e) => modes[e.Request.Url] = ProxyMode());
             Config.Location = 8;
-            w.Ui(() => tab.UpdateProxy(VpnMode.BSEC, "proxy.test:443", "", ""));
+            w.Ui(() => tab.UpdateProxy(VpnMode.BSEC, "proxy.test:443", "", ""));   // reloads the page
+            Settle();
             Navigate(tab, "http://site.example/");
             Navigate(tab, "http://127.0.0.1:9/one");
             for (int i = 0; i < 100 && w.Ui(() => modes.Count) < 3; i++) { w.Ui(() => Application.DoEvents()); Thread.Sleep(50); }
