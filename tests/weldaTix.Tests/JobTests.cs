@@ -26,6 +26,8 @@ namespace weldaTix.Tests
             RuleTests.CreateCoreFolder();
             Settings.WriteValue("LastKnownVersion", null);
             Settings.WriteValue("Theme", "Blue");
+            // The skin test changes the frame, and so the saved window size: each run starts from the default size.
+            foreach (string key in new[] { "Width", "Height", "X", "Y" }) Settings.WriteValue(key, null);
             if (Program.WhiteList.Count == 0) Program.WhiteList.AddRange(File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Core", "Resources", "ib_pbl.dat")));
             var ready = new ManualResetEvent(false);
             MainForm form = null;
