@@ -56,20 +56,29 @@ namespace MiraTec.Download
 
         private void GetResponseCallback(IAsyncResult asynchronousResult)
         {
+            HttpWebResponse response = null;
+            Stream responseStream = null;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
 
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
 
-                // Only the first response's length is kept; a later ranged response reports only
-                // the remainder and would be wrong as a total.
-                if (this.downloadFileSize == -1 && response.ContentLength > 0)
+                // A full (non-partial) response restarts the file from the beginning.
+                if (response.StatusCode == HttpStatusCode.OK && this.downloadFileStream.Length > 0)
                 {
-                    this.downloadFileSize = response.ContentLength;
+                    this.downloadFileStream.Close();
+                    this.downloadFileStream = new FileStream(this.downloadFilePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 }
 
-                Stream responseStream = response.GetResponseStream();
+                // Only the first response's length is kept; a ranged response reports only the
+                // remainder, so the bytes already in the file are added.
+                if (this.downloadFileSize == -1 && response.ContentLength > 0)
+                {
+                    this.downloadFileSize = this.downloadFileStream.Length + response.ContentLength;
+                }
+
+                responseStream = response.GetResponseStream();
 
                 int count;
                 byte[] buffer = new byte[bufferSize];
@@ -124,6 +133,14 @@ namespace MiraTec.Download
             }
             finally
             {
+                if (responseStream != null)
+                {
+                    responseStream.Close();
+                }
+                if (response != null)
+                {
+                    response.Close();
+                }
                 long state1 = this.downloadFileStream.Length;
                 this.downloadFileStream.Close();
                 // Success means exactly the expected byte count. A total that was never learned
@@ -162,6 +179,13 @@ namespace MiraTec.Download
         private void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
             timer.Stop();
+            if (cancelled)
+            {
+                Trace.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]") + " Book download cancelled : " + this.downloadUrl);
+                error = false;
+                DownloadCompleteEventHandler(this, EventArgs.Empty);
+                return;
+            }
             DownloadFile();
         }
 
