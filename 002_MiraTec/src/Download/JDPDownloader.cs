@@ -79,11 +79,20 @@ namespace MiraTec.Download
         {
             this.worker = null;
 
-            // Unlike the importer, extraction errors (e.Error) are not checked here; only
-            // cancellation stops the chain.
+            // Cancellation stops the chain; extraction errors (e.Error) restart the download
+            // like a download error.
             if (this.canceled)
             {
                 delete();
+                return;
+            }
+
+            if (e.Error != null)
+            {
+                Trace.WriteLine("JDP extract error : " + this.book.url_local_cache);
+                this.book.url_local_cache = null;
+                this.downloadManager.bookDownloaders.Remove(this);
+                this.downloadManager.startBookDownload(this.book);
                 return;
             }
 
@@ -103,6 +112,7 @@ namespace MiraTec.Download
                 Trace.WriteLine("JDP download error : different id ! JDP id = '" + package.id + "' book id ='" + this.book.id + "'");
                 //jdp has a bad url in db, we clean values and try again
                 this.book.url_local_cache = null;
+                this.downloadManager.bookDownloaders.Remove(this);
                 this.downloadManager.startBookDownload(this.book);
                 return;
             }
@@ -117,6 +127,7 @@ namespace MiraTec.Download
                 Trace.WriteLine("JDP download error : invalid epub path '" + package.epub + "'");
                 //jdp has bad content, we clean values and try again
                 this.book.url_local_cache = null;
+                this.downloadManager.bookDownloaders.Remove(this);
                 this.downloadManager.startBookDownload(this.book);
                 return;
             }
