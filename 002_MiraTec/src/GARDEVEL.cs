@@ -90,7 +90,7 @@ namespace MiraTec
 			{
 				string text2 = commandLineArgs[1];
 				int value = 3 + text2.IndexOf("://");
-				if (value > 2)
+				if (value > 2 && text2.IndexOf("/", value) >= 0)
 				{
 					text2 = text2.Substring(value, text2.Length - value);
 					string name = text2.Substring(0, text2.IndexOf("/"));
@@ -206,8 +206,8 @@ namespace MiraTec
 		}
 		private void OnResourceLoadComplete(object sender, CfxOnResourceLoadCompleteEventArgs e)
 		{
-			// Only localhost requests are looked up here.
-			if (e.Request.Url.Contains("http://localhost"))
+			// Only localhost and statistics requests are looked up here.
+			if (e.Request.Url.Contains("http://localhost") || e.Request.Url.Contains("/logs1412.xiti.com"))
 			{
 				if (this.resourceHandlers.ContainsKey(e.Request.Identifier))
 				{
