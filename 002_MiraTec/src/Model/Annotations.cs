@@ -547,7 +547,7 @@ namespace MiraTec.Model
                         {
                             string sourceFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(sourceUsersDataRootFolder), reader.GetString(0));
                             string targetFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(targetUsersDataRootFolder), reader.GetString(0));
-                            if (sourceFilepath == null || targetFilepath == null)
+                            if (sourceFilepath == null || targetFilepath == null || !File.Exists(sourceFilepath))
                             {
                                 continue;
                             }
@@ -616,13 +616,13 @@ namespace MiraTec.Model
         /// <summary>
         /// The next name is one past the largest stored name, then advanced past any file already
         /// on disk. For example, a MAX of "7.mp3" gives 8, and if 8.mp3 exists the result is 9.mp3.
-        /// MAX compares text, so "9.mp3" sorts above "10.mp3".
+        /// MAX compares the leading number, so "10.mp3" sorts above "9.mp3".
         /// </summary>
         private string GetNewAudioFilename(SQLiteConnection connection, string dbNamePrefix, string usersRootDataFolder)
         {
             // Max
             int number = 1;
-            using (SQLiteCommand command = new SQLiteCommand("SELECT MAX(" + ANNOTATION_FILENAME + ") " +
+            using (SQLiteCommand command = new SQLiteCommand("SELECT MAX(CAST(" + ANNOTATION_FILENAME + " AS INTEGER)) " +
                                                              "FROM " + dbNamePrefix + TABLE_ANNOTATIONS, connection))
             {
                 using (SQLiteDataReader reader = command.ExecuteReader())
@@ -632,10 +632,9 @@ namespace MiraTec.Model
                         object obj = reader.GetValue(0);
                         if (obj != DBNull.Value && obj != null)
                         {
-                            string filename = reader.GetString(0);
-                            // This strips the 4-character ".mp3" suffix. A stored name that is not
-                            // a number followed by four characters makes Int32.Parse throw.
-                            number = 1 + Int32.Parse(filename.Substring(0, filename.Length - 4));
+                            // CAST keeps the leading number of each stored name, so the maximum is
+                            // compared as a number.
+                            number = 1 + Convert.ToInt32(obj);
                         }
                     }
                 }
@@ -696,7 +695,17 @@ namespace MiraTec.Model
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(filepath));
                 
-                var destStream = new Mp3Writer(new FileStream(filepath, FileMode.Create), srcStream.Format);
+                var fileStream = new FileStream(filepath, FileMode.Create);
+                Mp3Writer destStream;
+                try
+                {
+                    destStream = new Mp3Writer(fileStream, srcStream.Format);
+                }
+                catch
+                {
+                    fileStream.Close();
+                    throw;
+                }
                 try
                 {
                 
