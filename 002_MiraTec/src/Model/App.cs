@@ -136,7 +136,11 @@ namespace MiraTec.Model
             // data.
             if (v > previousVersion)
             {
-                WriteValue(KEY_VERSION, v.ToString());
+                int sharedVersion;
+                if (!int.TryParse(ReadValue(KEY_VERSION), out sharedVersion) || v > sharedVersion)
+                {
+                    WriteValue(KEY_VERSION, v.ToString());
+                }
                 if (Properties.Settings.Default.ModeStandalone && !PathHelper.IsStandaloneRunningOnReadOnlyPart())
                 {
                     WriteValue(KEY_STANDALONE_VERSION, v.ToString());
