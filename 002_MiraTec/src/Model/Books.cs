@@ -200,8 +200,8 @@ namespace MiraTec.Model
         private void readBookInfos(SQLiteDataReader reader, BookVO book)
         {
             book.title = reader[BOOK_TITLE] as string;
-            // book_public is assumed non-null here; a NULL would fail the cast.
-            book.@public = (long)reader[BOOK_PUBLIC] == 1;
+            // book_public is NULL for imported rows, so NULL reads as false.
+            book.@public = (reader[BOOK_PUBLIC] as long?) == 1;
             // book_teacher_edition stays NULL until the book is downloaded, so NULL reads as
             // false.
             if(reader[BOOK_TEACHER_EDITION] != DBNull.Value) {
