@@ -41,9 +41,8 @@ namespace MiraTec.Model
 
         public void saveBookMetaDatas(BookVO book)
         {
-            // Only the Keys collection is checked, so a null metadatas dictionary still throws
-            // here rather than returning.
-            if (book.metadatas.Keys == null)
+            // A null metadatas dictionary means there is nothing to save, so return quietly.
+            if (book.metadatas == null)
             {
                 return;
             }
