@@ -720,6 +720,10 @@ namespace MiraTec.Model
                             if (testvalue != DBNull.Value && testvalue != null && testvalue2 != DBNull.Value && testvalue2 != null && IsBareFileName(reader.GetString(0)))
                             {
                                 string source = Path.Combine(PathHelper.GetUsersDataFolder(sourceUsersDataRootFolder), reader.GetString(0));
+                                if (!File.Exists(source))
+                                {
+                                    continue;
+                                }
                                 string target = Path.Combine(PathHelper.GetUsersDataFolder(targetUsersDataRootFolder), reader.GetString(0));
 
                                 Directory.CreateDirectory(Path.GetDirectoryName(target));
@@ -741,8 +745,8 @@ namespace MiraTec.Model
                                         updateCommand.ExecuteNonQuery();
                                     }
                                 }
-                                // File.Copy does not overwrite, and a missing source file throws
-                                // out of the whole copy.
+                                // File.Copy does not overwrite; a row whose source file is missing
+                                // was skipped above.
                                 File.Copy(source, target);
                             }
                         }
