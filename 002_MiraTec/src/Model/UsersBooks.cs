@@ -56,14 +56,14 @@ namespace MiraTec.Model
             // zero) is opened from below each threshold. A fresh database already gets every
             // column from CREATE TABLE above. The steps are independent, so one old database can
             // receive all three.
-            if (dbHelper.previousVersion > 0 && dbHelper.previousVersion < 3002000) {
-                sql = "ALTER TABLE " + TABLE_USERS_BOOKS + " ADD COLUMN " + BOOK_MODE_OFFLINE + " INTEGER DEFAULT 0";
-                dbHelper.ExecuteNonQuery(sql);
-            }
             if (dbHelper.previousVersion > 0 && dbHelper.previousVersion < 2001004) {
                 sql = "ALTER TABLE " + TABLE_USERS_BOOKS + " ADD COLUMN " + BOOK_NUMBER_COPY_USB_LIMIT + " INTEGER";
                 dbHelper.ExecuteNonQuery(sql);
                 sql = "ALTER TABLE " + TABLE_USERS_BOOKS + " ADD COLUMN " + BOOK_NUMBER_COPY_USB + " INTEGER DEFAULT 0";
+                dbHelper.ExecuteNonQuery(sql);
+            }
+            if (dbHelper.previousVersion > 0 && dbHelper.previousVersion < 3002000) {
+                sql = "ALTER TABLE " + TABLE_USERS_BOOKS + " ADD COLUMN " + BOOK_MODE_OFFLINE + " INTEGER DEFAULT 0";
                 dbHelper.ExecuteNonQuery(sql);
             }
 
@@ -445,7 +445,7 @@ namespace MiraTec.Model
             //Si données usager provenance DB courante (ou wsk);       copyUserData == DatabaseHelper.CopyUserData.FromOtherToDB
             if (copyUserData == DatabaseHelper.CopyUserData.FromOtherToDB) {
                 // With FromOtherToDB, the local row's last user data date, last open date and last
-                // open page are first overwritten from the attached copy. This runs before the row
+                // open page are first overwritten from the attached copy, when the copy holds a row. This runs before the row
                 // is pushed back, so the copy receives its own reading position again and not the
                 // local one.
                 sql +=  "UPDATE " + TABLE_USERS_BOOKS + " SET " + BOOK_LAST_USER_DATA_DATE + " = (SELECT " + BOOK_LAST_USER_DATA_DATE +
@@ -454,7 +454,8 @@ namespace MiraTec.Model
                         BOOK_LAST_OPEN_DATE + " FROM " + dbNamePrefix+TABLE_USERS_BOOKS + " WHERE " + USER_USERNAME + " = @username AND " +
                         BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_PAGE + " = (SELECT " + BOOK_LAST_OPEN_PAGE + " FROM " +
                         dbNamePrefix + TABLE_USERS_BOOKS + " WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId) WHERE " +  USER_USERNAME + " = @username"
-                        + " AND " + BOOK_ID + " = @bookId; ";
+                        + " AND " + BOOK_ID + " = @bookId AND EXISTS (SELECT 1 FROM " + dbNamePrefix + TABLE_USERS_BOOKS + " WHERE " +
+                        USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId); ";
             }
             // SELECT * feeds the attached table by column position. Both tables must therefore
             // have the same columns in the same order, or values land in the wrong columns. INSERT
