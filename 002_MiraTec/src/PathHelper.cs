@@ -202,15 +202,21 @@ namespace MiraTec {
         }
 
         /// <summary>
-        /// GetTempFileName creates an empty file with no extension, which is left in place; only
+        /// GetTempFileName creates an empty file with no extension, which is deleted again; only
         /// the path with the extension appended is returned.
         /// </summary>
         public static string GetUniqueTempFilePath(string extension) {
-            string tempPath = Path.GetTempFileName() + "." + extension;
+            string tempPath = GetTempBasePath() + "." + extension;
             while (File.Exists(tempPath)) {
-                tempPath = Path.GetTempFileName() + "." + extension;
+                tempPath = GetTempBasePath() + "." + extension;
             }
             return tempPath;
+        }
+
+        private static string GetTempBasePath() {
+            string basePath = Path.GetTempFileName();
+            File.Delete(basePath);
+            return basePath;
         }
 
     }
