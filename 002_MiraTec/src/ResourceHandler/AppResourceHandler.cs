@@ -55,8 +55,19 @@ namespace MiraTec.ResourceHandler
             // Lire le fichier s'il existe
             if (IsInsideFolder(appPath, path) && File.Exists(path))
             {
-                // Unlike the e-book handler, an open failure here is not caught.
-                fileStream = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                // Like the e-book handler, an open failure leaves the stream null and yields a 404.
+                try
+                {
+                    fileStream = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                }
+                catch (IOException)
+                {
+                    fileStream = null;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    fileStream = null;
+                }
             }            
             e.SetReturnValue(true);
             e.Callback.Continue();
