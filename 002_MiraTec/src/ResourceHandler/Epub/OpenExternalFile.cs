@@ -50,43 +50,51 @@ namespace MiraTec.ResourceHandler.Epub
 
 			// Open file source
 			this.fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+			this.stream = null;
+			string tempFile;
 
-			// manage crypted resource
-			if (OPF.Instance.isCrypted(path))
+			try
 			{
-				this.stream = new MemoryStream(Crypto.GetCryptoFileStream(this.fileStream, OPF.Instance.fileKey));
-			}
-			else
-			{
-				this.stream = this.fileStream;
-			}
-			
-			// Compute temporary file name
-			string tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(path));
-			int i = 1;
-			while (File.Exists(tempFile))
-			{
-				tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(path) + "_" + i + Path.GetExtension(path));
-				i++;
-			}
-
-			Trace.WriteLine("Uncryptring file in : " + tempFile);
-			// Fils file destination
-			using (var destStream = new BinaryWriter(File.Open(tempFile, FileMode.Create)))
-			{
-				byte[] buffer = new byte[128*1024];	// 128 Ko
-				int bytesRead;
-
-				while ((bytesRead = this.stream.Read(buffer, 0, buffer.Length)) > 0)
+				// manage crypted resource
+				if (OPF.Instance.isCrypted(path))
 				{
-					destStream.Write(buffer, 0, bytesRead);
+					this.stream = new MemoryStream(Crypto.GetCryptoFileStream(this.fileStream, OPF.Instance.fileKey));
+				}
+				else
+				{
+					this.stream = this.fileStream;
+				}
+				
+				// Compute temporary file name
+				tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(path));
+				int i = 1;
+				while (File.Exists(tempFile))
+				{
+					tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(path) + "_" + i + Path.GetExtension(path));
+					i++;
+				}
+
+				Trace.WriteLine("Uncryptring file in : " + tempFile);
+				// Fils file destination
+				using (var destStream = new BinaryWriter(File.Open(tempFile, FileMode.Create)))
+				{
+					byte[] buffer = new byte[128*1024];	// 128 Ko
+					int bytesRead;
+
+					while ((bytesRead = this.stream.Read(buffer, 0, buffer.Length)) > 0)
+					{
+						destStream.Write(buffer, 0, bytesRead);
+					}
 				}
 			}
-
-			// Close stream
-			if(this.fileStream != this.stream)
-				this.fileStream.Close();
-			this.stream.Close();
+			finally
+			{
+				// Close stream
+				if(this.fileStream != this.stream)
+					this.fileStream.Close();
+				if (this.stream != null)
+					this.stream.Close();
+			}
 
 			// Open file in extern software
 			try
