@@ -50,12 +50,18 @@ namespace MiraTec.ResourceHandler
             }
 
             // Enlever les paramètres de l'url s'il y en a
-            int indexOfParam = path.LastIndexOf("?");
-            // The last "?" is used, so a "?" inside the query string leaves part of it in the
-            // path.
+            int indexOfParam = path.IndexOf("?");
+            // The first "?" is used, so a "?" inside the query string is removed along with the
+            // rest of it.
             if (indexOfParam > 1)
             {
                 path = path.Remove(indexOfParam, path.Length - indexOfParam);
+            }
+
+            // Decode the percent-encoded URL part into a file path
+            if (path.Length >= rootFolder.Length)
+            {
+                path = rootFolder + Uri.UnescapeDataString(path.Substring(rootFolder.Length));
             }
 
             // Lire le fichier s'il existe
