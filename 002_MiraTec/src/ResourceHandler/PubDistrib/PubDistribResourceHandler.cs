@@ -34,6 +34,7 @@ namespace MiraTec.ResourceHandler.PubDistrib
         /// callback comes first.
         /// </summary>
         private Boolean HttpRequestProcessedCalled = false;
+        private readonly object httpRequestProcessedLock = new object();
 
         public PubDistribResourceHandler()
         {
@@ -125,9 +126,9 @@ namespace MiraTec.ResourceHandler.PubDistrib
             {
                 this.response = request.EndGetResponse(result) as HttpWebResponse;
 
-                // Only a response typed exactly "application/json" is read. Any other content
-                // type, including one with a charset, keeps the 404 default.
-                if (this.response.ContentType == "application/json")
+                // Only a response typed "application/json", with or without parameters such as a
+                // charset, is read. Any other content type keeps the 404 default.
+                if (this.response.ContentType != null && this.response.ContentType.Split(';')[0].Trim().Equals("application/json", StringComparison.OrdinalIgnoreCase))
                 {
                     using (Stream stream = this.response.GetResponseStream())
                     {
@@ -176,9 +177,12 @@ namespace MiraTec.ResourceHandler.PubDistrib
 
         private void CallHttpRequestProcessed()
         {
-            if (HttpRequestProcessedCalled) return;
+            lock (httpRequestProcessedLock)
+            {
+                if (HttpRequestProcessedCalled) return;
 
-            HttpRequestProcessedCalled = true;
+                HttpRequestProcessedCalled = true;
+            }
             HttpRequestProcessed();
         }
 
