@@ -195,10 +195,16 @@ namespace MiraTec.ResourceHandler.PubDistrib
         }
 
         /// <summary>
-        /// Runs even when extraction threw, so success and OPEN_EPUB are reported either way.
+        /// Runs even when extraction threw; then DOWNLOAD_FAILED is reported in place of success and OPEN_EPUB.
         /// </summary>
         private static void ExtractEpubCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Trace.WriteLine("Error extracting epub : " + e.Error.Message);
+                JSHelper.executeJS(new JSData { type = "DOWNLOAD_FAILED", detail = { bookId = "demobook", error = "Error" } });
+                return;
+            }
             JSData data = new JSData
             {
                 type = "DOWNLOAD_SUCCESS",
