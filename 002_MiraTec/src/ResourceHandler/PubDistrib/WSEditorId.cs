@@ -50,11 +50,17 @@ namespace MiraTec.ResourceHandler.PubDistrib
         {
             if (this.responseContent != null)
             {
-                // The server body is a JSON string. A body that is not a string makes this throw,
-                // and then Continue is never reached.
-                string editorId = JsonConvert.DeserializeObject<string>(this.responseContent);
-				app.EditorId = editorId;
-				Crypto.setEditorKey(editorId);
+                // The server body is a JSON string. A body that is not a string is not stored,
+                // and Continue is still reached.
+                try
+                {
+                    string editorId = JsonConvert.DeserializeObject<string>(this.responseContent);
+				    app.EditorId = editorId;
+				    Crypto.setEditorKey(editorId);
+                }
+                catch (JsonException)
+                {
+                }
             }
 
             this.callback.Continue();
