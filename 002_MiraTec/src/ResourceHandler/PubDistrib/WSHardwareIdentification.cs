@@ -71,17 +71,25 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 searcher.Options.ReturnImmediately = true;
 
                 searcher.Query = new ObjectQuery("SELECT Manufacturer FROM Win32_OperatingSystem");
-                foreach (var entry in searcher.Get())
+                using (var results = searcher.Get())
+                foreach (var entry in results)
                 {
-                    manufacturer = entry["Manufacturer"].ToString();
+                    using (entry)
+                    {
+                        manufacturer = entry["Manufacturer"].ToString();
+                    }
                 }
 
                 searcher.Query = new ObjectQuery("Select ProcessorID From Win32_processor");
-                foreach (var entry in searcher.Get())
+                using (var results = searcher.Get())
+                foreach (var entry in results)
                 {
-                    // The processor id becomes hyphenated hex of its UTF-8 bytes. For example,
-                    // "AB" becomes "41-42".
-                    hardwareID = BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(entry["ProcessorID"].ToString()));
+                    using (entry)
+                    {
+                        // The processor id becomes hyphenated hex of its UTF-8 bytes. For example,
+                        // "AB" becomes "41-42".
+                        hardwareID = BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(entry["ProcessorID"].ToString()));
+                    }
                 }
             }
         }
