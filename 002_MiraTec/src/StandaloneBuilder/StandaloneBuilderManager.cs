@@ -40,8 +40,10 @@ namespace MiraTec.StandaloneBuilder
         private void ShowStandaloneBuilder()
         {
             // parentForm must be set before the first call, or Show throws.
-            StandaloneBuilder newStandaloneBuilder = new StandaloneBuilder(this.dbHelper);
-            newStandaloneBuilder.ShowDialog(parentForm);
+            using (StandaloneBuilder newStandaloneBuilder = new StandaloneBuilder(this.dbHelper))
+            {
+                newStandaloneBuilder.ShowDialog(parentForm);
+            }
         }
     }
 }
