@@ -91,9 +91,9 @@ namespace MiraTec.Synchro
                 // Find slideshows to transfer.
                 foreach (SlideshowVO localSlideshow in localSlideshows.slideshows)
                 {
-                    // A slideshow with no distantId has never been uploaded. This includes locally
-                    // deleted ones, which are still posted as new.
-                    if (localSlideshow.distantId == null)
+                    // A slideshow with no distantId has never been uploaded. Locally deleted ones
+                    // are not posted.
+                    if (localSlideshow.distantId == null && !localSlideshow.deleted)
                     {
                         // This is a new slideshow. Let's upload it.
                         slideshowsToTransfer.Enqueue(new SlideshowToTransfer(localSlideshow, null, TransferState.New, TransferDirection.LocalToDistant));
@@ -442,7 +442,7 @@ namespace MiraTec.Synchro
             {
                 // Local slides never uploaded are posted as new, under the same rule as
                 // slideshows.
-                if (localSlide.distantId == null)
+                if (localSlide.distantId == null && !localSlide.deleted)
                 {
                     // This is a new slide. Let's upload it.
                     slidesToTransfer.Enqueue(new SlideToTransfer(localSlide, null, TransferState.New, TransferDirection.LocalToDistant));
@@ -793,7 +793,7 @@ namespace MiraTec.Synchro
             for (int index = previousSlides.slides.Count - 1; index >= 0; index--)
             {
                 SlideVO previousSlide = previousSlides.slides[index];
-                if (!previousSlide.deleted)
+                if (!previousSlide.deleted && !latestSlides.slides.Exists(x => x.deleted && x.distantId == previousSlide.distantId))
                 {
                     int orderIndex = order.FindIndex(x => x == previousSlide.distantId);
                     if (orderIndex == -1)
