@@ -34,6 +34,9 @@ namespace MiraTec.Synchro
         // true si le delegate a déjà été appelé, false sinon
         private bool HttpRequestProcessedCalled;
 
+        // Verrou protégeant le test et la mise à jour de HttpRequestProcessedCalled
+        private readonly object httpRequestProcessedLock = new object();
+
         // Le contenu de la réponse à la requête
         protected string responseContent;
 
@@ -137,9 +140,23 @@ namespace MiraTec.Synchro
                 // The length must match the bytes written exactly, or the request stream refuses
                 // the write or the close.
                 this.request.ContentLength = requestDataBytes.Length;
-                System.IO.Stream requestStream = this.request.GetRequestStream();
-                requestStream.Write(requestDataBytes, 0, requestDataBytes.Length);
-                requestStream.Close();
+                try
+                {
+                    using (System.IO.Stream requestStream = this.request.GetRequestStream())
+                    {
+                        requestStream.Write(requestDataBytes, 0, requestDataBytes.Length);
+                    }
+                }
+                catch (Exception e)
+                {
+                    if (!(e is WebException) && !(e is System.IO.IOException))
+                    {
+                        throw;
+                    }
+                    Trace.WriteLine("Synchro worker - Exception raised while sending : " + e.Message);
+                    this.CallHttpRequestProcessed(false);
+                    return;
+                }
             }
             Trace.WriteLine("Synchro worker : " + request.Method + " -- " + request.RequestUri);
             // The wait runs once with a 20000 ms limit; on expiry the request is aborted and the
@@ -205,11 +222,25 @@ namespace MiraTec.Synchro
 
             // Sum of the three blocks written below; part2 must not be null.
             this.request.ContentLength = dataPartOne.Length + part2.Length + dataBounaryEnd.Length;
-            System.IO.Stream requestStream = this.request.GetRequestStream();
-            requestStream.Write(dataPartOne, 0, dataPartOne.Length);
-            requestStream.Write(dataPartTwo, 0, dataPartTwo.Length);
-            requestStream.Write(dataBounaryEnd, 0, dataBounaryEnd.Length);
-            requestStream.Close();
+            try
+            {
+                using (System.IO.Stream requestStream = this.request.GetRequestStream())
+                {
+                    requestStream.Write(dataPartOne, 0, dataPartOne.Length);
+                    requestStream.Write(dataPartTwo, 0, dataPartTwo.Length);
+                    requestStream.Write(dataBounaryEnd, 0, dataBounaryEnd.Length);
+                }
+            }
+            catch (Exception e)
+            {
+                if (!(e is WebException) && !(e is System.IO.IOException))
+                {
+                    throw;
+                }
+                Trace.WriteLine("Synchro worker - Exception raised while sending : " + e.Message);
+                this.CallHttpRequestProcessed(false);
+                return;
+            }
             #endregion
 
             #region The request has been deal the normal way
@@ -248,13 +279,15 @@ namespace MiraTec.Synchro
         /// <param name="value">true si la requête a abouti, false sinon</param>
         private void CallHttpRequestProcessed(bool value)
         {
-            // The test and set are not atomic, so the guard relies on the two callers not racing
-            // within this gap.
-            if (HttpRequestProcessedCalled)
+            // The test and set run under a lock, so only one of two racing callers gets through.
+            lock (httpRequestProcessedLock)
             {
-                return;
+                if (HttpRequestProcessedCalled)
+                {
+                    return;
+                }
+                HttpRequestProcessedCalled = true;
             }
-            HttpRequestProcessedCalled = true;
             httpRequestDelegate(value);
         }
 
