@@ -270,6 +270,7 @@ namespace MiraTec.USB
 
         private void CopyFilesCompleted(Object sender, RunWorkerCompletedEventArgs e)
         {
+            bool failed = error || e.Error != null;
             // Only a fresh copy took a copy right, so only a fresh copy gives it back when the
             // work was cancelled or failed.
             if (newCopy)
@@ -291,7 +292,7 @@ namespace MiraTec.USB
             if (canceled)
                 return;
 
-            if (error)
+            if (failed)
             {
                 MessageBox.Show(Resource.usb_copy_fail, Resource.usb_copy_fail_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
