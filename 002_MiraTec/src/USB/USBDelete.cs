@@ -12,6 +12,7 @@ namespace MiraTec.USB
 {
     class USBDelete : USBDialog
     {
+        private bool deleteFailed;
 
      
 
@@ -108,7 +109,7 @@ namespace MiraTec.USB
                 fileToDelete = Directory.GetFiles(usbRootFolder, "*.*", SearchOption.AllDirectories).Count();
             } else
             {
-                fileToDelete = Directory.GetFiles(epubFolder, "*.*", SearchOption.AllDirectories).Count();
+                fileToDelete = Directory.Exists(epubFolder) ? Directory.GetFiles(epubFolder, "*.*", SearchOption.AllDirectories).Count() : 0;
             }
 
             GetProgressBar().Maximum = fileToDelete;
@@ -134,13 +135,16 @@ namespace MiraTec.USB
         {
             SetProgressDetail("");
             Close();
-            MessageBox.Show(String.Format(Resource.usb_delete_success, book.title, usbDrive), Resource.usb_delete_success_title, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (e.Error != null || deleteFailed)
+                MessageBox.Show(String.Format(Resource.usb_delete_fail, book.title, usbDrive), Resource.usb_delete_fail_title, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            else if (!canceled)
+                MessageBox.Show(String.Format(Resource.usb_delete_success, book.title, usbDrive), Resource.usb_delete_success_title, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
 
         /// <summary>
         /// Files are removed one at a time to advance the progress bar, then the folder is removed
-        /// recursively. A cancel stops between files, and any error is swallowed, leaving whatever
+        /// recursively. A cancel stops between files, and any error is recorded, leaving whatever
         /// was not yet deleted.
         /// </summary>
         private void DirectoryDelete(string sourceDirName)
@@ -174,10 +178,14 @@ namespace MiraTec.USB
                     DirectoryDelete(subdir.FullName);
                 }
 
+                if (canceled)
+                    return;
+
                 Directory.Delete(sourceDirName, true);
             }
             catch (Exception)
             {
+                deleteFailed = true;
             }
         }
     }
