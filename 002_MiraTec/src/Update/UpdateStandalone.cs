@@ -266,6 +266,15 @@ namespace MiraTec.Update
                 MessageBox.Show(String.Format(Locale.Resource.update_app_error, Config.Title), Locale.Resource.update_title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
+            try
+            {
+                if (File.Exists(appZipFilePath)) File.Delete(appZipFilePath);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("Standalone update : error removing downloaded archive : " + ex.ToString());
+            }
+
             LaunchApp();
         }
 
@@ -389,7 +398,7 @@ namespace MiraTec.Update
                 Trace.WriteLine("Standalone check book update : Request timeout");
                 RequestState reqState = (RequestState)state;
                 if (reqState != null && reqState.Request != null) reqState.Request.Abort();
-                LaunchApp();
+                else this.Invoke(new UpdateBookDelegate(LaunchApp));
             }
         }
 
@@ -407,8 +416,11 @@ namespace MiraTec.Update
                         var user = JsonConvert.DeserializeObject<UserVO>(reader.ReadToEnd());
                         bookToUpdate = user.getBook(Properties.Settings.Default.StandaloneId);
                         var bookCurrent = dbHelper.books.loadBook(Properties.Settings.Default.StandaloneId);
-                        bookToUpdate.url_prefix = bookCurrent.url_prefix;
-                        bookToUpdate.url_cover = bookCurrent.url_cover;
+                        if (bookToUpdate != null && bookCurrent != null)
+                        {
+                            bookToUpdate.url_prefix = bookCurrent.url_prefix;
+                            bookToUpdate.url_cover = bookCurrent.url_cover;
+                        }
                         newUpdate = bookToUpdate != null && bookCurrent != null && Convert.ToDateTime(bookToUpdate.updated_at) > Convert.ToDateTime(bookCurrent.download_date);
                     }
                 }
