@@ -32,6 +32,7 @@ namespace ClientSideBusinessCore.BuyerBusiness
             }
             catch (Exception )
             {
+                throw;
             }
             finally
             {
@@ -94,8 +95,8 @@ namespace ClientSideBusinessCore.BuyerBusiness
 
         public static Buyer FindMallByMallId(string mallId)
         {
-            // If the query throws, this empty Buyer is returned instead of null, so callers
-            // checking for null will take the update branch.
+            // If the query throws, the exception is passed on to the caller, so Save and
+            // SaveCookie never mistake a failed lookup for a stored buyer.
             Buyer shop = new Buyer();
             try
             {
@@ -111,6 +112,7 @@ namespace ClientSideBusinessCore.BuyerBusiness
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
