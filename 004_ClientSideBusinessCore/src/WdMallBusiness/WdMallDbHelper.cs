@@ -29,13 +29,14 @@ namespace ClientSideBusinessCore.WdMallBusiness
                     StringBuilder sb = new StringBuilder();
                     sb.Append(@" select * from WeiDianMall"
                         );
-                    // On any failure the empty list created above is returned, so callers never
-                    // get null.
+                    // On any failure the exception is passed on, so callers never take a failed
+                    // read for an empty store.
                     list = connection.Query<WdMall>(sb.ToString()).ToList();
                 }
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {
@@ -88,6 +89,7 @@ namespace ClientSideBusinessCore.WdMallBusiness
             }
             catch (Exception ex)
             {
+                LogUtility.RecordLog("WdMallDbHelper-SaveCookie", ex);
             }
             finally
             {
@@ -103,8 +105,8 @@ namespace ClientSideBusinessCore.WdMallBusiness
         /// <returns></returns>
         public static WdMall FindMallByMallId(string mallId)
         {
-            // If the query throws, this empty WdMall is returned instead of null, so Save and
-            // SaveCookie will then take the update branch.
+            // If the query throws, the exception is passed on to the caller, so Save and
+            // SaveCookie never mistake a failed lookup for a stored mall.
             WdMall wdMall = new WdMall();
             try
             {
@@ -120,6 +122,7 @@ namespace ClientSideBusinessCore.WdMallBusiness
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {
@@ -151,6 +154,7 @@ namespace ClientSideBusinessCore.WdMallBusiness
             }
             catch (Exception ex)
             {
+                LogUtility.RecordLog("WdMallDbHelper-Save", ex);
             }
             finally
             {
