@@ -25,13 +25,13 @@ namespace DorraRel.Controls
         }
 
         /// <summary>
-        /// The border follows the clip rectangle, not the client area.
+        /// The border follows the client area.
         /// </summary>
         protected override void OnPaintBackground(PaintEventArgs e)
         {
             try
             {
-                Rectangle gradientRect = e.ClipRectangle;
+                Rectangle gradientRect = this.ClientRectangle;
 
                 using (LinearGradientBrush backBrush = new LinearGradientBrush(gradientRect, BackColor, BackColor, LinearGradientMode.Horizontal))
                     e.Graphics.FillRectangle(backBrush, gradientRect);
@@ -53,14 +53,14 @@ namespace DorraRel.Controls
 
         /// <summary>
         /// base.OnPaint is not called, so only this text is drawn. It sits top-left with a 2 px
-        /// inset, no wrap, ellipsis trimmed. E.g. a 100x25 clip gives a text box at 2,2 sized
+        /// inset, no wrap, ellipsis trimmed. E.g. a 100x25 client area gives a text box at 2,2 sized
         /// 96x21.
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
         {
             try
             {
-                Rectangle gradientRect = e.ClipRectangle;
+                Rectangle gradientRect = this.ClientRectangle;
 
                 using (LinearGradientBrush foreBrush = new LinearGradientBrush(gradientRect, ForeColor, ForeColor, LinearGradientMode.Horizontal))
                 using (StringFormat format = new StringFormat())
