@@ -28,7 +28,7 @@ namespace DorraRel.Controls
         protected override void OnResize(EventArgs eventargs)
         {
             base.OnResize(eventargs);
-            // The border is drawn around the clip rectangle, so a full invalidate is needed for it
+            // The border is drawn around the client area, so a full invalidate is needed for it
             // to land on the edges after a size change.
             Invalidate(true);
         }
@@ -46,10 +46,11 @@ namespace DorraRel.Controls
 
                 // Shrinking by 1 keeps the right and bottom edges inside, e.g. a 100x25 area gives
                 // a 99x24 outline covering pixels 0..99.
-                gradientRect.Width -= 1;
-                gradientRect.Height -= 1;
+                Rectangle borderRect = ClientRectangle;
+                borderRect.Width -= 1;
+                borderRect.Height -= 1;
                 using (Pen border = new Pen(m_BorderColour, 1f))
-                    e.Graphics.DrawRectangle(border, gradientRect);
+                    e.Graphics.DrawRectangle(border, borderRect);
             }
             catch { }
 
@@ -76,7 +77,7 @@ namespace DorraRel.Controls
             base.OnMouseMove(e);
             if (Tag == null)
             {
-                Invalidate(Bounds);
+                Invalidate(ClientRectangle);
                 Tag = "tagged";
             }
         }
