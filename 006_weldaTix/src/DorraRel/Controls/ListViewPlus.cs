@@ -215,7 +215,6 @@ namespace DorraRel.Controls
             // The header moves opposite to the list's horizontal scroll position so labels stay
             // over their columns.
             HeaderContainer.Left = -e.NewValue;
-            HeaderContainer.Left -= 4;
             Invalidate(true);
         }
         #endregion
