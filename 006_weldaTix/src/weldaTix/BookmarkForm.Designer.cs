@@ -72,11 +72,10 @@ namespace weldaTix {
 
         protected override void OnDockStateChanged(EventArgs e) {
             base.OnDockStateChanged(e);
-            Config.BookmarkDockStyle = (int) DockState;
             lvFavs.Invalidate(true);
 
             if (IsHidden) Config.Bookmarks = false;
-            else if (VisibleState != DockState.Unknown || VisibleState != DockState.Hidden) Config.Bookmarks = true;
+            else if (VisibleState != DockState.Unknown && VisibleState != DockState.Hidden) Config.Bookmarks = true;
 
             if (!m_IsExiting) Config.BookmarkDockStyle = (int) DockState;
         }
@@ -92,8 +91,8 @@ namespace weldaTix {
             }
 
             foreach (ListViewItem item in lv.SelectedItems) {
-                try { lvFavs.FindItemWithText(item.Text).Remove(); } catch { }
-                try { lvFavs2.IListView.FindItemWithText(item.Text).Remove(); } catch { }
+                try { lvFavs.FindItemWithText(item.Text, false, 0, false).Remove(); } catch { }
+                try { lvFavs2.IListView.FindItemWithText(item.Text, false, 0, false).Remove(); } catch { }
             }
 
             Settings.WipeSection("Bookmarks");
