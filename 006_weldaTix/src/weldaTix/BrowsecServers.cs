@@ -105,7 +105,7 @@ namespace weldaTix
         /// <returns>The next server string</returns>
         internal string Next(string countryCode)
         {
-            if (m_InternalServerList == null)
+            if (m_InternalServerList == null || m_InternalServerList.Count == 0)
                 GetServers(true);
 
             if (m_InternalServerList.Count == 0)
@@ -131,7 +131,7 @@ namespace weldaTix
         /// <returns>The next server string</returns>
         internal string Random()
         {
-            if (m_InternalServerList == null)
+            if (m_InternalServerList == null || m_InternalServerList.Count == 0)
                 GetServers(true);
 
             if (m_InternalServerList.Count == 0)
