@@ -237,13 +237,25 @@ namespace weldaTix
                         }
                         catch (ArgumentException)
                         {
-                            return Icon.FromHandle(new Bitmap(stream).GetHicon());
+                            using (Bitmap bmp = new Bitmap(stream))
+                            {
+                                IntPtr hIcon = bmp.GetHicon();
+                                try
+                                {
+                                    using (Icon tmp = Icon.FromHandle(hIcon))
+                                        return (Icon)tmp.Clone();
+                                }
+                                finally { DestroyIcon(hIcon); }
+                            }
                         }
                     }
                 }
                 catch { return null; }
             }
         }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
 
         private static Bitmap GetImage(object href)
         {
@@ -309,7 +321,7 @@ namespace weldaTix
                 else if (e.Request.Url.StartsWith("iptb://error"))
                 {
                     e.Frame.LoadString(Macros.HtmlError.Replace("$code", m_Err_Code).Replace("$url",
-                        m_Err_Url).Replace("$msg", m_Err_Msg), "iptb://error");
+                        WebUtility.HtmlEncode(m_Err_Url)).Replace("$msg", WebUtility.HtmlEncode(m_Err_Msg)), "iptb://error");
                 }
                 else
                 {
@@ -386,6 +398,10 @@ namespace weldaTix
                             e.Callback.Continue(auth.txtUser.Text, auth.txtPass.Text);
                             Settings.WriteValue(e.Host, "User", auth.txtUser.Text);
                             Settings.WriteValue(e.Host, "Pass", auth.txtPass.Text);
+                        }
+                        else
+                        {
+                            e.Callback.Cancel();
                         }
                     }
                 });
@@ -536,7 +552,7 @@ namespace weldaTix
                 m_Err_Msg = string.IsNullOrEmpty(e.ErrorText) ? e.ErrorCode.ToString() : e.ErrorText;
                 m_Err_Url = e.FailedUrl;
                 e.Frame.LoadString(Macros.HtmlError.Replace("$code", m_Err_Code).Replace("$url",
-                        m_Err_Url).Replace("$msg", m_Err_Msg), m_Err_Url);
+                        WebUtility.HtmlEncode(m_Err_Url)).Replace("$msg", WebUtility.HtmlEncode(m_Err_Msg)), m_Err_Url);
             }
 
             ControlInvoker.InvokeOnUiThreadIfRequired(this, () =>
@@ -556,7 +572,7 @@ namespace weldaTix
                     m_Err_Msg = "Resource unavailable or unsupported.";
                     m_Err_Url = e.Frame.Url;
                     e.Frame.LoadString(Macros.HtmlError.Replace("$code", m_Err_Code).Replace("$url",
-                        m_Err_Url).Replace("$msg", m_Err_Msg), m_Err_Url);
+                        WebUtility.HtmlEncode(m_Err_Url)).Replace("$msg", WebUtility.HtmlEncode(m_Err_Msg)), m_Err_Url);
                 }
             }
             ControlInvoker.InvokeOnUiThreadIfRequired(this, () =>
@@ -818,7 +834,7 @@ namespace weldaTix
                 {
                     var item = searchGoogleForToolStripMenuItem.Tag.ToString();
                     if (!string.IsNullOrEmpty(item))
-                        Program.MainForm.OpenBrowserTab("https://www.google.com/#q=" + item);
+                        Program.MainForm.OpenBrowserTab("https://www.google.com/#q=" + Uri.EscapeDataString(item));
                 }
             }
             catch { }
