@@ -47,7 +47,7 @@ namespace weldaTix
             //Handle if selected.
             if (e.Item.Selected)
             {
-                using (LinearGradientBrush LG_HlBrush = new System.Drawing.Drawing2D.LinearGradientBrush(e.Item.Bounds, _UICustomColours.ToolStripHighlightColor, _UICustomColours.ToolStripHighlightColor2, _UICustomColours.HighlightGradientMode))
+                using (LinearGradientBrush LG_HlBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Rectangle(0, e.Item.Bounds.Y - 1, e.Item.Bounds.Width, e.Item.Bounds.Height), _UICustomColours.ToolStripHighlightColor, _UICustomColours.ToolStripHighlightColor2, _UICustomColours.HighlightGradientMode))
                 {
                     // A triangular blend at 0.5 puts ToolStripHighlightColor2 in the middle and
                     // ToolStripHighlightColor at both edges.
@@ -82,7 +82,7 @@ namespace weldaTix
         {
             if (e.Item.Selected)
             {
-                using (LinearGradientBrush LG_HlBrush = new LinearGradientBrush(e.Item.Bounds, _UICustomColours.ToolStripHighlightColor, _UICustomColours.ToolStripHighlightColor2, _UICustomColours.HighlightGradientMode))
+                using (LinearGradientBrush LG_HlBrush = new LinearGradientBrush(new Rectangle(0, e.Item.Bounds.Y - 1, e.Item.Bounds.Width, e.Item.Bounds.Height), _UICustomColours.ToolStripHighlightColor, _UICustomColours.ToolStripHighlightColor2, _UICustomColours.HighlightGradientMode))
                 {
                     LG_HlBrush.SetBlendTriangularShape(.5F);
                     e.Graphics.FillRectangle(LG_HlBrush, 0, e.Item.Bounds.Y - 1, e.Item.Bounds.Width - 1, e.Item.Bounds.Height - 1);
@@ -212,8 +212,8 @@ namespace weldaTix
                 }
                 using (Pen p = new Pen(_UICustomColours.MenuHighlightBorderColor))
                 {
-                    // On a MenuStrip the border is one pixel narrower than in drop-downs.
-                    e.Graphics.DrawRectangle(p, MarginWidth, 0, e.Item.Width - MarginWidth - (e.ToolStrip.GetType() == typeof(MenuStrip) ? 1 : 0), e.Item.Height - 1);
+                    // The border ends on the item's last pixel column on every strip type.
+                    e.Graphics.DrawRectangle(p, MarginWidth, 0, e.Item.Width - MarginWidth - 1, e.Item.Height - 1);
                 }
             }
         }
