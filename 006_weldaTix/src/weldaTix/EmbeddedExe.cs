@@ -62,8 +62,9 @@ namespace weldaTix {
                 };
 
                 // This is not awaited, so true only means the updater started.
-                Process p = new Process { StartInfo = start };
-                p.Start();
+                using (Process p = new Process { StartInfo = start }) {
+                    p.Start();
+                }
 
                 return true;
             } catch (Exception e) {
