@@ -20,9 +20,9 @@ namespace weldaTix {
 
     internal class Http {
         public static DownloadResult DownloadPage(string address, bool allowAutoRedirect = false) {
-            // Elapsed times are wall-clock milliseconds taken from the time of day.
+            // Elapsed times are wall-clock milliseconds taken from the UTC clock.
             double startTime =
-                DateTime.Now.TimeOfDay.TotalMilliseconds;
+                DateTime.UtcNow.Ticks / (double) TimeSpan.TicksPerMillisecond;
             string html = "";
 
             try {
@@ -40,21 +40,21 @@ namespace weldaTix {
                         using (StreamReader sr = new StreamReader(response.GetResponseStream())) {
                             html = sr.ReadToEnd();
                             return new DownloadResult(
-                                DateTime.Now.TimeOfDay.TotalMilliseconds - startTime,
+                                DateTime.UtcNow.Ticks / (double) TimeSpan.TicksPerMillisecond - startTime,
                                 DownloadResponseResult.Success,
                                 html
                             );
                         }
                     }
                     return new DownloadResult(
-                        DateTime.Now.TimeOfDay.TotalMilliseconds - startTime,
+                        DateTime.UtcNow.Ticks / (double) TimeSpan.TicksPerMillisecond - startTime,
                         DownloadResponseResult.Error,
                         response.StatusDescription
                     );
                 }
             } catch (Exception e) {
                 return new DownloadResult(
-                    DateTime.Now.TimeOfDay.TotalMilliseconds - startTime,
+                    DateTime.UtcNow.Ticks / (double) TimeSpan.TicksPerMillisecond - startTime,
                     DownloadResponseResult.Error,
                     e.Message
                 );
