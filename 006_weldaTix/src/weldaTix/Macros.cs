@@ -74,14 +74,16 @@ namespace weldaTix
                     colorMap[2].OldColor = Color.FromArgb(160, 160, 160);
                     colorMap[2].NewColor = highlight2;
 
-                    var attr = new ImageAttributes();
-                    attr.SetRemapTable(colorMap);
-                    attr.SetWrapMode(WrapMode.Tile);
+                    using (var attr = new ImageAttributes())
+                    {
+                        attr.SetRemapTable(colorMap);
+                        attr.SetWrapMode(WrapMode.Tile);
 
-                    var rect = new Rectangle(0, 0, image.Width, image.Height);
-                    // Source and destination are both the full image in pixel units, so nothing is
-                    // scaled and the tile wrap mode does not change the result.
-                    graph.DrawImage(image, rect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attr);
+                        var rect = new Rectangle(0, 0, image.Width, image.Height);
+                        // Source and destination are both the full image in pixel units, so nothing is
+                        // scaled and the tile wrap mode does not change the result.
+                        graph.DrawImage(image, rect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attr);
+                    }
                 }
 
                 return formerBitmap;
