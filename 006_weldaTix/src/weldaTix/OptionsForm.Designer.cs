@@ -145,7 +145,7 @@ namespace weldaTix
 			// 
 			// nudFont
 			// 
-			this.nudFont.Increment = new decimal(new int[] { 25, 0, 0, 0 });
+			this.nudFont.Increment = new decimal(new int[] { 1, 0, 0, 0 });
 			this.nudFont.Location = new System.Drawing.Point(122, 428);
 			this.nudFont.Maximum = new decimal(new int[] { 1024, 0, 0, 0 });
 			this.nudFont.Name = "nudFont";
