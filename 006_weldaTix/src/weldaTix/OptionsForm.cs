@@ -269,7 +269,7 @@ namespace weldaTix
         {
 			try {
                 e.DrawBackground();
-                if (e.State == DrawItemState.Selected) e.DrawFocusRectangle();
+                if ((e.State & DrawItemState.Selected) == DrawItemState.Selected) e.DrawFocusRectangle();
 
                 // If e.Index is -1 or no flag resource matches, the exception is swallowed and the
                 // item keeps only its background, with no text either.
