@@ -91,7 +91,8 @@ namespace weldaTix
 
                 foreach (string dir in GetDirectorysSafely(Macros.FilePaths.CachePath))
                 {
-                    DeleteDirectorySafely(dir); //once the Files are all gone, blow away directory too
+                    if (removeCookies || GetfilesSafely(dir, "*", SearchOption.AllDirectories).Length == 0)
+                        DeleteDirectorySafely(dir); //once the Files are all gone, blow away directory too
                 }
             }
             catch
