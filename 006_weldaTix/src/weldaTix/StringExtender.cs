@@ -39,7 +39,7 @@ namespace weldaTix
 
             if (position == -1)
             {
-                return new string[] { text.Replace(ar[ar.Length - 1], "").Trim(), ar[ar.Length - 1] };
+                return new string[] { text.Substring(0, text.LastIndexOf(ar[ar.Length - 1])).Trim().Trim(new char[] { splitCharacter }), ar[ar.Length - 1] };
             }
 
             for (int i = 0; i < ar.Length; i++)
@@ -67,7 +67,10 @@ namespace weldaTix
         {
             try
             {
-                int start = me.IndexOf(firstToken) + firstToken.Length;
+                int start = me.IndexOf(firstToken);
+                if (start < 0)
+                    return stringToReturnOnError;
+                start += firstToken.Length;
                 int length = me.IndexOf(secondToken, start) - start;
 
                 if (start > 0 && length > 0)
@@ -96,12 +99,16 @@ namespace weldaTix
             {
                 string temp = me.Substring(startPosition);
 
-                int start = temp.IndexOf(firstToken) + firstToken.Length;
+                int start = temp.IndexOf(firstToken);
+                if (start < 0)
+                    return stringToReturnOnError;
+                start += firstToken.Length;
                 int length = temp.IndexOf(secondToken, start) - start;
 
-                startPosition += start + length;
+                if (length >= 0)
+                    startPosition += start + length;
 
-                if (start > firstToken.Length && length > 0)
+                if (start >= firstToken.Length && length > 0)
                     return temp.Substring(start, length).Trim();
                 else
                     return stringToReturnOnError;
@@ -126,7 +133,10 @@ namespace weldaTix
             position = -1;
             try
             {
-                int start = me.IndexOf(firstToken) + firstToken.Length;
+                int start = me.IndexOf(firstToken);
+                if (start < 0)
+                    return stringToReturnOnError;
+                start += firstToken.Length;
                 int length = me.IndexOf(secondToken, start) - start;
 
                 position = start + length;
