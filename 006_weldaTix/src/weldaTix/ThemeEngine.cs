@@ -294,7 +294,7 @@ namespace weldaTix
             {
                 // Both lists take the same colour mapping. UpdateTheme runs only after all
                 // properties are set, so it sees the new values.
-                Program.MainForm.DownloadsWindow.lvDLs2.BackColor = uiCustomColours.DownloadsTextColor;
+                Program.MainForm.DownloadsWindow.lvDLs2.BackColor = uiCustomColours.DownloadsBackColor;
                 Program.MainForm.DownloadsWindow.lvDLs2.ForeColor = uiCustomColours.MenuTextEnabledColor;
                 Program.MainForm.DownloadsWindow.lvDLs2.HeaderBackColour = uiCustomColours.MenuMarginColor;
                 Program.MainForm.DownloadsWindow.lvDLs2.HeaderBackColourHot = uiCustomColours.DownloadsBackColor;
@@ -310,7 +310,7 @@ namespace weldaTix
             {
 
                 //Bookmarks Window
-                Program.MainForm.BookmarkWindow.lvFavs2.BackColor = uiCustomColours.DownloadsTextColor;
+                Program.MainForm.BookmarkWindow.lvFavs2.BackColor = uiCustomColours.DownloadsBackColor;
                 Program.MainForm.BookmarkWindow.lvFavs2.ForeColor = uiCustomColours.MenuTextEnabledColor;
                 Program.MainForm.BookmarkWindow.lvFavs2.HeaderBackColour = uiCustomColours.MenuMarginColor;
                 Program.MainForm.BookmarkWindow.lvFavs2.HeaderBackColourHot = uiCustomColours.DownloadsBackColor;
