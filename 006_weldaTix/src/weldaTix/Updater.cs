@@ -83,9 +83,9 @@ namespace weldaTix
                             else if (s.ToLower().StartsWith("min="))
                                 minSupportedVersion = s.Split('=')[1];
                             else if (s.ToLower().StartsWith("fullinstallurl="))
-                                fullInstallationUrlString = s.Split('=')[1];
+                                fullInstallationUrlString = s.Split(new[] { '=' }, 2)[1];
                             else if (s.ToLower().StartsWith("mininstallurl="))
-                                minInstallationUrlString = s.Split('=')[1];
+                                minInstallationUrlString = s.Split(new[] { '=' }, 2)[1];
                         }
 
                         if (Version.TryParse(latestVersion, out latest) && Version.TryParse(minSupportedVersion, out minSupported) && Uri.TryCreate(minInstallationUrlString, UriKind.RelativeOrAbsolute, out minInstallationUrl) && Uri.TryCreate(fullInstallationUrlString, UriKind.RelativeOrAbsolute, out fullInstallationUrl))
