@@ -195,13 +195,14 @@ namespace Base.Forms
                     //工具栏模式将禁用动态改变窗体大小
                     if (CanChangeWindowSize == false)
                     {
+                        base.WndProc(ref m);
                         break;
                     }
                     base.WndProc(ref m);
 
                     //分辨客户端坐标值（解决了none模式下，窗体大小不能改变的问题）
-                    Point vPoint = new Point((int)m.LParam & 0xFFFF,
-                        (int)m.LParam >> 16 & 0xFFFF);
+                    Point vPoint = new Point((short)(m.LParam.ToInt64() & 0xFFFF),
+                        (short)(m.LParam.ToInt64() >> 16 & 0xFFFF));
                     vPoint = base.PointToClient(vPoint);
 
                     if (vPoint.X <= 5)
