@@ -130,7 +130,8 @@ namespace Updater
                             MessageBox.Show(ex.Message, "提示");
                         }
 
-                        Close();
+                        this.Invoke(new Action(Close));
+                        return;
                     }
 
                     //删除压缩包
@@ -138,7 +139,7 @@ namespace Updater
 
                     //解压后自动启动软件
                     Process.Start(Path.Combine(Application.StartupPath, mProcessName + ".exe"));
-                    Close();
+                    this.Invoke(new Action(Close));
                 });
             }).ContinueWith(t =>
             {
