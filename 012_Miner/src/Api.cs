@@ -74,6 +74,8 @@ namespace Miner
                 else
                     throw new ApiAuthInvalidCredentialsException("Unable to log in with provided credentials");
             }
+            if ((int)response.StatusCode >= 400)
+                throw new ApiException($"Status code: [{response.StatusCode}], Error Message: [{response.ErrorMessage}], Response.Content: [{response.Content}]");
             // On success the token is stored as well as returned, so later calls are authenticated
             // without calling SetAuthToken.
             token = response.Data.token;
