@@ -74,39 +74,39 @@ namespace Miner
         {
             if (!(obj is MiningSettingsResponse)) { return false; }
             var o = obj as MiningSettingsResponse;
-            if (!xmr_gpu_amd.Equals(o.xmr_gpu_amd))
+            if (!Equals(xmr_gpu_amd, o.xmr_gpu_amd))
             {
                 return false;
             }
-            if (!xmr_gpu_nvidia.Equals(o.xmr_gpu_nvidia))
+            if (!Equals(xmr_gpu_nvidia, o.xmr_gpu_nvidia))
             {
                 return false;
             }
-            if (!xmr_cpu.Equals(o.xmr_cpu))
+            if (!Equals(xmr_cpu, o.xmr_cpu))
             {
                 return false;
             }
-            if (!eth_gpu.Equals(o.eth_gpu))
+            if (!Equals(eth_gpu, o.eth_gpu))
             {
                 return false;
             }
-            if (!exp_gpu.Equals(o.exp_gpu))
+            if (!Equals(exp_gpu, o.exp_gpu))
             {
                 return false;
             }
-            if (!zec_gpu_nvidia.Equals(o.zec_gpu_nvidia))
+            if (!Equals(zec_gpu_nvidia, o.zec_gpu_nvidia))
             {
                 return false;
             }
-            if (!zec_gpu_amd.Equals(o.zec_gpu_amd))
+            if (!Equals(zec_gpu_amd, o.zec_gpu_amd))
             {
                 return false;
             }
-            if(!grin_gpu.Equals(o.grin_gpu))
+            if(!Equals(grin_gpu, o.grin_gpu))
             {
                 return false;
             }
-            if(!rvn_gpu.Equals(o.rvn_gpu))
+            if(!Equals(rvn_gpu, o.rvn_gpu))
             {
                 return false;
             }
