@@ -28,9 +28,9 @@ namespace Miner
 
             // The CPU miner is added when the mode uses the CPU or when no GPU miner was chosen.
             // For example, light mode with no light-mode miner and UsingCpu false yields only the
-            // CPU miner. CpuMiner.Value throws if CpuMiner is null.
-            if (miningMode.UsingCpu
-                || !gpuMiner.HasValue)
+            // CPU miner. Nothing is added for the CPU if CpuMiner is null.
+            if (cpuMiner.HasValue && (miningMode.UsingCpu
+                || !gpuMiner.HasValue))
                 minersToStart.Add(cpuMiner.Value);
 
             return minersToStart;
