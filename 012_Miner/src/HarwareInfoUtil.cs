@@ -535,6 +535,7 @@ namespace Miner
 			if (gpuNumber == 0)
 			{
 				bestGpu = null;
+				computer.Close();
 			}
 			else
 			{
@@ -567,7 +568,8 @@ namespace Miner
 					if (driverVersionMatch.Success)
 						driverVersion = driverVersionMatch.Groups["version"].ToString();
 
-					var start = info.Substring(info.IndexOf("Memory Info"));
+					var memoryInfoIndex = info.IndexOf("Memory Info");
+					var start = memoryInfoIndex < 0 ? "" : info.Substring(memoryInfoIndex);
 					var memories = Regex.Matches(start, @"Value\[[0-9]+\]:\s+(?<value>[0-9]+)");
 					// Takes the largest "Value[n]: number" after the "Memory Info" heading, or 0
 					// when there is none.
@@ -619,8 +621,8 @@ namespace Miner
 			// For each adapter of the requested type, finds the WMI rows with the same Name and
 			// keeps the one with the most AdapterRAM, then picks the largest across all adapters.
 			var instance = computer.Hardware.Where(x => x.HardwareType == type).Select(
-				h => findManagementObjectsByName(h.Name).OrderByDescending(o => (int) (uint) (o["AdapterRAM"] ?? 0u)).FirstOrDefault()
-			).OrderByDescending(o => (int) (uint) (o["AdapterRAM"] ?? 0u)).FirstOrDefault();
+				h => findManagementObjectsByName(h.Name).OrderByDescending(o => (uint) (o["AdapterRAM"] ?? 0u)).FirstOrDefault()
+			).Where(o => o != null).OrderByDescending(o => (uint) (o["AdapterRAM"] ?? 0u)).FirstOrDefault();
 			computer.Close();
 
 			if (instance == null)
@@ -642,7 +644,7 @@ namespace Miner
 			var info = new GpuInfo
 			{
 				Name = name,
-				RamSizeInMegabytes = (int) ((uint) (instance["AdapterRAM"] ?? 0) / 1024 / 1024),
+				RamSizeInMegabytes = (int) ((uint) (instance["AdapterRAM"] ?? 0u) / 1024 / 1024),
 				DriverVersion = gpuVendor + GetDriverVersion(name, (string) (instance["DriverVersion"] ?? "")),
 				GpuNumber = gpuNumber,
 			};
