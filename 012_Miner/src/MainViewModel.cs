@@ -1014,7 +1014,7 @@ namespace Miner
                 var b = model.CurrentBalance;
                 if (b != null)
                 {
-                    var curInfo = b.currency_info.First(info => info.currency == currency.Ticker.ToString());
+                    var curInfo = b.currency_info.FirstOrDefault(info => info.currency == currency.Ticker.ToString());
                     return string.Format(Strings.BalanceCreditsFormatString, b.credits_total);
                 }
                 else
@@ -1280,7 +1280,7 @@ namespace Miner
             }
             set
             {
-                model.SettingsModel.GotUnreadNotifications = true;
+                model.SettingsModel.GotUnreadNotifications = value;
             }
         }
 
