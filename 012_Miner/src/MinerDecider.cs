@@ -204,8 +204,8 @@ namespace Miner
 
         private static MinerType DecideCpuMinerFallback(BenchmarkResult benchmarkResult)
         {
-            // Ordering below uses only the enum value, so the CPU miner type with the largest
-            // value is chosen.
+            // Ordering below prefers working CPU miner types, then the largest enum value, so the
+            // working type with the largest value is chosen.
             Func<MinerType, WorkingMiner> minerTypeSelector = x => new WorkingMiner
             {
                 MinerType = x,
@@ -219,7 +219,8 @@ namespace Miner
             {
                 cpuMiner = Miners.Cpu
                     .Select(minerTypeSelector)
-                    .OrderByDescending(levelSelector)
+                    .OrderByDescending(x => x.Hashrate)
+                    .ThenByDescending(levelSelector)
                     .First()
                     .MinerType;
             }
