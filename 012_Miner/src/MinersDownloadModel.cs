@@ -119,7 +119,7 @@ namespace Miner
                 int current = 0;
                 foreach (var entry in archive.Entries)
                 {
-                    if (FileNeedsToBeUpdated(entry))
+                    if (entry.Name.Length > 0 && FileNeedsToBeUpdated(entry))
                     {
                         string filepath = GetEntryPath(entry);
                         string folder = Path.GetDirectoryName(filepath);
