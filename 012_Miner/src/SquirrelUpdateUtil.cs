@@ -317,8 +317,8 @@ namespace Miner
                     // The key is reopened for every value, so one failure only skips that value,
                     // with a warning.
                     using (var rk = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
+                    using (var rk2 = rk.OpenSubKey(SoftwareSelberaKey, true))
                     {
-                        var rk2 = rk.OpenSubKey(SoftwareSelberaKey, true);
                         // The false argument makes an absent value a no-op instead of an
                         // exception.
                         rk2.DeleteValue(valueToRemove, false);
@@ -353,7 +353,7 @@ namespace Miner
                     // uninstaller registry entry.
                     using (var mgr = new UpdateManager("", "Selbera", null, null))
                     {
-                        RunOnceUtil.RunOnce(Path.Combine(mgr.RootAppDirectory, @"Update.exe --uninstall --silent"));
+                        RunOnceUtil.RunOnce("\"" + Path.Combine(mgr.RootAppDirectory, "Update.exe") + "\" --uninstall --silent");
                         mgr.RemoveUninstallerRegistryEntry();
                     }
                 }
