@@ -18,7 +18,7 @@ namespace Miner
 {
     public class Storage
     {
-        private static Storage instance;
+        private static Storage instance = new Storage();
         /// <summary>
         /// Holds every value already read or written, including nulls from the registry, so a key
         /// is read from the registry at most once per process.
