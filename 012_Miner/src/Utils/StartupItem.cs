@@ -1,6 +1,6 @@
 /*
  * Registers the app to launch at login through the current user's Run registry key. The value is
- * named after the app and holds the executable path, a space and the arguments. StartupUtil
+ * named after the app and holds the quoted executable path, a space and the arguments. StartupUtil
  * exposes one static instance with the product name, executable path and startup argument, so a
  * launch from login can be detected by IsFromStartup. Constructing an instance rewrites any
  * existing entry so it points at the current executable.
@@ -62,7 +62,7 @@ namespace Miner.Utils
                         }
                         else
                         {
-                            key.SetValue(appName, executablePath + " " + args);
+                            key.SetValue(appName, "\"" + executablePath + "\" " + args);
                         }
                     }
                 }
@@ -83,7 +83,7 @@ namespace Miner.Utils
                 {
                     using (var key = createStartupRegistryKey())
                     {
-                        key.SetValue(appName, executablePath + " " + args);
+                        key.SetValue(appName, "\"" + executablePath + "\" " + args);
                     }
                 }
                 catch (UnauthorizedAccessException e)
