@@ -101,6 +101,10 @@ namespace TelraRio.LyncIntegration.Core
                 catch (Exception ex)
                 {
                     this.ClearCacheInMemory(name);
+                    if (File.Exists(fullPath))
+                    {
+                        File.Delete(fullPath);
+                    }
                     throw new CacheOperationException(name, "Error occurs when saving cache!", ex);
                 }
             }
