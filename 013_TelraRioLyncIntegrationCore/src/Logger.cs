@@ -28,6 +28,8 @@ namespace TelraRio.LyncIntegration.Core
 
         string _filePath;
 
+        static readonly object _writeLock = new object();
+
         /// <summary>
         /// An entry is "[Error]", the local time, ":" and the message, then the exception text on
         /// the next line. A null exception leaves an empty line.
@@ -63,11 +65,14 @@ namespace TelraRio.LyncIntegration.Core
         /// </summary>
         void WriteLog(string data)
         {
-            using (var fileStream = new FileStream(_filePath, FileMode.Append))
+            lock (_writeLock)
             {
-                using (var writer = new StreamWriter(fileStream))
+                using (var fileStream = new FileStream(_filePath, FileMode.Append))
                 {
-                    writer.Write(data);
+                    using (var writer = new StreamWriter(fileStream))
+                    {
+                        writer.Write(data);
+                    }
                 }
             }
         }
