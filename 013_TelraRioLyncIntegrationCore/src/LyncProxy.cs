@@ -19,6 +19,8 @@ namespace TelraRio.LyncIntegration.Core
 
         LyncClientProvider _lyncClientProvider;
 
+        volatile bool _disposed;
+
         LyncClient _lyncClient;
         /// <summary>
         /// The provider starts at construction and runs until Dispose, even if Initialize is never
@@ -134,6 +136,7 @@ namespace TelraRio.LyncIntegration.Core
         #region IDisposable
         public void Dispose()
         {
+            _disposed = true;
             _lyncClientProvider.Stop();
         }
         #endregion
@@ -183,7 +186,7 @@ namespace TelraRio.LyncIntegration.Core
         /// </summary>
         private void MonitorTaskBody()
         {
-            while (true)
+            while (!_disposed)
             {
                 try
                 {
