@@ -44,8 +44,7 @@ namespace TelraRio.LyncIntegration.Core.Service
 
                 var contact = client.ContactManager.GetContactByUri(contactId);
 
-                if (contact.UnifiedCommunicationType != UnifiedCommunicationType.None
-                    || contact.UnifiedCommunicationType != UnifiedCommunicationType.SipAndPhone)
+                if (contact.UnifiedCommunicationType != UnifiedCommunicationType.None)
                 {
                     Conversation conversation = null;
 
