@@ -437,7 +437,14 @@ namespace TelraRio.LyncIntegration.Core.Service
                 {
                     try
                     {
-                        Revoke();
+                        if (IsAuthenticated)
+                        {
+                            Revoke();
+                        }
+                        else
+                        {
+                            RevokeAndClear();
+                        }
                     }
                     catch (Exception e)
                     {
