@@ -200,13 +200,13 @@ namespace MiraTec {
 
 
 			/// <summary>
-			/// book_public is cast directly, so it must be non-NULL. Teacher edition may be NULL
+			/// book_public may be NULL for an imported book and is then read as false. Teacher edition may be NULL
 			/// until setBookDownloaded runs, and is then read as false.
 			/// </summary>
 			private void readBookInfos( SQLiteDataReader reader, BookVO book )
 			{
 				book.title = reader[BOOK_TITLE] as string;
-				book.@public = (long)reader[BOOK_PUBLIC] == 1;
+				book.@public = reader[BOOK_PUBLIC] != DBNull.Value && (long)reader[BOOK_PUBLIC] == 1;
 				Object teacherEdition = reader[BOOK_TEACHER_EDITION];
 				bool teacherEditionNull = ((object)teacherEdition) == null || teacherEdition == DBNull.Value;
 				book.teacherEdition = !teacherEditionNull ? (long)reader[BOOK_TEACHER_EDITION] == 1 : false;
