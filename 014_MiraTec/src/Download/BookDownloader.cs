@@ -223,6 +223,14 @@ namespace MiraTec.Download
             this.fileDownloader = null;
             if (canceled)
             {
+                try
+                {
+                    File.Delete(this.searchIndexFile);
+                }
+                catch(Exception err) 
+                {
+                    Trace.WriteLine("Error removing index file : " + err.Message);
+                }
                 return;
             }
 
