@@ -137,6 +137,11 @@ namespace MiraTec.Download
                     int fileCount = 0;
                     foreach (ZipEntry file in jdp)
                     {
+                        if (canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         ExtractEntry(file, jdpFolder);
                         fileCount++;
 
@@ -176,6 +181,11 @@ namespace MiraTec.Download
                     int fileCount = 0;
                     foreach (ZipEntry file in epub)
                     {
+                        if (this.canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         ExtractEntry(file, epubFolder);
                         fileCount++;
 
@@ -214,6 +224,11 @@ namespace MiraTec.Download
                 {
                     foreach (ZipEntry file in thumbnails)
                     {
+                        if (this.canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         if (fileCount > 1)
                         {
                             json += ",";
