@@ -58,8 +58,8 @@ namespace MiraTec.Download
 				return;
 			}
 
-			// Ids are appended, not replaced, so a second call on the same instance sends each id
-			// again.
+			// Ids are replaced, so a second call on the same instance sends each id once.
+			this.requestData.books.Clear();
 			foreach (Model.VO.BookVO b in books)
 			{
 				this.requestData.books.Add(b.id);
@@ -167,9 +167,14 @@ namespace MiraTec.Download
 						}
 						else
 						{
-							// One refused entry reports every book of this counter as failed with
-							// "Limited"; several refusals repeat the report.
-							Error("Limited");
+							// A refused entry reports only its own book as failed with "Limited".
+							Trace.WriteLine("DownloadCounter error : Limited");
+							var refused = this.books.Find(x => x.id.Equals(entry.Key));
+							if (refused != null && this.downloadManager != null)
+							{
+								this.downloadManager.downloadCounters.Remove(this);
+								JSHelper.executeJS( new JSData { type = "DOWNLOAD_FAILED", detail = { bookId = refused.id, error = "Limited" } });
+							}
 						}
 					}
 				}
