@@ -257,10 +257,14 @@ namespace MiraTec.Download
 				}
 			}
 
-			// In standalone mode no rights are freed, and this return also skips the file deletion
-			// below.
-			if (Settings.Default.ModeStandalone)
+			// In standalone mode no rights are freed; only the stored book is deleted.
+			if (Settings.Default.ModeStandalone) {
+				if (!wasDownloading) {
+					BookDownloader standaloneDownloader = new EpubDownloader (book, this);
+					standaloneDownloader.delete ();
+				}
 				return;
+			}
 
 			if(this.downloadCounters.Count > 0) {
 				foreach (DownloadCounter downloadCounter in this.downloadCounters) {
