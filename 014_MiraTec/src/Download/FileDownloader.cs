@@ -55,18 +55,26 @@ namespace MiraTec.Download
 
         void GetResponseCallback(IAsyncResult asynchronousResult)
         {
+            HttpWebResponse response = null;
+            Stream streamResponse = null;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
-                // The total size is taken only from the first response. Later ranged responses
-                // report just the remaining length.
+                response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                // A full (non-partial) response restarts the file from the beginning.
+                if (response.StatusCode == HttpStatusCode.OK && this.downloadFileStream.Length > 0)
+                {
+                    this.downloadFileStream.Close();
+                    this.downloadFileStream = new FileStream(this.downloadFilePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+                }
+                // The total size is taken only from the first response. Ranged responses
+                // report just the remaining length, so the bytes already in the file are added.
                 if (this.downloadFileSize == -1 && response.ContentLength > 0)
                 {
-                    this.downloadFileSize = response.ContentLength;
+                    this.downloadFileSize = this.downloadFileStream.Length + response.ContentLength;
                 }
 
-                Stream streamResponse = response.GetResponseStream();
+                streamResponse = response.GetResponseStream();
                 byte[] streamRead = new byte[bufferSize];
 
                 int count;
@@ -91,8 +99,6 @@ namespace MiraTec.Download
                     }
                 }
 
-                streamResponse.Close();
-                response.Close();
             }
             catch (Exception e)
             {
@@ -121,6 +127,14 @@ namespace MiraTec.Download
             }
             finally
             {
+                if (streamResponse != null)
+                {
+                    streamResponse.Close();
+                }
+                if (response != null)
+                {
+                    response.Close();
+                }
                 long downloadedSize = this.downloadFileStream.Length;
                 this.downloadFileStream.Close();
 
@@ -162,6 +176,13 @@ namespace MiraTec.Download
         private void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
             this.timer.Stop();
+            if (this.cancelled)
+            {
+                Trace.WriteLine(DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]") + " Book download cancelled : " + this.downloadUrl);
+                this.error = false;
+                this.DownloadCompleteEventHandler(this, EventArgs.Empty);
+                return;
+            }
             DownloadFile();
         }
     }
