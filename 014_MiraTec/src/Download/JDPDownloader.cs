@@ -80,6 +80,15 @@ namespace MiraTec.Download
                 return;
             }
 
+            if (e.Error != null)
+            {
+                Trace.WriteLine("JDP extract error : " + book.url_local_cache);
+                book.url_local_cache = null;
+                downloadManager.bookDownloaders.Remove(this);
+                downloadManager.startBookDownload(book);
+                return;
+            }
+
             File.Delete(jdpFile);
             var b = Path.Combine(bookFolder, "package.json");
             var json = File.ReadAllText(b);
@@ -89,6 +98,7 @@ namespace MiraTec.Download
             if (p.id != book.id)
             {
                 Trace.WriteLine("JDP download error : different id ! JDP id = '" + p.id + "' book id ='" + book.id + "'");
+                downloadManager.bookDownloaders.Remove(this);
                 book.url_local_cache = null;  // avoid infinite loop 
                 downloadManager.startBookDownload(book);
                 return;
@@ -100,6 +110,7 @@ namespace MiraTec.Download
             if (!IsInsideFolder(bookFolder, epubPath))
             {
                 Trace.WriteLine("JDP download error : epub path outside book folder ! epub = '" + p.epub + "'");
+                downloadManager.bookDownloaders.Remove(this);
                 book.url_local_cache = null;  // avoid infinite loop 
                 downloadManager.startBookDownload(book);
                 return;
