@@ -209,9 +209,8 @@ namespace MiraTec.Download
 
         private void EndImport()
         {
-            // Non-recursive delete. It succeeds only if every extracted file was consumed or
-            // removed.
-            Directory.Delete(this.tempFolder);
+            // Recursive delete, so any extracted files left over are removed with the folder.
+            Directory.Delete(this.tempFolder, true);
             Trace.WriteLine("JDP import complete : " + this.jdpFile);
             databaseHelper.books.setBookImported(book);
 
