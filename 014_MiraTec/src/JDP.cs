@@ -108,7 +108,8 @@ namespace MiraTec
 				{
 					fullUrl = fullUrl.Substring(startPosition, fullUrl.Length - startPosition);
 					
-					// Requires a "/" after the host; without one Substring throws.
+					// A link with no "/" after the host is read as the host with an empty path.
+					if (fullUrl.IndexOf("/") < 0) fullUrl += "/";
 					var host = fullUrl.Substring(0, fullUrl.IndexOf("/"));
 					var path = Uri.EscapeDataString(fullUrl.Substring(1 + host.Length));
 
