@@ -411,9 +411,9 @@ namespace MiraTec.Model{
 						if(readFilename != DBNull.Value && readFilename != null && readAnnotationId != DBNull.Value && readAnnotationId != null){
 							string sourceFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(sourceUsersDataRootFolder), reader.GetString(0));
 							string targetFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(targetUsersDataRootFolder), reader.GetString(0));
-							// Names that resolve outside the data folder are skipped rather than
-							// copied.
-							if(sourceFilepath == null || targetFilepath == null){
+							// Names that resolve outside the data folder, or whose source file is
+							// missing, are skipped rather than copied.
+							if(sourceFilepath == null || targetFilepath == null || !File.Exists(sourceFilepath)){
 								continue;
 							}
 							Directory.CreateDirectory(Path.GetDirectoryName(targetFilepath));
@@ -463,7 +463,7 @@ namespace MiraTec.Model{
 		private string GetNewAudioFilename(SQLiteConnection connection, string dbNamePrefix, string usersRootDataFolder){
 			int nextIndex = 1;
 			// On récupère le nom du dernier fichier généré et incrémente
-			string query = "SELECT MAX(" + ANNOTATION_FILENAME + ") FROM " + dbNamePrefix + TABLE_ANNOTATIONS;
+			string query = "SELECT " + ANNOTATION_FILENAME + " FROM " + dbNamePrefix + TABLE_ANNOTATIONS + " WHERE " + ANNOTATION_FILENAME + " IS NOT NULL ORDER BY LENGTH(" + ANNOTATION_FILENAME + ") DESC, " + ANNOTATION_FILENAME + " DESC LIMIT 1";
 			using(var cmd = new SQLiteCommand(query, connection)){
 				using(var reader = cmd.ExecuteReader()){
 					while(reader.Read()){
@@ -519,7 +519,17 @@ namespace MiraTec.Model{
 					return null;
 				}
 				Directory.CreateDirectory(Path.GetDirectoryName(filepath));
-				Mp3Writer writer = new Mp3Writer(new FileStream(filepath, FileMode.Create), reader.Format);
+				FileStream fileStream = new FileStream(filepath, FileMode.Create);
+				Mp3Writer writer;
+				try
+				{
+					writer = new Mp3Writer(fileStream, reader.Format);
+				}
+				catch
+				{
+					fileStream.Close();
+					throw;
+				}
 				try
 				{
 					// Reads in chunks of the encoder's preferred size until the WAV stream returns
