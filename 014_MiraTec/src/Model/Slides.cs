@@ -941,6 +941,12 @@ namespace MiraTec.Model
 								continue;
 							}
 
+							// A missing source file is skipped, so the remaining copies still run.
+							if (!File.Exists(sourceFile))
+							{
+								continue;
+							}
+
 
 							// The file name may contain subfolders, so the target file's own
 							// directory is created.
@@ -967,8 +973,7 @@ namespace MiraTec.Model
 								}
 							}
 
-							// This throws if the source file is missing, which aborts the
-							// remaining copies.
+							// The source file is known to exist at this point.
 							File.Copy(sourceFile, targetFile);
 						}
 					}
