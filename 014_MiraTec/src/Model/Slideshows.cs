@@ -180,8 +180,8 @@ namespace MiraTec.Model
         /// </summary>
         public void DeleteSlideshows(string slideshowId, string username, string bookId, string usersDataRootFolder, bool markOnlyAsDeleted)
         {
-            // With a null slideshow id, the statement has no id filter and removes every slideshow
-            // of this user and book.
+            // With a null slideshow id, the statement has no id filter and, unless only marking as
+            // deleted, removes every slideshow of this user and book.
             string req = "DELETE FROM " + TABLE_SLIDESHOWS + " WHERE ";
 
             if (slideshowId != null)
@@ -204,6 +204,12 @@ namespace MiraTec.Model
                         req = "UPDATE " + TABLE_SLIDESHOWS + " SET " + SLIDESHOW_DELETED + " = 1," + SLIDESHOW_MODIFICATION_DATE + " = @modificationDate WHERE " + SLIDESHOW_ID + " = @id AND ";
                     }
                 }
+            }
+            else if (markOnlyAsDeleted)
+            {
+                isSlideShowDistant = true;
+                req = "DELETE FROM " + TABLE_SLIDESHOWS + " WHERE " + SLIDESHOW_DISTANT_ID + " IS NULL AND " + BOOK_ID + " = @bookId AND " + USER_USERNAME + " = @username; "
+                    + "UPDATE " + TABLE_SLIDESHOWS + " SET " + SLIDESHOW_DELETED + " = 1," + SLIDESHOW_MODIFICATION_DATE + " = @modificationDate WHERE " + SLIDESHOW_DISTANT_ID + " IS NOT NULL AND ";
             }
 
             req += BOOK_ID + " = @bookId AND " + USER_USERNAME + " = @username";
