@@ -191,9 +191,13 @@ namespace MiraTec
 
 		public static string GetUniqueTempFilePath (string extension)
 		{
-			string path = Path.GetTempFileName () + "." + extension;
+			string tempFile = Path.GetTempFileName ();
+			File.Delete (tempFile);
+			string path = tempFile + "." + extension;
 			while (File.Exists(path)) {
-				path = Path.GetTempFileName () + "." + extension;
+				tempFile = Path.GetTempFileName ();
+				File.Delete (tempFile);
+				path = tempFile + "." + extension;
 			}
 			return path;
 		}
