@@ -43,11 +43,16 @@ namespace MiraTec.ResourceHandler
             {
                 path = path.Remove(pos, path.Length - pos);
             }
-            // Remove a query string
-            int pos2 = path.LastIndexOf("?");
+            // Remove a query string, from its first "?"
+            int pos2 = path.IndexOf("?");
             if (pos2 > 1)
             {
                 path = path.Remove(pos2, path.Length - pos2);
+            }
+            // Decode the percent-encoded URL part into a file path
+            if (path.Length >= rootFolder.Length)
+            {
+                path = rootFolder + Uri.UnescapeDataString(path.Substring(rootFolder.Length));
             }
             if (IsInsideRoot(rootFolder, path) && File.Exists(path))
             {
