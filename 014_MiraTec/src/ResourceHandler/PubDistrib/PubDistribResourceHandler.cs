@@ -29,6 +29,7 @@ namespace MiraTec.ResourceHandler.PubDistrib
         protected HttpWebResponse response;
         protected string responseContent;
         private Boolean HttpRequestProcessedCalled;
+        private readonly object httpRequestProcessedLock = new object();
         protected int responseStatusCode = 404;
         protected string responseStatusText = "Not Found";
 
@@ -96,9 +97,9 @@ namespace MiraTec.ResourceHandler.PubDistrib
             Trace.WriteLine("PubDistribResourceHandler - result from : " + request.RequestUri);
             try {
                 response = request.EndGetResponse(result) as HttpWebResponse;
-                // Only an exact "application/json" content type is read. "application/json;
-                // charset=utf-8" leaves responseContent null and the status at 404.
-                if (response.ContentType == "application/json") {
+                // Only an "application/json" content type, with or without parameters such as
+                // charset, is read.
+                if (response.ContentType != null && response.ContentType.StartsWith("application/json", StringComparison.OrdinalIgnoreCase)) {
                     using (Stream data = response.GetResponseStream()) {
                         StreamReader reader = new StreamReader(data);
                         responseContent = reader.ReadToEnd();
@@ -139,10 +140,12 @@ namespace MiraTec.ResourceHandler.PubDistrib
         /// callback fire.
         /// </summary>
         private void CallHttpRequestProcessed() {
-			if (HttpRequestProcessedCalled) {
-				return;
+			lock (httpRequestProcessedLock) {
+				if (HttpRequestProcessedCalled) {
+					return;
+				}
+				HttpRequestProcessedCalled = true;
 			}
-			HttpRequestProcessedCalled = true;
 			HttpRequestProcessed();
 		}
 
