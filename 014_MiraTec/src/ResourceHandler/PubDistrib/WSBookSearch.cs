@@ -82,6 +82,7 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 {
                     client = new SQLiteFTSClient(searchDbFile);
                     clientBookId = bookId;
+                    clientSearchQuery = null;
                 }
 
                 if (e.Request.Url.Contains("autocomplete.json"))
