@@ -111,6 +111,12 @@ namespace MiraTec.ResourceHandler.PubDistrib
 
         private static void ExtractEpubCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Trace.WriteLine("Error extracting epub : " + e.Error.Message);
+                JSHelper.executeJS(new JSData { type = "DOWNLOAD_FAILED", detail = { bookId = "demobook", error = "Error" } });
+                return;
+            }
             JSData data = new JSData();
             data.type = "DOWNLOAD_SUCCESS";
             data.detail.bookId = "demobook";
