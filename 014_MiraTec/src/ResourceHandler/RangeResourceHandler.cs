@@ -14,7 +14,7 @@ namespace MiraTec.ResourceHandler
 
         /// <summary>
         /// -1 means the Range header gave no end; GetResponseHeadersHandler then replaces it with
-        /// the file length.
+        /// the offset of the last byte of the file.
         /// </summary>
         private long end = -1;
         private int bytesDone;
@@ -88,7 +88,13 @@ namespace MiraTec.ResourceHandler
                 e.SetReturnValue(true);
                 return;
             }
-            fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            // A file that cannot be opened (locked, access denied) leaves the stream null: 404.
+            try
+            {
+                fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            }
+            catch (IOException) { }
+            catch (UnauthorizedAccessException) { }
             e.Callback.Continue();
             e.SetReturnValue(true);
         }
@@ -100,11 +106,11 @@ namespace MiraTec.ResourceHandler
             {
                 if (end == -1)
                 {
-                    end = fileStream.Length;
+                    end = fileStream.Length - 1;
                 }
                 // For "bytes=100-" on a 1000-byte file, length is 900 and Content-Range is "bytes
                 // 100-999/1000".
-                length = (int)(end - start);
+                length = (int)(end - start + 1);
                 e.ResponseLength = length;
                 e.Response.Status = 206;
                 e.Response.StatusText = "Partial Content";
@@ -135,6 +141,12 @@ namespace MiraTec.ResourceHandler
             // Each read is limited both by what remains of the range and by the browser's buffer
             // size.
             int toIO = length - bytesDone;
+            if (toIO <= 0)
+            {
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
             if (toIO > e.BytesToRead)
             {
                 toIO = e.BytesToRead;
