@@ -75,6 +75,8 @@ namespace MiraTec.StandaloneBuilder
 			// was chosen.
 			this.Enabled = false;
 			this.progress.Visible = true;
+			try
+			{
 
 			SaveFileDialog fileDialog = new SaveFileDialog();
 			fileDialog.Filter = "Zip Files|*.zip";
@@ -133,6 +135,8 @@ namespace MiraTec.StandaloneBuilder
 					// The config keeps the executable's config name so it lands at
 					// .app/<exe>.config.
 					Directory.CreateDirectory(tempAppConfig);
+					try
+					{
 					appConfigPath = Path.Combine(tempAppConfig, AppDomain.CurrentDomain.FriendlyName + ".config");
 					File.WriteAllText(appConfigPath, appConfig);
 					
@@ -169,6 +173,17 @@ namespace MiraTec.StandaloneBuilder
 					// DotNetZip reads the added files at Save, so the temp config and database
 					// must still exist here.
 					zip.Save(fileDialog.FileName);
+					}
+					finally
+					{
+						try
+						{
+							Directory.Delete(tempAppConfig, true);
+						}
+						catch (IOException)
+						{
+						}
+					}
 				}
 
 				MessageBox.Show("Zip successfully created : " + fileDialog.FileName);
@@ -177,8 +192,11 @@ namespace MiraTec.StandaloneBuilder
 			{
 				MessageBox.Show("No operation performed !");
 			}
-
-			this.Close();
+			}
+			finally
+			{
+				this.Close();
+			}
 		}
 	}
 
@@ -210,8 +228,10 @@ namespace MiraTec.StandaloneBuilder
 
 		private void ShowStandaloneBuilder()
 		{
-			StandaloneBuilder standaloneBuilder = new StandaloneBuilder(dbHelper);
-			standaloneBuilder.ShowDialog(StandaloneBuilderManager.parentForm);
+			using (StandaloneBuilder standaloneBuilder = new StandaloneBuilder(dbHelper))
+			{
+				standaloneBuilder.ShowDialog(StandaloneBuilderManager.parentForm);
+			}
 		}
 	}
 }
