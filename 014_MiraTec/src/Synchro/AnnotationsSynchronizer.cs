@@ -220,10 +220,10 @@ namespace MiraTec.Synchro
 
             if (currentTransfer.annotationState == TransferState.New) {
                 // A new note gets a fresh local filename; an update overwrites the file named by
-                // the existing local audioUri.
+                // the existing local audioUri, or gets a fresh filename if there is none.
                 currentTransfer.audioFileName = databaseHelper.annotations.GetNewAudioFilename(PathHelper.GetUsersDataRootFolder());
             } else if (currentTransfer.annotationState == TransferState.Update) {
-                currentTransfer.audioFileName = currentTransfer.localAnnotation.audioUri;
+                currentTransfer.audioFileName = currentTransfer.localAnnotation.audioUri ?? databaseHelper.annotations.GetNewAudioFilename(PathHelper.GetUsersDataRootFolder());
             }
             webClient.DownloadFileAsync(new Uri(audioUrl), Path.Combine(PathHelper.GetUsersDataFolder(PathHelper.GetUsersDataRootFolder()), currentTransfer.audioFileName));
         }
