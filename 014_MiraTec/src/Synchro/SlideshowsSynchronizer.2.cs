@@ -86,11 +86,11 @@ namespace MiraTec.Synchro
                 SlideshowsVO localSlideshows =  databaseHelper.slideshows.LoadSlideshowsVO(username, bookId, true);
                 SlideshowsVO distantSlideshows = JsonConvert.DeserializeObject<SlideshowsVO>(responseContent);
 
-                // Local slideshows that never reached the server have no distantId and are always
-                // created remotely.
+                // Local slideshows that never reached the server have no distantId and are
+                // created remotely unless they were deleted locally.
                 foreach (SlideshowVO localSlideshow in localSlideshows.slideshows)
                 {
-                    if (localSlideshow.distantId == null)
+                    if (localSlideshow.distantId == null && !localSlideshow.deleted)
                     {
                         slideshowsToTransfer.Enqueue(new SlideshowToTransfer(localSlideshow, null, TransferState.New, TransferDirection.LocalToDistant));
                     }
@@ -359,7 +359,7 @@ namespace MiraTec.Synchro
             databaseHelper.slideshows.UpdateSlideShow(currentTransfer.localSlideshow, currentTransfer.localSlideshow.id, username, bookId);
 
             // A slideshow created on the server still has its local slides to upload. With
-            // distantSlides null, all of them go as New.
+            // distantSlides null, all non-deleted ones go as New.
             this.slideshowsToSynchoSlides.Enqueue(currentTransfer);
 
             SynchroSlides();
@@ -415,7 +415,7 @@ namespace MiraTec.Synchro
 
             foreach (SlideVO localSlide in currentTransfer.localSlides.slides)
             {
-                if (localSlide.distantId == null)
+                if (localSlide.distantId == null && !localSlide.deleted)
                 {
                     slidesToTransfer.Enqueue(new SlideToTransfer(localSlide, null, TransferState.New, TransferDirection.LocalToDistant));
                 }
@@ -751,7 +751,7 @@ namespace MiraTec.Synchro
             for (int i = previousSlides.slides.Count - 1; i >= 0; i--)
             {
                 SlideVO slide = previousSlides.slides[i];
-                if (!slide.deleted)
+                if (!slide.deleted && !latestSlides.slides.Exists(delegate(SlideVO x) { return x.deleted && x.distantId == slide.distantId; }))
                 {
                     int index = order.FindIndex(delegate(string x) { return x == slide.distantId; });
                     if (index == -1)
