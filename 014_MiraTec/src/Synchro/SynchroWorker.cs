@@ -31,6 +31,7 @@ namespace MiraTec.Synchro
 		private HttpWebRequest request;
 		private HttpRequestDelegate httpRequestDelegate;
 		private bool HttpRequestProcessedCalled;
+		private readonly object processedLock = new object();
 
 		protected string responseContent;
 
@@ -100,9 +101,24 @@ namespace MiraTec.Synchro
 
 				// HttpWebRequest needs ContentLength set before GetRequestStream.
 				request.ContentLength = requestData.Length;
-				Stream stream = request.GetRequestStream();
-				stream.Write(requestData, 0, requestData.Length);
-				stream.Close();
+				try
+				{
+					using (Stream stream = request.GetRequestStream())
+					{
+						stream.Write(requestData, 0, requestData.Length);
+						stream.Close();
+					}
+				}
+				catch (Exception e)
+				{
+					if (!(e is WebException) && !(e is IOException))
+					{
+						throw;
+					}
+					Trace.WriteLine("Synchro worker - Exception raised while sending : " + e.Message);
+					CallHttpRequestProcessed(false);
+					return;
+				}
 			}
 
 			Trace.WriteLine("Synchro worker : " + request.Method + " -- " + request.RequestUri);
@@ -157,11 +173,26 @@ namespace MiraTec.Synchro
 			// Byte counts after UTF-8 encoding, e.g. header 300 + audio 10000 + footer 48 (40-char
 			// boundary) = 10348.
 			request.ContentLength = headerData.Length + part2.Length + footerData.Length;
-			Stream stream = request.GetRequestStream();
-			stream.Write(headerData, 0, headerData.Length);
-			stream.Write(part2, 0, part2.Length);
-			stream.Write(footerData, 0, footerData.Length);
-			stream.Close();
+			try
+			{
+				using (Stream stream = request.GetRequestStream())
+				{
+					stream.Write(headerData, 0, headerData.Length);
+					stream.Write(part2, 0, part2.Length);
+					stream.Write(footerData, 0, footerData.Length);
+					stream.Close();
+				}
+			}
+			catch (Exception e)
+			{
+				if (!(e is WebException) && !(e is IOException))
+				{
+					throw;
+				}
+				Trace.WriteLine("Synchro worker - Exception raised while sending : " + e.Message);
+				CallHttpRequestProcessed(false);
+				return;
+			}
 
 			Trace.WriteLine("Synchro worker : " + request.Method + " -- " + request.RequestUri);
 			IAsyncResult result = request.BeginGetResponse(new AsyncCallback(HttpRequestCallBack), null);
@@ -188,11 +219,16 @@ namespace MiraTec.Synchro
 
 		private void CallHttpRequestProcessed(bool value)
 		{
-			if (HttpRequestProcessedCalled)
+			bool alreadyCalled;
+			lock (processedLock)
+			{
+				alreadyCalled = HttpRequestProcessedCalled;
+				HttpRequestProcessedCalled = true;
+			}
+			if (alreadyCalled)
 			{
 				return;
 			}
-			HttpRequestProcessedCalled = true;
 			httpRequestDelegate.Invoke(value);
 		}
 
