@@ -71,9 +71,11 @@ namespace MiraTec.USB
 		        // character can take several bytes.
 		        request.ContentLength = requestBytes.Length;
 
-		        Stream dataStream = request.GetRequestStream();
-		        dataStream.Write(requestBytes, 0, requestBytes.Length);
-		        dataStream.Close();
+		        using (Stream dataStream = request.GetRequestStream())
+		        {
+			        dataStream.Write(requestBytes, 0, requestBytes.Length);
+			        dataStream.Close();
+		        }
 
 		        // The callback runs on a thread-pool thread, so the delegate is called there and
 		        // not on the UI thread.
