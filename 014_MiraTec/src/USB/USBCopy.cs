@@ -256,6 +256,8 @@ namespace MiraTec.USB
         }
         private void CopyFilesCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            bool failed = error || e.Error != null;
+            if (e.Error != null) System.Diagnostics.Trace.WriteLine("Usb copy exception : " + e.Error);
             // cas d'une nouvelle copie
             if (newCopy)
             {
@@ -275,7 +277,7 @@ namespace MiraTec.USB
             SetProgressDetail("");
             Close();
             if (canceled) return;
-            if (error)
+            if (failed)
             {
                 MessageBox.Show(Resource.usb_copy_fail, Resource.usb_copy_fail_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
