@@ -104,7 +104,7 @@ namespace MiraTec.USB
             else
             {
                 // on cherche le nb total de fichier a supprimé
-                filesCount = Directory.GetFiles(epubFolder, "*.*", SearchOption.AllDirectories).Count();
+                filesCount = Directory.Exists(epubFolder) ? Directory.GetFiles(epubFolder, "*.*", SearchOption.AllDirectories).Count() : 0;
             }
 
             // Init progress bar
@@ -130,6 +130,12 @@ namespace MiraTec.USB
         {
             SetProgressDetail("");
             Close();
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format(Resource.usb_delete_fail, book.title, usbDrive), Resource.usb_delete_fail_title, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (canceled) return;
             MessageBox.Show(string.Format(Resource.usb_delete_success, book.title, usbDrive), Resource.usb_delete_success_title, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
@@ -148,8 +154,8 @@ namespace MiraTec.USB
                 return;
             }
 
-            // Any exception silently ends the walk of this folder, and the completion message is
-            // still shown.
+            // Any exception ends the walk and is passed on, so the failure message is shown
+            // instead of the completion message.
             try
             {
                 DirectoryInfo[] dirs = dir.GetDirectories();
@@ -170,10 +176,12 @@ namespace MiraTec.USB
                     DirectoryDelete(subdir.FullName);
                 }
 
+                if (canceled) return;
+
                 //Delete the directory.
                 Directory.Delete(sourceDirName, true);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
     }
 }
