@@ -63,6 +63,7 @@ namespace MiraTec.USB
             {
                 Trace.WriteLine("USBDialog - Setting language : " + Config.Language);
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(Config.Language);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(Config.Language);
                 Trace.WriteLine("USBDialog - The current UI culture is : " + Thread.CurrentThread.CurrentUICulture.Name);
             }
 
