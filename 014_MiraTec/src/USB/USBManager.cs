@@ -81,14 +81,14 @@ namespace MiraTec.USB
             // Same thread hop as CopyToUSB.
             if (parentForm.InvokeRequired)
             {
-                parentForm.Invoke(new USBDelegate(DeleteUSB));
+                parentForm.Invoke((MethodInvoker)delegate { ShowDelete(bookId); });
                 return;
             }
-            DeleteUSB();
+            ShowDelete(bookId);
         }
-        private void DeleteUSB()
+        private void ShowDelete(string id)
         {
-            USBDelete usbd = new USBDelete(dbHelper, bookId);
+            USBDelete usbd = new USBDelete(dbHelper, id);
             usbd.ShowDialog(parentForm);
         }
 
