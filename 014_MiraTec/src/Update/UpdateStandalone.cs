@@ -293,6 +293,14 @@ namespace MiraTec.Update {
 				);
             }
 
+            try {
+                if (File.Exists(appZipFilePath)) {
+                    File.Delete(appZipFilePath);
+                }
+            } catch (Exception ex) {
+                Trace.WriteLine("Standalone update : error removing downloaded archive : " + ex.ToString());
+            }
+
             this.LaunchApp();
 		}
 
@@ -412,7 +420,7 @@ namespace MiraTec.Update {
                     request.Request.Abort();
                 }
 
-                this.LaunchApp();
+                // the aborted request completes through HttpRequestCallBack, which launches the app on the UI thread
             }
         }
 
@@ -430,8 +438,10 @@ namespace MiraTec.Update {
                         bookToUpdate = user.getBook(Properties.Settings.Default.StandaloneId);
 
                         BookVO infosBook = dbHelper.books.loadBook(Properties.Settings.Default.StandaloneId);
-                        bookToUpdate.url_prefix = infosBook.url_prefix;
-                        bookToUpdate.url_cover = infosBook.url_cover;
+                        if (bookToUpdate != null && infosBook != null) {
+                            bookToUpdate.url_prefix = infosBook.url_prefix;
+                            bookToUpdate.url_cover = infosBook.url_cover;
+                        }
 
                         updateBook = (bookToUpdate != null && infosBook != null &&
                                       Convert.ToDateTime( bookToUpdate.updated_at ) > Convert.ToDateTime( infosBook.download_date ));
