@@ -64,7 +64,7 @@ namespace TelraRio.LyncIntegration
                             data += Encoding.Unicode.GetString(bytes, 0, bytesRec);
                             if (data.IndexOf("<EOF>") > -1)
                             {
-                                data = data.TrimEnd("<EOF>".ToCharArray());
+                                data = data.Substring(0, data.IndexOf("<EOF>"));
                                 string[] parameters = data.Split("|".ToCharArray());
                                 ParameterSetter.Notify(parameters);
                             }
