@@ -47,14 +47,12 @@ namespace TelraRio.LyncIntegration.Core.Service
                 {
                     var versionList = GetListOfVersion();
                     var currentversion = ApplicationEnvironment.GetConfiguration("version");
-                    // Versions compare as integers after the dots and commas are removed, e.g.
-                    // "1.2.3" becomes 123. Parts of different widths can misorder, since "1.10.0"
-                    // gives 1100 while "2.0.0" gives 200.
-                    var currentVersion = int.Parse(currentversion.Replace(".", "").Replace(",", ""));
+                    // Versions compare part by part as integers, split at the dots and commas, so
+                    // "1.10.0" is below "2.0.0".
 
                     // Of the releases newer than the running one, only the highest is offered.
-                    var newversion = versionList.Where(v => v.Version > currentVersion).OrderByDescending(p => p.Version)
-                        .FirstOrDefault();
+                    var newversion = versionList.Where(v => CompareVersions(v.VersionText, currentversion) > 0)
+                        .Aggregate((LyncUpdate)null, (best, v) => best == null || CompareVersions(v.VersionText, best.VersionText) > 0 ? v : best);
                     if (newversion != null)
                     {
                         var skipVersion = GetSkipVersion();
@@ -71,6 +69,20 @@ namespace TelraRio.LyncIntegration.Core.Service
                 }
             });
             task.Start();
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            var x = a.Split(new[] { '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            var y = b.Split(new[] { '.', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+            {
+                int p = i < x.Length ? x[i] : 0;
+                int q = i < y.Length ? y[i] : 0;
+                if (p != q)
+                    return p.CompareTo(q);
+            }
+            return 0;
         }
 
         /// <summary>
@@ -114,6 +126,7 @@ namespace TelraRio.LyncIntegration.Core.Service
                 var item = new LyncUpdate()
                 {
                     Version = int.Parse(node.Attributes["version"].Value.Replace(".", "").Replace(",","")),
+                    VersionText = node.Attributes["version"].Value,
                     Link = node.Attributes["href"].Value
                 };
                 ret.Add(item);
@@ -123,6 +136,7 @@ namespace TelraRio.LyncIntegration.Core.Service
         public class LyncUpdate
         {
             public int Version { get; set; }
+            public string VersionText { get; set; }
             public string Link { get; set; }
         }
 
