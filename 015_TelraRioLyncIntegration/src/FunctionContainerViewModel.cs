@@ -256,7 +256,12 @@ namespace TelraRio.LyncIntegration
             RegistryKey t2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Office\\15.0\\Lync\\SessionManager\\Apps\\{67C31043-67E6-4910-9267-2FC977D8E4C0}");
             RegistryKey t3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Office\\16.0\\Lync\\SessionManager\\Apps\\{67C31043-67E6-4910-9267-2FC977D8E4C0}");
             RegistryKey t4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Office\\16.0\\Lync\\SessionManager\\Apps\\{67C31043-67E6-4910-9267-2FC977D8E4C0}");
-            return t1 != null || t2 != null || t3 != null || t4 != null;
+            bool enabled = t1 != null || t2 != null || t3 != null || t4 != null;
+            if (t1 != null) t1.Close();
+            if (t2 != null) t2.Close();
+            if (t3 != null) t3.Close();
+            if (t4 != null) t4.Close();
+            return enabled;
         }
     }
 }
