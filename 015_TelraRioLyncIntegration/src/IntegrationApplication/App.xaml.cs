@@ -33,7 +33,7 @@ namespace IntegrationApplication
             // Handles current thread application-wide unhandled exception
             AppDomain.CurrentDomain.UnhandledException += (obj, eve) =>
                 {
-                    Logger.Error(eve.ToString(), new Exception());
+                    Logger.Error("Unhandled exception in application domain", eve.ExceptionObject as Exception ?? new Exception(Convert.ToString(eve.ExceptionObject)));
                 };
             // Handles every UI thread unhandled exception
             Application.Current.DispatcherUnhandledException += (obj, eve) =>
