@@ -39,10 +39,10 @@ namespace TelraRio.LyncIntegration
 			{
 				try
 				{
-					// The code is the value after the first "=" of the query, so
-					// "redirect?code=abc&state=x" gives "abc&state=x"; a URL without "?" or "="
+					// The code is the value after the first "=" of the query, up to the next "&", so
+					// "redirect?code=abc&state=x" gives "abc"; a URL without "?" or "="
 					// throws and is only logged.
-					string code = url.Split("?".ToCharArray())[1].Split("=".ToCharArray())[1];
+					string code = url.Split("?".ToCharArray())[1].Split("=".ToCharArray())[1].Split("&".ToCharArray())[0];
 					platformService.Authenticate(code);
 				}
 				catch (Exception e)
