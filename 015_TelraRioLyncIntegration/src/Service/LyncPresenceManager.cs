@@ -43,9 +43,19 @@ namespace TelraRio.LyncIntegration.Service
                         busy ? ContactAvailability.Busy : ContactAvailability.Available);
                     var lyncClient = LyncProxy.GetLyncClient();
                     // Asynchronous publish whose End call runs on the SDK callback. Exceptions
-                    // thrown there are outside this try block.
+                    // thrown there are outside this try block and are logged in the callback.
                     lyncClient.Self.BeginPublishContactInformation(newState,
-                        x => { lyncClient.Self.EndPublishContactInformation(x); }, null);
+                        x =>
+                        {
+                            try
+                            {
+                                lyncClient.Self.EndPublishContactInformation(x);
+                            }
+                            catch (Exception ex)
+                            {
+                                Log.Error("Error occurs when publishing Lync presence.", ex);
+                            }
+                        }, null);
                 }
             }
             catch (Exception e)
