@@ -83,11 +83,17 @@ namespace TelraRio.LyncIntegration.Service
             var meetingInfo = GenerateMeetingInfoFromRawInfo(meetingRawInfo);
             var user = AccountService.GetAccountInfo();
             // Order matters: log in, schedule, then log out. Scheduling fills JoinURL and
-            // MeetingNumber, which the invitation text uses. If scheduling throws, Logout is
-            // skipped.
+            // MeetingNumber, which the invitation text uses. If scheduling throws, Logout still
+            // runs.
             var token = ZoomService.Login(meetingInfo);
-            ZoomService.ScheduleMeeting(meetingInfo, token);
-            ZoomService.Logout(token);
+            try
+            {
+                ZoomService.ScheduleMeeting(meetingInfo, token);
+            }
+            finally
+            {
+                ZoomService.Logout(token);
+            }
 
             GenerateMeetingInfoMessage(user.Name, meetingInfo);
 
