@@ -598,9 +598,8 @@ namespace TelraRio.LyncIntegration
                     }
                     else
                     {
-                        // Both flags are cleared only when both are set; if just one is set, a
-                        // third window taking focus leaves it set.
-                        if (this.IsAppWindowFocused && this.IsLyncWindowFocused)
+                        // When a third window takes focus, any focus flag that is set is cleared.
+                        if (this.IsAppWindowFocused || this.IsLyncWindowFocused)
                         {
                             this.IsAppWindowFocused = false;
                             this.IsLyncWindowFocused = false;
