@@ -35,7 +35,7 @@ namespace WeiboSafe.com.bellatia.weibosafe.bean
 
         public static ComboboxItem FindByText(ComboBox cmb, string strText)
         {
-            return cmb.Items.Cast<ComboboxItem>().FirstOrDefault(li => li.Value == strText);
+            return cmb.Items.Cast<ComboboxItem>().FirstOrDefault(li => li.Key == strText);
         }
     }
     class FormBean
