@@ -47,7 +47,7 @@ namespace WeiboSafe.com.bellatia.weibosafe.windows {
 
         //加载微博快
         private void loadQuickly() {
-            // errMsg stays empty unless the retry limit in the catch is passed, and that choice
+            // errMsg stays empty unless the catch runs, and that choice
             // decides the group box caption at the end.
             string errMsg = "";
             int weiboPage = 1;
@@ -145,9 +145,10 @@ namespace WeiboSafe.com.bellatia.weibosafe.windows {
                     }
                     sleepThread(1);
                 } catch(Exception e) {
-                    // The postfix increment means the exception text is kept and loading stops
-                    // only once tryTimesAll was already above 2. Until then the error is ignored
-                    // and the loop moves to the next page.
+                    // The exception text is always kept. The postfix increment means loading stops
+                    // only once tryTimesAll was already above 2. Until then the loop moves to the
+                    // next page.
+                    errMsg = e.ToString();
                     if(tryTimesAll++ > 2) {
                         errMsg = e.ToString();
                         break;
