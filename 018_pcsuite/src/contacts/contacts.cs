@@ -48,7 +48,17 @@ namespace pcsuite.contacts
             {
                 string path = Path.GetTempFileName();
                 outlookContact.Attachments["ContactPicture.jpg"].SaveAsFile(path);
-                photo = Image.ToBase64(System.Drawing.Image.FromFile(path), ImageFormat.Jpeg);
+                try
+                {
+                    using (var picture = System.Drawing.Image.FromFile(path))
+                    {
+                        photo = Image.ToBase64(picture, ImageFormat.Jpeg);
+                    }
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
             }
 
             return new Contact
