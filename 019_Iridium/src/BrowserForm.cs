@@ -283,6 +283,7 @@ namespace Iridium
                 // block all dialogs for stabilty. it's very unstable for now.
                 this.LogCallback("OnJsDialog");
                 this.LogCallback(s, e);
+                e.Callback.Continue(false, null);
                 e.SetReturnValue(true);
                 return;
             };
