@@ -325,10 +325,8 @@ namespace Iridium
             var processedCount = 0;
             Action afterEachDownload = () =>
             {
-                // Runs once per finished chunk, so with two failed chunks the message appears
-                // twice.
-                if (error != null)
-                    MessageBox.Show("Error Downloading " + Text);
+                // Runs once per finished chunk; the error message or the merge happens only after
+                // the last one.
                 if (this.cancelled)
                 {
                     return;
@@ -336,7 +334,10 @@ namespace Iridium
                 else
                 if (processedCount == DownloadChunks.Count)
                 {
-                    Merge(onlyAudio);
+                    if (error != null)
+                        MessageBox.Show("Error Downloading " + Text);
+                    else
+                        Merge(onlyAudio);
                 }
                 
             };
@@ -460,6 +461,7 @@ namespace Iridium
                 MessageBox.Show("Unable to extract audio. '" + process.StartInfo.FileName + " "+ process.StartInfo.Arguments, "Error converting audio");
                 this.Text = "Conversion Error " + this.Text;
                 this.ForeColor = Color.Red;
+                return;
             }
 
             //cleanup
@@ -496,6 +498,7 @@ namespace Iridium
                 MessageBox.Show("Unable to convert video. '" + process.StartInfo.FileName + " " + process.StartInfo.Arguments, "Error creating video");
                 this.Text = "Conversion Error " + this.Text;
                 this.ForeColor = Color.Red;
+                return;
             }
 
             //cleanup
@@ -515,6 +518,9 @@ namespace Iridium
                 ProcessOnlyAudio();
                 return;
             }
+            // A single chunk has nothing to merge and is left as downloaded.
+            if (DownloadChunks.Count == 1)
+                return;
             //Problematic audio adjust
 
             var outAudio = Path.Combine(Properties.Settings.Default.DownloadPath, (cnt++) + "_tmp.aac");
@@ -522,13 +528,16 @@ namespace Iridium
             Process proces = new Process();
             proces.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "ffmpeg.exe";
             // Re-encodes the audio at tempo 1.0, rewriting the stream without changing its speed,
-            // then replaces the original audio file.
+            // then replaces the original audio file when the re-encode succeeds.
             proces.StartInfo.Arguments = "-i \"" + DownloadChunks[1].Filename + "\" -filter:a atempo=\"1.0\" \"" + outAudio + "\"";
             proces.Start();
             proces.WaitForExit();
-            Thread.Sleep(1000);
-            File.Delete(DownloadChunks[1].Filename);
-            File.Move(outAudio, DownloadChunks[1].Filename);
+            if (proces.ExitCode == 0)
+            {
+                Thread.Sleep(1000);
+                File.Delete(DownloadChunks[1].Filename);
+                File.Move(outAudio, DownloadChunks[1].Filename);
+            }
            
          
             //Video is in first argument, AAC in the second
@@ -544,6 +553,7 @@ namespace Iridium
                 MessageBox.Show("Unable to convert video. '" + process.StartInfo.FileName + " " + process.StartInfo.Arguments, "Error creating video");
                 this.Text = "Conversion Error " + this.Text;
                 this.ForeColor = Color.Red;
+                return;
             }
 
             //cleanup
