@@ -213,7 +213,7 @@ namespace Iridium
             else
             {
                 var n = (FavNode)Tree.GetNodeAt(pt.X, pt.Y);
-                if (n != null && n.IsFolder && !dragged.HasInChildren(n))
+                if (n != null && n != dragged && n.IsFolder && !dragged.HasInChildren(n))
                 {
                     e.Effect = DragDropEffects.Move;
                     // Selection doubles as the highlight for the drop target.
@@ -326,9 +326,10 @@ namespace Iridium
                 if (n.IsFolder)
                     f.txtUrl.Hide();
                 else
-                    f.txtUrl.Text = n.TitleAndUrl()[1];
+                    f.txtUrl.Text = n.TitleAndUrl()[1].TrimEnd();
                 if (f.ShowDialog() == DialogResult.OK)
                     n.Text = f.txtTitle.Text + (n.IsFolder ? "" : sepUrl + f.txtUrl.Text + ' ');
+                f.Dispose();
                 DontClose = false;
             }
         }
