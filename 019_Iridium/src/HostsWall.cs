@@ -18,7 +18,13 @@ namespace Iridium
             using (WebClient wc = new WebClient())
             {
 
-                wc.DownloadStringCompleted += (sender, args) => PopulateHosts(args.Result);
+                wc.DownloadStringCompleted += (sender, args) =>
+                {
+                    if (args.Error == null && !args.Cancelled)
+                    {
+                        PopulateHosts(args.Result);
+                    }
+                };
                 wc.DownloadStringAsync(new Uri(url));
             }
         }
