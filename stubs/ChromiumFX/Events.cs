@@ -226,6 +226,7 @@ namespace Chromium.Event
     public class CfxOnJsDialogEventArgs : CfxReturnEventArgs<bool>
     {
         internal CfxOnJsDialogEventArgs() { }
+        public CfxJsDialogCallback Callback { get; } = new CfxJsDialogCallback();
     }
 
     public class CfxOnBeforeDownloadEventArgs : CfxEventArgs

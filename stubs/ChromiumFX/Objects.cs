@@ -109,6 +109,14 @@ namespace Chromium
     {
         internal CfxAuthCallback() { }
         public void Continue(string username, string password) { }
+        public void Cancel() { }
+    }
+
+    public class CfxJsDialogCallback
+    {
+        internal CfxJsDialogCallback() { }
+        /// <summary>Answers the dialog; no page waits on it here.</summary>
+        public void Continue(bool success, string userInput) { }
     }
 
     public class CfxBeforeDownloadCallback

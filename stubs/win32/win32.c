@@ -270,6 +270,7 @@ intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t w, intptr_t l) { (void)hwn
 int PostMessage(intptr_t hwnd, int msg, intptr_t w, intptr_t l) { (void)hwnd; (void)msg; (void)w; (void)l; return 1; }
 int HideCaret(intptr_t hwnd) { (void)hwnd; return 1; }
 int LockWindowUpdate(intptr_t hwnd) { (void)hwnd; return 1; }
+int DestroyIcon(intptr_t icon) { (void)icon; return 1; }
 int GetScrollPos(intptr_t hwnd, int bar) { (void)hwnd; (void)bar; return 0; }
 /* 015's window monitor: no Win32 windows or their events exist here, so nothing is found, hooked or moved. */
 intptr_t SetWinEventHook(unsigned a, unsigned b, intptr_t m, void *proc, unsigned pid, unsigned tid, unsigned f) { (void)a; (void)b; (void)m; (void)proc; (void)pid; (void)tid; (void)f; return 0; }
