@@ -65,8 +65,8 @@ namespace MiraTec.Download
         }
 
         /// <summary>
-        /// Cancellation is cooperative: the extract loops do not check this flag, so a running
-        /// extraction finishes and only its progress callbacks are suppressed.
+        /// Cancellation is cooperative: the extract loops check this flag before each entry and
+        /// stop the worker as cancelled.
         /// </summary>
         public virtual void Cancel()
         {
@@ -168,6 +168,11 @@ namespace MiraTec.Download
                     int n = 0;
                     foreach (ZipEntry e in zip)
                     {
+                        if (this.canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         ExtractEntry(e, this.jdpFolder);
                         n++;
                         // The package step covers 50-70%: with 10 entries, the 5th gives 50 +
@@ -212,6 +217,11 @@ namespace MiraTec.Download
                     int n = 0;
                     foreach (ZipEntry e in zip)
                     {
+                        if (this.canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         ExtractEntry(e, this.epubFolder);
                         n++;
                         // The epub step covers 70-90%, following the package step.
@@ -255,6 +265,11 @@ namespace MiraTec.Download
                 {
                     foreach (ZipEntry e in zip)
                     {
+                        if (this.canceled)
+                        {
+                            ev.Cancel = true;
+                            return;
+                        }
                         if (thumbCount > 1)
                         {
                             thumbsJSON += ",";

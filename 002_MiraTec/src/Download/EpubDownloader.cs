@@ -139,7 +139,18 @@ namespace MiraTec.Download
 		private void SearchIndexCompleted ( object sender, EventArgs e )
 		{
 			fileDownloader = null;
-			if ( canceled ) return;
+			if ( canceled )
+			{
+				try
+				{
+					File.Delete(searchIndexFile);
+				}
+				catch (Exception err)
+				{
+					Trace.WriteLine("Error removing index file : " + err.Message);
+				}
+				return;
+			}
 
 			if ( ((FileDownloader)sender).error )
 			{

@@ -232,9 +232,8 @@ namespace MiraTec.Download
 
         private void EndImport()
         {
-            // Non-recursive delete: it fails unless every unpacked file was moved or removed
-            // first.
-            Directory.Delete(this.tempFolder);
+            // Recursive delete, so any unpacked files left over are removed with the folder.
+            Directory.Delete(this.tempFolder, true);
             Trace.WriteLine("JDP import complete : " + this.jdpFile);
 
             this.databaseHelper.books.setBookImported(this.book);
