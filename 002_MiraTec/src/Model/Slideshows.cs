@@ -205,6 +205,14 @@ namespace MiraTec.Model
                     query = "UPDATE " + TABLE_SLIDESHOWS + " SET " + SLIDESHOW_DELETED + " = 1," + SLIDESHOW_MODIFICATION_DATE + " = @modificationDate WHERE " + SLIDESHOW_ID + " = @id AND ";
                 }
             }
+            else if (markOnlyAsDeleted)
+            {
+                // When only marking, those with a distant id are flagged and the local-only ones
+                // removed.
+                slideshowHasDistantId = true;
+                query = "DELETE FROM " + TABLE_SLIDESHOWS + " WHERE " + SLIDESHOW_DISTANT_ID + " IS NULL AND " + BOOK_ID + " = @bookId AND " + USER_USERNAME + " = @username; "
+                    + "UPDATE " + TABLE_SLIDESHOWS + " SET " + SLIDESHOW_DELETED + " = 1," + SLIDESHOW_MODIFICATION_DATE + " = @modificationDate WHERE " + SLIDESHOW_DISTANT_ID + " IS NOT NULL AND ";
+            }
             query += BOOK_ID + " = @bookId AND " + USER_USERNAME + " = @username";
             using(var cnx = new SQLiteConnection(dbHelper.connectionString))
             {

@@ -447,8 +447,8 @@ namespace MiraTec.Model
             {
                 // When pulling from the other database, the user data fields are first taken from
                 // it into the local row, so the following copy back carries them. A missing remote
-                // row sets them to NULL.
-                req = req + "UPDATE users_books SET " + BOOK_LAST_USER_DATA_DATE + " = (SELECT " + BOOK_LAST_USER_DATA_DATE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_DATE + " = (SELECT " + BOOK_LAST_OPEN_DATE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_PAGE + " = (SELECT " + BOOK_LAST_OPEN_PAGE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId) WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId; ";
+                // row leaves them unchanged.
+                req = req + "UPDATE users_books SET " + BOOK_LAST_USER_DATA_DATE + " = (SELECT " + BOOK_LAST_USER_DATA_DATE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_DATE + " = (SELECT " + BOOK_LAST_OPEN_DATE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId), " + BOOK_LAST_OPEN_PAGE + " = (SELECT " + BOOK_LAST_OPEN_PAGE + " FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId) WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId AND EXISTS (SELECT 1 FROM " + dbNamePrefix + "users_books WHERE " + USER_USERNAME + " = @username AND " + BOOK_ID + " = @bookId); ";
             }
             // SELECT * copies by column position; both tables must share the same column order,
             // including the columns added by migration.
