@@ -69,7 +69,13 @@ namespace MiraTec.ResourceHandler
 
 			if (IsInsideFolder(dataRootPath, path) && File.Exists(path))
 			{
-				fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+				// A file that cannot be opened (locked, access denied) leaves the stream null: 404.
+				try
+				{
+					fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+				}
+				catch (IOException) { }
+				catch (UnauthorizedAccessException) { }
 			}
 
 			e.Callback.Continue();
@@ -116,6 +122,12 @@ namespace MiraTec.ResourceHandler
 			}
 
 			int numBytes = length - bytesDone;
+			if (numBytes <= 0)
+			{
+				e.BytesRead = 0;
+				e.SetReturnValue(false);
+				return;
+			}
 			if (numBytes > e.BytesToRead)
 				numBytes = e.BytesToRead;
 

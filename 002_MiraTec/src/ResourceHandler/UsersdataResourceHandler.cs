@@ -46,7 +46,13 @@ namespace MiraTec.ResourceHandler
 
             if (IsInsideFolder(dirProjetPrismeAccess, path) && System.IO.File.Exists(path))
             {
-                fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+                // A file that cannot be opened (locked, access denied) leaves the stream null: 404.
+                try
+                {
+                    fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+                }
+                catch (IOException) { }
+                catch (UnauthorizedAccessException) { }
             }
 
             e.SetReturnValue(true);

@@ -35,9 +35,15 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 {
                     if (System.IO.File.Exists(audioFilepath))
                     {
-                        responseStatusCode = 200;
-                        responseStatusText = "OK";
-                        fileStream = new FileStream(audioFilepath, FileMode.Open, FileAccess.Read);
+                        // A file that cannot be opened (locked, access denied) keeps the 404.
+                        try
+                        {
+                            fileStream = new FileStream(audioFilepath, FileMode.Open, FileAccess.Read);
+                            responseStatusCode = 200;
+                            responseStatusText = "OK";
+                        }
+                        catch (IOException) { }
+                        catch (UnauthorizedAccessException) { }
                     }
                 }
                 else if (e.Request.Method == "PUT")

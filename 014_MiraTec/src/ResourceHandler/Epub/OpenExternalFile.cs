@@ -27,41 +27,52 @@ namespace MiraTec.ResourceHandler.Epub
                 return;
             }
             fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-
-            if (OPF.Instance.isCrypted(path))
+            stream = null;
+            string dest;
+            try
             {
-                stream = new MemoryStream(Crypto.GetCryptoFileStream(fileStream, OPF.Instance.fileKey));
-            }
-            else
-            {
-                stream = fileStream;
-            }
-            // Existing temp files are never overwritten. If "doc.pdf" exists the copy becomes
-            // "doc_1.pdf", then "doc_2.pdf".
-            string dest = Path.Combine(Path.GetTempPath(), Path.GetFileName(path));
-            int i = 1;
-            while (File.Exists(dest))
-            {
-                dest = Path.Combine(Path.GetTempPath(),
-                    Path.GetFileNameWithoutExtension(path) + "_" + i + Path.GetExtension(path));
-                i++;
-            }
-            System.Diagnostics.Trace.WriteLine("Uncryptring file in : " + dest);
-            using (var r = new BinaryWriter(File.Open(dest, FileMode.Create)))
-            {
-                var buffer = new byte[128 * 1024];
-                int bytesRead;
-                while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
+                if (OPF.Instance.isCrypted(path))
                 {
-                    r.Write(buffer, 0, bytesRead);
+                    stream = new MemoryStream(Crypto.GetCryptoFileStream(fileStream, OPF.Instance.fileKey));
+                }
+                else
+                {
+                    stream = fileStream;
+                }
+                // Existing temp files are never overwritten. If "doc.pdf" exists the copy becomes
+                // "doc_1.pdf", then "doc_2.pdf".
+                dest = Path.Combine(Path.GetTempPath(), Path.GetFileName(path));
+                int i = 1;
+                while (File.Exists(dest))
+                {
+                    dest = Path.Combine(Path.GetTempPath(),
+                        Path.GetFileNameWithoutExtension(path) + "_" + i + Path.GetExtension(path));
+                    i++;
+                }
+                System.Diagnostics.Trace.WriteLine("Uncryptring file in : " + dest);
+                using (var r = new BinaryWriter(File.Open(dest, FileMode.Create)))
+                {
+                    var buffer = new byte[128 * 1024];
+                    int bytesRead;
+                    while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        r.Write(buffer, 0, bytesRead);
+                    }
                 }
             }
-            // fileStream is closed separately only when stream wraps decrypted data.
-            if (fileStream != stream)
+            finally
             {
-                fileStream.Close();
+                // fileStream is closed separately only when stream wraps decrypted data, or when
+                // no stream was made.
+                if (fileStream != stream)
+                {
+                    fileStream.Close();
+                }
+                if (stream != null)
+                {
+                    stream.Close();
+                }
             }
-            stream.Close();
             // In .NET Framework, Process.Start with a file path uses the shell, which opens the
             // file with its associated application.
             System.Diagnostics.ProcessStartInfo sInfo = new System.Diagnostics.ProcessStartInfo(dest);

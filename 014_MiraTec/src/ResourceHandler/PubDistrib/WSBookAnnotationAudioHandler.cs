@@ -47,9 +47,14 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 string path = dbHelper.annotations.GetAudioFilepath(uid);
                 if (e.Request.Method == "GET"){
                     if (File.Exists(path)){
-                        responseStatusCode = 200;
-                        responseStatusText = "OK";
-                        fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+                        // A file that cannot be opened (locked, access denied) keeps the 404.
+                        try {
+                            fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+                            responseStatusCode = 200;
+                            responseStatusText = "OK";
+                        } catch (IOException) {
+                        } catch (UnauthorizedAccessException) {
+                        }
 					}
 				} else if (e.Request.Method == "PUT"){
 					string content = ReadPostData(e.Request);

@@ -44,9 +44,16 @@ namespace MiraTec.ResourceHandler.PubDistrib
         {
             if (responseContent != null)
             {
-                string editorId = JsonConvert.DeserializeObject<string>(responseContent);
-                app.EditorId = editorId;
-                Crypto.setEditorKey(editorId);               
+                // A body that is not a JSON string is not stored, and Continue is still reached.
+                try
+                {
+                    string editorId = JsonConvert.DeserializeObject<string>(responseContent);
+                    app.EditorId = editorId;
+                    Crypto.setEditorKey(editorId);
+                }
+                catch (JsonException)
+                {
+                }
             }
             this.callback.Continue();
         }
