@@ -20,7 +20,7 @@ namespace Miner
 {
     public class SettingsStorage
     {
-        private static SettingsStorage instance;
+        private static SettingsStorage instance = new SettingsStorage();
 
         private Storage Storage = Storage.Instance;
 
