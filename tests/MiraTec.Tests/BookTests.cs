@@ -90,6 +90,32 @@ namespace MiraTec.Tests
 		}
 
 		[Fact]
+		public void A_resumed_download_answered_whole_by_the_server_restarts_the_file()
+		{
+			byte[] data = Encoding.UTF8.GetBytes("0123456789");
+			Host.Server.File("GET /files/whole.bin", data);
+			string path = Path.Combine(Host.Root, "whole.bin");
+			File.WriteAllText(path, "012"); // left by an earlier attempt that broke off
+			var done = new System.Threading.ManualResetEvent(false);
+			var downloader = new MiraTec.Download.FileDownloader(Host.Server.Url + "/files/whole.bin", path);
+			downloader.DownloadCompleteEventHandler += (s, e) => done.Set();
+			downloader.DownloadFile();
+			Assert.True(done.WaitOne(10000));
+			Assert.False(downloader.error);
+			Assert.Equal(data, File.ReadAllBytes(path));
+		}
+
+		[Fact]
+		public void A_jdp_package_that_cannot_be_extracted_falls_back_to_the_epub_download()
+		{
+			Host.Server.File("GET /files/jdpbad/book.jdp", Encoding.UTF8.GetBytes("not a zip"));
+			Host.Db.currentUser.books.Add(new MiraTec.Model.VO.BookVO { id = "jdpbad", title = "Bad package", url_download = Host.Server.Url + "/files/jdpbad/book.epub",
+				url_prefix = "/epubs/jdpbad/epub", url_cover = "/epubs/jdpbad/cover.jpg", url_local_cache = Host.Server.Url + "/files/jdpbad/book.jdp" });
+			Download("jdpbad");
+			Assert.True(File.Exists(Path.Combine(Host.Root, "epubs", "jdpbad", "epub", "OEBPS", "ch1.xhtml")));
+		}
+
+		[Fact]
 		public void Thumbnails_list_the_extracted_images()
 		{
 			EnsureBook1();
@@ -138,6 +164,10 @@ namespace MiraTec.Tests
 			Assert.Equal("<p>Le chat noir dort.</p>", past.Text());
 			Assert.Equal("bytes 0-24/25", past.Item3.Content.Headers.GetValues("Content-Range").Single());
 			Assert.Equal(404, Host.Send("GET", "/epubs/book1/../../../etc/passwd").Item1);
+			// A "?" inside the query and a file name with a space (percent-encoded in the URL) still find the file.
+			Assert.Equal("<p>Le chat noir dort.</p>", Host.Send("GET", "/epubs/book1/epub/OEBPS/ch1.xhtml?q=a?b").Text());
+			File.WriteAllText(Path.Combine(Host.Root, "epubs", "book1", "epub", "OEBPS", "ch 2.xhtml"), "<p>Deux</p>");
+			Assert.Equal("<p>Deux</p>", Host.Send("GET", "/epubs/book1/epub/OEBPS/ch%202.xhtml").Text());
 
 			Directory.CreateDirectory(Path.Combine(Host.Root, "usersdata", "img"));
 			File.WriteAllText(Path.Combine(Host.Root, "usersdata", "img", "a b.txt"), "0123456789");
@@ -163,12 +193,14 @@ namespace MiraTec.Tests
 			string folder = Path.Combine(Host.Root, "import");
 			Directory.CreateDirectory(folder);
 			foreach (var id in new[] { "jdp1", "jdp2" })
-				File.WriteAllBytes(Path.Combine(folder, id + ".jdp"), Zip("package.json", "{\"id\":\"" + id + "\",\"updated_at\":\"2020\",\"epub\":\"b.epub\"}", "b.epub", Epub(id)));
+				File.WriteAllBytes(Path.Combine(folder, id + ".jdp"), Zip("package.json", "{\"id\":\"" + id + "\",\"updated_at\":\"2020\",\"epub\":\"b.epub\"}", "b.epub", Epub(id), "readme.txt", "extra file"));
 			var list = JArray.Parse(Host.Send("GET", Api + "/import").Text());
 			Assert.Equal(2, list.Count);
 			Assert.True(Host.WaitFor(() => Host.Js.Contains("\"filename\":\"jdp2.jdp\"") && Host.Js.Contains("\"filename\":\"jdp1.jdp\"")), Host.Js);
 			Assert.Empty(Directory.GetFiles(folder));
 			Assert.True(File.Exists(Path.Combine(Host.Root, "epubs", "jdp2", "epub", "OEBPS", "ch1.xhtml")));
+			// The imported row has no public flag; it loads as not public.
+			Assert.False(Host.Db.books.loadBook("jdp2").@public);
 			Assert.Equal("[]", Host.Send("GET", Api + "/import").Text());
 		}
 	}

@@ -146,6 +146,9 @@ namespace MiraTec.Tests
 			var sent = Host.Server.Got("GET", "/api/1.7/ads").Last();
 			Assert.Equal("Basic Zm9v", sent.Headers["Authorization"]);
 			Assert.False(sent.Headers.ContainsKey("Cookie"));
+			// A JSON reply whose type carries a charset is relayed as well.
+			Host.Server.Routes["GET /api/1.7/ads"] = q => Tuple.Create(200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes("{\"ads\":[1]}"));
+			Assert.Equal("{\"ads\":[1]}", Host.Send("GET", Api + "/ads").Text());
 			Host.Server.Json("GET /api/1.7/ads", "{}", 403);
 			Assert.Equal(403, Host.Send("GET", Api + "/ads").Item1);
 		}

@@ -45,11 +45,61 @@ namespace MiraTec.Tests
 					return string.Join(",", names);
 				};
 				Assert.EndsWith("book_size,book_externals", columns("books"));
-				Assert.EndsWith("userbook_mode_offline,userbook_number_copy_usb_limit,userbook_number_copy_usb,ean_source", columns("users_books"));
+				// The same column order as a fresh database, so positional copies between the two stay aligned.
+				Assert.EndsWith("userbook_number_copy_usb_limit,userbook_number_copy_usb,userbook_mode_offline,ean_source", columns("users_books"));
 				Assert.EndsWith("annotation_widget_id,annotation_widget_type,annotation_widget_value", columns("annotations"));
 				Assert.EndsWith("slide_modified_at", columns("slides"));
 				Assert.Equal("p7", new SQLiteCommand("SELECT userbook_last_open_page FROM users_books WHERE book_id = 'b0'", c).ExecuteScalar());
 				Assert.True(int.Parse((string)new SQLiteCommand("SELECT value FROM app WHERE key = 'version'", c).ExecuteScalar()) > 2000000);
+			}
+		}
+
+		[Fact]
+		public void Copy_to_a_drive_skips_user_files_already_removed_and_copies_the_others()
+		{
+			string drive = Path.Combine(Host.Root, "drive-to");
+			Directory.CreateDirectory(drive);
+			new DatabaseHelper(drive).Close();
+			string usersdata = Path.Combine(Host.Root, "usersdata");
+			string wav = Convert.ToBase64String(JobTests.Wav(800));
+			var goneAudio = JObject.Parse(Host.Db.annotations.SaveAudioAnnotation("{\"type\":\"audio\",\"idref\":\"c1\"}", wav, "alice", "drivebook", null));
+			var keptAudio = JObject.Parse(Host.Db.annotations.SaveAudioAnnotation("{\"type\":\"audio\",\"idref\":\"c2\"}", wav, "alice", "drivebook", null));
+			File.Delete(Path.Combine(usersdata, (string)goneAudio["audioUri"]));
+			string sid = (string)JObject.Parse(Host.Db.slideshows.SaveSlideShow("{\"name\":\"Drive\"}", "alice", "drivebook"))["id"];
+			string picture = Path.Combine(Host.Root, "drive picture.png");
+			File.WriteAllText(picture, "png");
+			var goneSlide = JObject.Parse(Host.Db.slides.SaveSlide(new JObject { ["name"] = "gone", ["type"] = "image", ["filepath"] = picture }.ToString(), sid, "alice", "drivebook"));
+			var keptSlide = JObject.Parse(Host.Db.slides.SaveSlide(new JObject { ["name"] = "kept", ["type"] = "image", ["filepath"] = picture }.ToString(), sid, "alice", "drivebook"));
+			File.Delete(Path.Combine(usersdata, (string)goneSlide["filepath"]));
+
+			Host.Db.CopyToDB(drive, "alice", "drivebook", DatabaseHelper.CopyUserData.FromDBToOther);
+			Assert.True(File.Exists(Path.Combine(drive, "usersdata", (string)keptAudio["audioUri"])));
+			Assert.True(File.Exists(Path.Combine(drive, "usersdata", (string)keptSlide["filepath"])));
+		}
+
+		[Fact]
+		public void Copy_from_a_drive_without_the_book_keeps_the_local_reading_position()
+		{
+			string drive = Path.Combine(Host.Root, "drive-from");
+			Directory.CreateDirectory(drive);
+			new DatabaseHelper(drive).Close();
+			Assert.Equal(204, Host.Send("PUT", Api + "/epubs/book2/lastOpenPage", "{\"idref\":\"c7\"}").Item1);
+			Host.Db.CopyToDB(drive, "alice", "book2", DatabaseHelper.CopyUserData.FromOtherToDB);
+			Assert.Contains("c7", Host.Send("GET", Api + "/epubs/book2/lastOpenPage").Text());
+		}
+
+		[Fact]
+		public void New_audio_file_names_are_numbered_past_the_highest_stored_number()
+		{
+			using (var c = new SQLiteConnection(Host.Db.connectionString))
+			{
+				c.Open();
+				new SQLiteCommand("INSERT INTO annotations (annotation_id, annotation_type, annotation_filename, user_username, book_id) VALUES ('n9', 'audio', '9.mp3', 'carol', 'nb'), ('n10', 'audio', '10.mp3', 'carol', 'nb')", c).ExecuteNonQuery();
+				try
+				{
+					Assert.True(int.Parse(Host.Db.annotations.GetNewAudioFilename(Host.Root).Replace(".mp3", "")) > 10);
+				}
+				finally { new SQLiteCommand("DELETE FROM annotations WHERE user_username = 'carol'", c).ExecuteNonQuery(); }
 			}
 		}
 
@@ -120,6 +170,69 @@ namespace MiraTec.Tests
 			Assert.Contains("\"mine\"", server.Got("PUT", "/api/1.7/epubs/book3/annotations/srv1").Single().Body);
 			local = Host.Db.annotations.loadAnnotationsVO("alice", "book3", null, true).annotations;
 			Assert.Equal(new[] { "mine", "server edit" }, local.Select(a => a.content).OrderBy(x => x));
+		}
+
+		[Fact]
+		public void Synchro_downloads_the_audio_that_a_server_update_adds_to_a_local_note()
+		{
+			var server = Host.Server;
+			server.Json("GET /api/1.7/epubs/book4/deep-updated-at", "\"99\"");
+			server.Json("GET /api/1.7/epubs/book4/slideshows", "{\"slideshows\":[]}");
+			server.Json("POST /api/1.7/epubs/book4/annotations", "{\"id\":\"srv4\"}");
+			server.Json("GET /api/1.7/epubs/book4/annotations", "{\"annotations\":[]}");
+			Host.Send("POST", Api + "/epubs/book4/annotations", Host.Multipart("{\"type\":\"note\",\"idref\":\"c1\",\"content\":\"to record\",\"modificationDate\":50}"), Host.MultipartType);
+			Func<int> done = () => Regex.Matches(Host.Js, "SYNCHRO_SUCCESS").Count;
+			Func<int> ended = () => Regex.Matches(Host.Js, "SYNCHRO_(SUCCESS|ERROR)").Count;
+			int before = done(), endedBefore = ended();
+			Assert.Equal("true", Host.Send("GET", Api + "/epubs/book4/synchro").Text());
+			Assert.True(Host.WaitFor(() => ended() == endedBefore + 1), Host.Js);
+			Assert.Equal(before + 1, done());
+
+			// The server copy now carries audio; the local copy has none.
+			byte[] mp3 = { 0xFF, 0xFB, 1, 2 };
+			server.File("GET /files/voice4.mp3", mp3);
+			server.Json("GET /api/1.7/epubs/book4/annotations", "{\"annotations\":[{\"id\":\"srv4\",\"type\":\"audio\",\"idref\":\"c1\",\"audioUri\":\"/files/voice4.mp3\",\"modificationDate\":99999999999999}]}");
+			Assert.Equal("true", Host.Send("GET", Api + "/epubs/book4/synchro").Text());
+			Assert.True(Host.WaitFor(() => ended() == endedBefore + 2), Host.Js);
+			Assert.Equal(before + 2, done());
+			var audio = Host.Db.annotations.loadAnnotationsVO("alice", "book4", null, true).annotations.Single();
+			Assert.Equal(mp3, File.ReadAllBytes(Path.Combine(Host.Root, "usersdata", audio.audioUri)));
+		}
+
+		[Fact]
+		public void Synchro_leaves_a_locally_deleted_slide_out_of_the_slide_order()
+		{
+			var server = Host.Server;
+			string sid = (string)JObject.Parse(Host.Send("POST", Api + "/epubs/book6/slideshows", "{\"name\":\"Deck\"}").Text())["id"];
+			Host.Send("POST", Api + "/epubs/book6/slideshows/" + sid + "/slides", "{\"name\":\"A\",\"type\":\"page\",\"idref\":\"c1\"}");
+			string b = (string)JObject.Parse(Host.Send("POST", Api + "/epubs/book6/slideshows/" + sid + "/slides", "{\"name\":\"B\",\"type\":\"page\",\"idref\":\"c2\"}").Text())["id"];
+			// Synchronised before: the slideshow and its slides carry their server ids and dates.
+			using (var c = new SQLiteConnection(Host.Db.connectionString))
+			{
+				c.Open();
+				var cmd = new SQLiteCommand("UPDATE slideshows SET slideshow_distant_id = 'ss6' WHERE slideshow_id = @sid; UPDATE slides SET slide_distant_id = 'sl' || slide_name, slide_modified_at = 1 WHERE slideshow_id = @sid", c);
+				cmd.Parameters.AddWithValue("@sid", sid);
+				cmd.ExecuteNonQuery();
+			}
+			Assert.Equal(204, Host.Send("DELETE", Api + "/epubs/book6/slideshows/" + sid + "/slides/" + b).Item1);
+			server.Json("GET /api/1.7/epubs/book6/deep-updated-at", "\"99\"");
+			server.Json("GET /api/1.7/epubs/book6/annotations", "{\"annotations\":[]}");
+			server.Json("GET /api/1.7/epubs/book6/slideshows", "{\"slideshows\":[{\"id\":\"ss6\",\"name\":\"Deck\",\"modificationDate\":1}]}");
+			server.Json("GET /api/1.7/epubs/book6/slideshows/ss6/slides", "{\"slides\":[{\"id\":\"slA\",\"name\":\"A\",\"type\":\"page\",\"idref\":\"c1\",\"modificationDate\":1},{\"id\":\"slB\",\"name\":\"B\",\"type\":\"page\",\"idref\":\"c2\",\"modificationDate\":1}]}");
+			server.Json("GET /api/1.7/epubs/book6/slideshows/ss6/annotations", "{\"slides\":[]}");
+			server.Json("PUT /api/1.7/epubs/book6/slideshows/ss6", "{}");
+			server.Json("DELETE /api/1.7/epubs/book6/slideshows/ss6/slides/slB", "{}");
+			server.Json("PUT /api/1.7/epubs/book6/slideshows/ss6/slides", "{}");
+
+			Func<int> done = () => Regex.Matches(Host.Js, "SYNCHRO_SUCCESS").Count;
+			Func<int> ended = () => Regex.Matches(Host.Js, "SYNCHRO_(SUCCESS|ERROR)").Count;
+			int before = done(), endedBefore = ended();
+			Assert.Equal("true", Host.Send("GET", Api + "/epubs/book6/synchro").Text());
+			Assert.True(Host.WaitFor(() => ended() == endedBefore + 1), Host.Js);
+			Assert.Equal(before + 1, done());
+			Assert.Single(server.Got("DELETE", "/api/1.7/epubs/book6/slideshows/ss6/slides/slB"));
+			var order = JObject.Parse(server.Got("PUT", "/api/1.7/epubs/book6/slideshows/ss6/slides").Single().Body)["order"];
+			Assert.Equal(new[] { "slA" }, order.Select(x => (string)x));
 		}
 	}
 }
