@@ -254,6 +254,11 @@ namespace weldaTix.Tests
             w.Ui(() => Handler(panel, "deleteToolStripMenuItem_Click"));
             Assert.Equal(2, Settings.LoadKeys("Bookmarks").Length);
             Assert.Equal("", Settings.StringValue("Bookmarks", "Deep", ""));
+            // a title that begins an earlier one: only the selected bookmark goes
+            Settings.WriteValue("Bookmarks", "Imp", "http://127.0.0.1/p");
+            w.Ui(() => w.Form.UpdateBookmarks());
+            w.Ui(() => { list.Items[2].Selected = true; Handler(panel, "deleteToolStripMenuItem_Click"); });
+            Assert.Equal(new[] { "http://127.0.0.1:9/page?q-1", "Imported" }, Settings.LoadKeys("Bookmarks"));
         }
 
         [Fact]

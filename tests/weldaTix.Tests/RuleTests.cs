@@ -103,5 +103,20 @@ namespace weldaTix.Tests
             Directory.Delete(dir, true);
             Assert.Equal(new[] { "Fox", "http://127.0.0.1/ff" }, marks.Select(m => m.Key).ToArray());
         }
+
+        [Fact]
+        public void ClearingTheCacheKeepsCookiesUnlessAskedToRemoveThem()
+        {
+            string cache = Macros.FilePaths.CachePath.Replace('\\', '/');
+            string cookies = Path.Combine(cache, "Default", "Cookies"), cached = Path.Combine(cache, "Default", "Cache", "data_1");
+            Directory.CreateDirectory(Path.GetDirectoryName(cached));
+            File.WriteAllText(cookies, "c");
+            File.WriteAllText(cached, "d");
+            SafeIO.DeleteCacheSafely(false);
+            Assert.True(File.Exists(cookies));
+            Assert.False(File.Exists(cached));
+            SafeIO.DeleteCacheSafely(true);
+            Assert.False(Directory.Exists(Path.Combine(cache, "Default")));
+        }
     }
 }
