@@ -25,6 +25,15 @@ namespace Miner.Tests
             Assert.False(auth.Authorized);
             var pending = auth.Authorize(false);
 
+            // A server error is reported, not taken as a sign-in with no token.
+            Env.Api.Routes["POST /api/v1/auth-token"] = r => Tuple.Create(500, "{\"detail\":\"Server error\"}");
+            auth.EmailInput = "a@example.test";
+            auth.PasswordInput = "pw";
+            await auth.VerifyEmailPassword();
+            Assert.IsType<ApiException>(auth.AuthException);
+            Assert.False(auth.Authorized);
+            Env.Api.SetDefaults();
+
             auth.EmailInput = "2fa@example.test";
             auth.PasswordInput = "wrong";
             await auth.VerifyEmailPassword();
@@ -59,6 +68,20 @@ namespace Miner.Tests
             Assert.Null(Env.RegistryValue(SettingsStorage.AuthTokenStorageKey));
             Assert.Equal("Token old", Env.Api.Find("GET", "v1/balance").Single().Headers["Authorization"]);
         }
+
+        [Fact]
+        public async Task ReloadsMiningSettingsWithoutAnOptionalBlock()
+        {
+            Env.Reset();
+            Miner.Api.SetAuthToken("tok");
+            var settings = Newtonsoft.Json.Linq.JObject.Parse(FakeApi.MiningSettingsJson);
+            settings.Remove("grin_gpu");
+            Env.Api.Routes["GET /api/v1/mining-settings"] = r => Tuple.Create(200, settings.ToString());
+            var loading = new LoadingModel(null, null, null, null, null);
+            Assert.True(await loading.LoadMiningSettings());
+            Assert.False(await loading.LoadMiningSettings());
+            Assert.Null(SettingsStorage.Instance.MiningSettings.grin_gpu);
+        }
     }
 
     public class MinerPackTests
@@ -85,6 +108,16 @@ namespace Miner.Tests
             var zip = Env.Zip(new Dictionary<string, byte[]> { { "../escaped.exe", new byte[] { 1 } } });
             Assert.Throws<InvalidDataException>(() => model.ExtractMinersFromBytes(zip, p => { }));
             Assert.False(File.Exists(Path.Combine(Env.AppData, "escaped.exe")));
+        }
+
+        [Fact]
+        public void InstallsAPackWithFolderEntries()
+        {
+            Env.Reset();
+            var model = new MinersDownloadModel();
+            var zip = Env.Zip(new Dictionary<string, byte[]> { { "extra/", new byte[0] }, { "extra/tool.exe", new byte[] { 1 } } });
+            model.ExtractMinersFromBytes(zip, p => { });
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(Env.MinersDir, "extra", "tool.exe")));
         }
     }
 

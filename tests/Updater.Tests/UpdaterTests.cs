@@ -54,6 +54,24 @@ namespace Updater.Tests
         }
 
         [Fact]
+        public void StartUpdate_PackageThatDoesNotUnzip_IsKept_AndProgramIsNotStarted()
+        {
+            using (var box = new Sandbox())
+            using (var server = new Loopback())
+            {
+                box.Script("Tzzs.exe", "echo started > \"" + box["started.txt"] + "\"");
+                server.Put("/pkg/update-2.0.1.zip", "not a zip archive");
+
+                string output = box.Run(60000, "Driver.exe", "Updater.exe", "BtnStartUpdate",
+                    Arg("{\"Version\":\"2.0.1\",\"VersionRemark\":\"r\",\"VersionUrl\":\"" + server.Url + "pkg/update-2.0.1.zip\"}"), "Tzzs");
+
+                Assert.Contains("MessageBox=提示", output);
+                Assert.True(File.Exists(box["update.zip"]));
+                Assert.False(Sandbox.WaitFor(() => File.Exists(box["started.txt"]), 3000));
+            }
+        }
+
+        [Fact]
         public void Clear_EndsProgramsOfTheFolder_AndDeletesLeftoverPackage()
         {
             using (var box = new Sandbox())

@@ -1,6 +1,7 @@
 // Test driver for Updater.Tests: runs a program's own entry point in this process, so Application.StartupPath is the
 // temporary folder holding this driver beside the program. On the first idle moment with a form open it prints the
 // form's label and text-box texts (check boxes: checked state) and, when asked, clicks one of its buttons.
+// A message box, on whatever thread it shows, is printed as "MessageBox=<caption>" and closed.
 // Usage: Driver.exe <program.exe> <button field | -> <program args...>
 using System;
 using System.Linq;
@@ -16,6 +17,13 @@ static class Driver
         bool done = false;
         Application.Idle += (s, e) =>
         {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Tag == null).ToArray())
+            {
+                box.Tag = "closing";
+                Console.WriteLine("MessageBox=" + box.Text);
+                Console.Out.Flush();
+                box.BeginInvoke(new Action(box.Close));
+            }
             if (done || Application.OpenForms.Count == 0) return;
             done = true;
             Form form = Application.OpenForms[0];
