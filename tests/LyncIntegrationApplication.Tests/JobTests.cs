@@ -87,7 +87,7 @@ public class PanelTests
         app.Ui(() => _login = _login ?? new LoginViewModel(app.Services));
         app.Server.Take();
 
-        app.Ui(() => ChromiumFXController.GetWebBrowser("Login").LoadUrl(app.Server.Url + "redirect?code=abc"));
+        app.Ui(() => ChromiumFXController.GetWebBrowser("Login").LoadUrl(app.Server.Url + "redirect?code=abc&state=x"));
 
         TestApp.Wait(() => app.Platform.IsAuthenticated);
         Assert.Equal("abc", app.Server.Take().First(r => r.Path == "/oauth/token").Form("code"));

@@ -59,7 +59,7 @@ sealed class Core : IDisposable
         Cache = NewCache(Environment);
         if (cachedToken != null)
         {
-            cachedToken.LyncUserId = Environment.LyncUserId;
+            cachedToken.LyncUserId = cachedToken.LyncUserId ?? Environment.LyncUserId;
             Cache.SaveCache("AuthenticationInfo", cachedToken);
         }
         Platform = new PlatformService { ApplicationEnvironment = Environment, CacheService = Cache, LyncProxy = Lync };
@@ -131,6 +131,30 @@ public class CacheServiceTests
 
         Assert.Throws<CacheOperationException>(() => cache.SaveCache("Unknown", "x"));
         Assert.Throws<CacheOperationException>(() => cache.RetrieveCache<string>("Unknown"));
+    }
+
+    public class PartnerAccountInfo : AccountInfo { }
+
+    [Fact]
+    public void FailedSaveLeavesNoFileThatBreaksLaterReads()
+    {
+        var environment = new ApplicationEnvironment();
+        Assert.Throws<CacheOperationException>(() => Core.NewCache(environment).SaveCache("AccountInfo", new PartnerAccountInfo { AccountId = "acc1" }));
+
+        Assert.Null(Core.NewCache(environment).RetrieveCache<AccountInfo>("AccountInfo"));
+    }
+}
+
+public class LoggerTests
+{
+    [Fact]
+    public void EntriesLoggedAtOnceFromSeveralThreadsAreAllWritten()
+    {
+        string tag = Guid.NewGuid().ToString("N");
+        System.Threading.Tasks.Parallel.For(0, 200, i => LogFactory.GetLogger().Debug(tag));
+
+        string text = File.ReadAllText(Path.Combine(Core.CacheFolder, "log"));
+        Assert.Equal(200, (text.Length - text.Replace(tag, "").Length) / tag.Length);
     }
 }
 
@@ -220,6 +244,21 @@ public class PlatformServiceTests
                 Assert.Equal("R0", server.Take()[0].Form("refresh_token"));
                 AuthenticationInfo cached = Core.NewCache(core.Environment).RetrieveCache<AuthenticationInfo>("AuthenticationInfo");
                 Assert.Equal(authenticated ? "A1" : null, cached == null ? null : cached.AccessToken);
+            }
+        }
+    }
+
+    [Fact]
+    public void TokenOfAnotherLyncUserIsDroppedAtStart()
+    {
+        using (FakeServer server = Platform())
+        {
+            AuthenticationInfo cached = Core.Token("A0", TimeSpan.FromHours(1));
+            cached.LyncUserId = "sip:former@example.test";
+            using (var core = new Core(cached))
+            {
+                Assert.False(core.Platform.IsAuthenticated);
+                Assert.Null(Core.NewCache(core.Environment).RetrieveCache<AuthenticationInfo>("AuthenticationInfo"));
             }
         }
     }
