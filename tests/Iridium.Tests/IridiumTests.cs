@@ -106,6 +106,42 @@ namespace Iridium.Tests
         }
     }
 
+    /// <summary>
+    /// Runs what an asynchronous job posts back (its completion) on the pumping thread and keeps what that throws,
+    /// which Mono's WinForms context drops where Windows reports it as an unhandled exception.
+    /// </summary>
+    class CatchingContext : SynchronizationContext
+    {
+        readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
+        public Exception Thrown;
+        public int Ran;
+
+        public static CatchingContext Start(Action job)
+        {
+            var context = new CatchingContext();
+            var old = Current;
+            SetSynchronizationContext(context);
+            try { job(); }
+            finally { SetSynchronizationContext(old); }
+            return context;
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => posted.Enqueue(() => d(state));
+
+        public void Pump(Func<bool> done)
+        {
+            Env.Pump(() =>
+            {
+                while (posted.TryDequeue(out var run))
+                {
+                    try { run(); } catch (Exception e) { Thrown = e; }
+                    Ran++;
+                }
+                return Thrown != null || done();
+            });
+        }
+    }
+
     public class BrowserJobTests
     {
         [Fact]
@@ -204,6 +240,28 @@ namespace Iridium.Tests
                     Env.Pump(() => row.SubItems[1].Text == "100%" && File.Exists(row.DownloadChunks[0].Filename));
                     Assert.EndsWith("_http___webraptor_home.mp4", row.DownloadChunks[0].Filename);
                     Env.Pump(() => new FileInfo(row.DownloadChunks[0].Filename).Length == 3000);
+                }
+                finally { form.Dispose(); }
+            });
+        }
+
+        [Fact]
+        public void TedTalkWithOnlyItsVideoIsDownloadedAndKept()
+        {
+            Env.Ui(() =>
+            {
+                var form = Env.ShowBrowser();
+                try
+                {
+                    var list = Env.Get<ListView>(form, "listView1");
+                    var row = Downloaditem.CreateOrUpdateDownloadItem("http://pc.tedcdn.com/talk/stream/talk-1-x.ts", "Talk", list);
+                    var download = CatchingContext.Start(() => row.Download(false));
+                    download.Pump(() => row.SubItems[1].Text == "100%");
+                    // The completion, and with it the merge step, runs after the last progress report.
+                    var sw = Stopwatch.StartNew();
+                    download.Pump(() => sw.ElapsedMilliseconds > 1000);
+                    Assert.Null(download.Thrown);
+                    Assert.Equal(Env.HostsList.Length, new FileInfo(row.DownloadChunks[0].Filename).Length);
                 }
                 finally { form.Dispose(); }
             });
@@ -354,6 +412,28 @@ namespace Iridium.Tests
                 Assert.False(HostsWall.MustBlock("http://example.com/"));
                 Assert.False(HostsWall.MustBlock("file:///tmp/ads.example.com"));
                 Assert.False(HostsWall.MustBlock("not a url"));
+            });
+        }
+
+        [Fact]
+        public void HostsListThatCannotBeFetchedLeavesTheWallAsItWas()
+        {
+            Env.Ui(() =>
+            {
+                var closed = new TcpListener(IPAddress.Loopback, 0);
+                closed.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+                closed.Stop();
+                HostsWall.Hosts.Clear();
+                HostsWall.Hosts.Add(" ads.example.com ");
+                try
+                {
+                    var download = CatchingContext.Start(HostsWall.DownloadMVPSHosts);
+                    download.Pump(() => download.Ran > 0);
+                    Assert.Null(download.Thrown);
+                    Assert.True(HostsWall.MustBlock("http://ads.example.com/banner.js"));
+                }
+                finally { WebRequest.DefaultWebProxy = new WebProxy(Env.Server); }
             });
         }
     }
