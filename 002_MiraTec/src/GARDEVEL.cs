@@ -84,22 +84,22 @@ namespace MiraTec
 			this.WebBrowser.LifeSpanHandler.OnBeforePopup += new CfxOnBeforePopupEventHandler(this.BeforePopup);
 			this.WebBrowser.RequestHandler.GetResourceHandler += new CfxGetResourceHandlerEventHandler(this.GetResourceHandler);
 			this.WebBrowser.RequestHandler.OnResourceLoadComplete += new CfxOnResourceLoadCompleteEventHandler(this.OnResourceLoadComplete);
-			string text = "";
+			string appQuery = "";
 			string[] commandLineArgs = Environment.GetCommandLineArgs();
 			if (commandLineArgs.Length == 2)
 			{
-				string text2 = commandLineArgs[1];
-				int value = 3 + text2.IndexOf("://");
-				if (value > 2 && text2.IndexOf("/", value) >= 0)
+				string argument = commandLineArgs[1];
+				int hostStart = 3 + argument.IndexOf("://");
+				if (hostStart > 2 && argument.IndexOf("/", hostStart) >= 0)
 				{
-					text2 = text2.Substring(value, text2.Length - value);
-					string name = text2.Substring(0, text2.IndexOf("/"));
-					string value2 = Uri.EscapeDataString(text2.Substring(1 + name.Length));
-					text = "?" + name + "=" + value2;
+					argument = argument.Substring(hostStart, argument.Length - hostStart);
+					string name = argument.Substring(0, argument.IndexOf("/"));
+					string escapedValue = Uri.EscapeDataString(argument.Substring(1 + name.Length));
+					appQuery = "?" + name + "=" + escapedValue;
 				}
 			}
 			// Any argument-derived query string is passed to the reading app on its first load.
-			this.WebBrowser.LoadUrl("http://localhost/app/index.html" + text);
+			this.WebBrowser.LoadUrl("http://localhost/app/index.html" + appQuery);
 			UpdateManager updateManager = new UpdateManager(this);
 			updateManager.CheckUpdate();
 			NetworkMonitor.StartMonitor();

@@ -541,9 +541,9 @@ namespace MiraTec.Model
                 {
                     while (reader.Read())
                     {
-                        object obj = reader.GetValue(0);
-                        object obj2 = reader.GetValue(1);
-                        if (obj != DBNull.Value && obj != null && obj2 != DBNull.Value && obj2 != null)
+                        object filename = reader.GetValue(0);
+                        object annotationId = reader.GetValue(1);
+                        if (filename != DBNull.Value && filename != null && annotationId != DBNull.Value && annotationId != null)
                         {
                             string sourceFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(sourceUsersDataRootFolder), reader.GetString(0));
                             string targetFilepath = CombineInFolder(PathHelper.GetUsersDataFolder(targetUsersDataRootFolder), reader.GetString(0));
