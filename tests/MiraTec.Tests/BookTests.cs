@@ -202,6 +202,20 @@ namespace MiraTec.Tests
 			// The imported row has no public flag; it loads as not public.
 			Assert.False(Host.Db.books.loadBook("jdp2").@public);
 			Assert.Equal("[]", Host.Send("GET", Api + "/import").Text());
+
+			// A package whose epub cannot be extracted is not imported, and stays in the folder.
+			var log = new StringWriter();
+			var logged = TextWriter.Synchronized(log);
+			var listener = new System.Diagnostics.TextWriterTraceListener(logged);
+			System.Diagnostics.Trace.Listeners.Add(listener);
+			string bad = Path.Combine(folder, "bad.jdp");
+			File.WriteAllBytes(bad, Zip("package.json", "{\"id\":\"jdpbad2\",\"updated_at\":\"2020\",\"epub\":\"b.epub\"}", "b.epub", "not a zip"));
+			Host.Send("GET", Api + "/import");
+			Assert.True(Host.WaitFor(() => { lock (logged) return log.ToString().Contains("Error extracting epub"); }));
+			System.Diagnostics.Trace.Listeners.Remove(listener);
+			Assert.True(File.Exists(bad));
+			Assert.Null(Host.Db.books.loadBook("jdpbad2"));
+			File.Delete(bad);
 		}
 	}
 }

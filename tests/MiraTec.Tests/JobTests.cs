@@ -43,7 +43,10 @@ namespace MiraTec.Tests
 		public void Preferences_are_saved_and_listed()
 		{
 			Assert.Equal(204, Host.Send("POST", Api + "/preferences", "{\"theme\":\"dark\",\"zoom\":2}").Item1);
-			var prefs = JObject.Parse(Host.Send("GET", Api + "/preferences").Text());
+			var listed = Host.Send("GET", Api + "/preferences");
+			// only the reading app's own origin may read the answers
+			Assert.Equal("http://localhost", listed.Item3.Headers.GetValues("Access-Control-Allow-Origin").Single());
+			var prefs = JObject.Parse(listed.Text());
 			Assert.Equal("dark", (string)prefs["theme"]);
 			Assert.Equal(2, (int)prefs["zoom"]);
 			Assert.Equal("Default", (string)prefs["mode"]);

@@ -91,10 +91,6 @@ namespace MiraTec.Download
                 return;
             }
 
-            // we remove jdp file
-            File.Delete(this.jdpFile);
-
-
             // setting up vars 
             string jdpPackageFile = Path.Combine(this.tempFolder, "package.json");
             JDPPackage package = JsonConvert.DeserializeObject<JDPPackage>(File.ReadAllText(jdpPackageFile));
@@ -234,6 +230,8 @@ namespace MiraTec.Download
         {
             // Recursive delete, so any unpacked files left over are removed with the folder.
             Directory.Delete(this.tempFolder, true);
+            // we remove jdp file, once its book is in place
+            File.Delete(this.jdpFile);
             Trace.WriteLine("JDP import complete : " + this.jdpFile);
 
             this.databaseHelper.books.setBookImported(this.book);

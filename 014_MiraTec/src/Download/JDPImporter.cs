@@ -93,10 +93,6 @@ namespace MiraTec.Download
                 return;
             }
 
-            // The source .jdp is removed once extracted, so a later failure does not leave it to
-            // be imported again.
-            File.Delete(jdpFile);
-
             string jdpPackagePath = Path.Combine(tempFolder, "package.json");
             string json = File.ReadAllText(jdpPackagePath);
             JDPPackage jdpPackage = Newtonsoft.Json.JsonConvert.DeserializeObject<JDPPackage>(json);
@@ -211,6 +207,8 @@ namespace MiraTec.Download
         {
             // Recursive delete, so any extracted files left over are removed with the folder.
             Directory.Delete(this.tempFolder, true);
+            // The source .jdp is removed only once its book is in place, so a failed import keeps it.
+            File.Delete(jdpFile);
             Trace.WriteLine("JDP import complete : " + this.jdpFile);
             databaseHelper.books.setBookImported(book);
 

@@ -207,10 +207,10 @@ namespace MiraTec.ResourceHandler.PubDistrib
                 e.ResponseLength = 0;
             }
 
-            // Set Http response header for cross domain from extern to the intern pub distrib 
+            // Set Http response header: only the reading app's own origin may read the answers of
+            // the intern pub distrib.
             List<string[]> headers = e.Response.GetHeaderMap();
-            // The wildcard origin lets pages from other origins call this local API.
-            headers.Add(new string[] { "Access-Control-Allow-Origin", "*" });
+            headers.Add(new string[] { "Access-Control-Allow-Origin", "http://localhost" });
             e.Response.SetHeaderMap(headers);
 
             e.Response.MimeType = "application/json";
