@@ -125,6 +125,22 @@ namespace weldaTix.Tests
             var chosen = w.Ui(() => new Dictionary<string, string>(modes));
             Assert.Equal("fixed_servers", chosen["http://site.example/"]);
             Assert.Equal("system", chosen["http://127.0.0.1:9/one"]);
+
+            // Tabs opened from the Help menu get the location's proxy too.
+            Assert.True(Program.Servers.TryParse("{\"uk\":{\"servers\":[{\"host\":\"uk1.test\",\"port\":443}]}}"));
+            Program.InitVPN();
+            foreach (string item in new[] { "fAQToolStripMenuItem_Click", "changeLogToolStripMenuItem_Click" })
+            {
+                w.Ui(() => Handler(w.Form, item));
+                Settle();
+                var page = w.Tabs().Last();
+                w.Ui(() => page.webBrowser.RequestHandler.OnBeforeBrowse += (s, e) => modes[e.Request.Url] = ProxyMode());
+                Navigate(page, "http://site.example/" + item);
+                for (int i = 0; i < 100 && !w.Ui(() => modes.ContainsKey("http://site.example/" + item)); i++) { w.Ui(() => Application.DoEvents()); Thread.Sleep(50); }
+                Assert.Equal("fixed_servers", w.Ui(() => modes["http://site.example/" + item]));
+            }
+            Config.Location = 10;
+            Program.InitVPN();
         }
 
         /// <summary>The "mode" of the proxy preference the program last set on the global request context.</summary>
@@ -223,6 +239,12 @@ namespace weldaTix.Tests
                 Assert.Equal(skin, Config.Skin);
                 Assert.Equal(skin == "None" ? FormBorderStyle.Sizable : FormBorderStyle.None, w.Ui(() => w.Form.FormBorderStyle));
             }
+            // Leaving full screen brings back the frame of the skin in use, also when it does not follow the theme.
+            w.Ui(() => Field<ToolStripMenuItem>(w.Form, "matchSkinThemeToolStripMenuItem").Checked = false);
+            w.Ui(() => { w.Form.ApplySkin("Green"); w.Form.ToggleFullScreen(true); w.Form.ToggleFullScreen(false); });
+            Assert.Equal(FormBorderStyle.None, w.Ui(() => w.Form.FormBorderStyle));
+            Assert.True(w.Ui(() => Field<Panel>(w.Form, "pnlTop").Visible));
+            w.Ui(() => w.Form.OpenDownloadsTab());
             w.Ui(() => w.Form.ApplyTheme("Blue"));
         }
 
@@ -251,6 +273,15 @@ namespace weldaTix.Tests
             w.Ui(() => { list.Items[2].Selected = true; Handler(panel, "openInNewTabToolStripMenuItem_Click"); });
             Settle();
             Assert.Equal("http://127.0.0.1/d", w.Ui(() => w.Tabs().Last().urlBar.Url));
+            // Open with no browser tab in front opens the bookmark in a new tab.
+            w.Ui(() => w.Form.OpenOptionsTab());
+            int tabs = w.Tabs().Count;
+            w.Ui(() => { list.Items[2].Selected = false; list.Items[0].Selected = true; Handler(panel, "openToolStripMenuItem_Click"); });
+            Settle();
+            Assert.Equal(tabs + 1, w.Tabs().Count);
+            Assert.Equal("http://127.0.0.1:9/page?q=1", w.Ui(() => w.Tabs().Last().urlBar.Url));
+            w.Ui(() => w.Form.OptionsWindow.Close());
+            w.Ui(() => { list.Items[0].Selected = false; list.Items[2].Selected = true; });
             w.Ui(() => Handler(panel, "deleteToolStripMenuItem_Click"));
             Assert.Equal(2, Settings.LoadKeys("Bookmarks").Length);
             Assert.Equal("", Settings.StringValue("Bookmarks", "Deep", ""));

@@ -112,6 +112,7 @@ namespace weldaTix {
             try {
                 if (Program.MainForm.FrontDocument != null && Program.MainForm.FrontDocument.DockHandler.Form.GetType() == typeof(BrowserForm))
                     ((BrowserForm) Program.MainForm.FrontDocument.DockHandler.Form).webBrowser.LoadUrl(selectedItems[0].SubItems[1].Text);
+                else Program.MainForm.OpenBrowserTab(selectedItems[0].SubItems[1].Text);
             } catch { Program.MainForm.OpenBrowserTab(selectedItems[0].SubItems[1].Text); }
         }
 

@@ -186,7 +186,7 @@ namespace weldaTix
             // float size on the next start.
             if (dockPanel.FloatWindows.Count > 0) Config.DownloadWinSize = dockPanel.FloatWindows[0].Bounds;
             Config.Maximize = WindowState == FormWindowState.Maximized;
-            Config.WinSize = Bounds;
+            Config.WinSize = WindowState == FormWindowState.Minimized ? RestoreBounds : Bounds;
             Hide();
 
             List<Form> formList = new List<Form>(dockPanel.Contents.OfType<Form>().ToList<Form>());
@@ -495,6 +495,8 @@ namespace weldaTix
                     WindowState = m_LastState;
                     dockPanel.Dock = DockStyle.None;
                     ApplyTheme(Config.Theme);
+                    // ApplyTheme brings the frame back only when the skin follows the theme.
+                    if (!matchSkinThemeToolStripMenuItem.Checked) ApplySkin(Config.Skin);
                     OnResize(null, null);
                 }
             }
@@ -770,6 +772,7 @@ namespace weldaTix
         private void fAQToolStripMenuItem_Click(object sender, EventArgs e)
         {
             BrowserForm browserForm = new BrowserForm("iptb://faq");
+            browserForm.UpdateProxy(Program.VPNMode, Program.VpnHost, Program.TouchUsername, Program.TouchPassword);
             browserForm.Show(dockPanel);
             UpdateControls();
         }
@@ -777,6 +780,7 @@ namespace weldaTix
         private void changeLogToolStripMenuItem_Click(object sender, EventArgs e)
         {
             BrowserForm browserForm = new BrowserForm("iptb://changelog");
+            browserForm.UpdateProxy(Program.VPNMode, Program.VpnHost, Program.TouchUsername, Program.TouchPassword);
             browserForm.Show(dockPanel);
             UpdateControls();
         }
