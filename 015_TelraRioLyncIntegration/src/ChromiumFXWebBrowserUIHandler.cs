@@ -26,11 +26,11 @@ namespace TelraRio.LyncIntegration
         }
 
         /// <summary>
-        /// e.NewValue.ToString throws when the value is set to null.
+        /// A name set to null or cleared leaves the host's child unchanged.
         /// </summary>
         private static void BrowserNameProperty_Changed(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            string newValue = e.NewValue.ToString();
+            string newValue = e.NewValue as string;
             if (!string.IsNullOrEmpty(newValue))
             {
                 // The browser is looked up by name from the controller; an unknown name leaves the
