@@ -244,9 +244,11 @@ namespace pcsuite.Tests
                 new Contact { DisplayName = other, Emails = new[] { "j@x" } }
             });
 
-            Contact merged = Contact.FromOutlookContact(Find(name));
-            Assert.Equal(new[] { "600", "700" }, merged.PhoneNumbers.Select(p => p.Number));
-            Assert.Equal(new[] { "s@x", "t@x" }, merged.Emails);
+            var found = Find(name);
+            Contact merged = Contact.FromOutlookContact(found);
+            // the kept values stay in their fields (mobile, second e-mail); the new ones fill the first empty fields
+            Assert.Equal(new[] { "700", null, "600" }, new[] { found.HomeTelephoneNumber, found.BusinessTelephoneNumber, found.MobileTelephoneNumber });
+            Assert.Equal(new[] { "t@x", "s@x" }, merged.Emails);
             Assert.Equal("Jefa", merged.Title);
             Assert.Equal("Vieja", merged.Company);
             Assert.Equal("j@x", Find(other).Email1Address);

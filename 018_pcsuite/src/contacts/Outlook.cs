@@ -48,7 +48,7 @@ namespace pcsuite.contacts
         }
 
         // Contacts with the same display name as an Outlook contact update it, keeping its phones and e-mails
-        // and adding the new ones; the others are added.
+        // in their fields and adding the new ones in the empty fields; the others are added.
         public void MergeContacts(Contact[] contacts)
         {
             List<OutlookApi.ContactItem> existing = OutlookContacts().ToList();
@@ -70,11 +70,9 @@ namespace pcsuite.contacts
                     Title = contact.Title ?? item.JobTitle,
                     Company = contact.Company ?? item.CompanyName,
                     Photo = item.HasPicture ? null : contact.Photo,
-                    // Written from the first field on; the empty values after them clear the other (13 phone, 3 e-mail) fields.
-                    PhoneNumbers = phones.Union((contact.PhoneNumbers ?? new PhoneNumberDto[0]).Select(p => p.Number))
-                        .Concat(Enumerable.Repeat("", 13))
+                    PhoneNumbers = (contact.PhoneNumbers ?? new PhoneNumberDto[0]).Select(p => p.Number).Except(phones)
                         .Select(n => new PhoneNumberDto { Number = n }).ToList(),
-                    Emails = emails.Union(contact.Emails ?? new string[0]).Concat(Enumerable.Repeat("", 3)).ToArray()
+                    Emails = (contact.Emails ?? new string[0]).Except(emails).ToArray()
                 });
             }
         }

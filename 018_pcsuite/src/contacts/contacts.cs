@@ -110,15 +110,17 @@ namespace pcsuite.contacts
             SetTags(contact, emails, email_tags);
         }
 
+        // Values go into the empty fields in tag order; a field that holds a value keeps it.
         private static void SetTags(OutlookApi.ContactItem contact, string[] values, string[] tags)
         {
-            for (int i = 0; i < values.Length && i < tags.Length; i++)
+            for (int i = 0, t = 0; i < values.Length && t < tags.Length; t++)
             {
-                contact.GetType().InvokeMember(tags[i],
+                if (GetValues(contact, new[] { tags[t] }).Count > 0) continue;
+                contact.GetType().InvokeMember(tags[t],
                     System.Reflection.BindingFlags.SetProperty |
                     System.Reflection.BindingFlags.Public |
                     System.Reflection.BindingFlags.Instance,
-                    null, contact, new string[] { values[i] });
+                    null, contact, new string[] { values[i++] });
             }
         }
 
